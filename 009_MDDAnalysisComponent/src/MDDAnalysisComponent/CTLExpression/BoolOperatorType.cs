@@ -1,0 +1,11 @@
+namespace MDDAnalysisComponent.CTLExpression
+{
+    /// <summary>
+    /// Connective that combines two state expressions.
+    /// </summary>
+    public enum BoolOperatorType
+    {
+        Or, 
+        And
+    }
+}

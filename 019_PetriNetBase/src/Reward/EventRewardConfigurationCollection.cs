@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace PetriNetBase.Reward
+{
+	[System.Serializable]
+	public class EventRewardConfigurationCollection : List<EventRewardConfiguration>
+	{
+		/// <summary>
+		/// Not serialized; must be reassigned after loading.
+		/// </summary>
+		[System.NonSerialized]
+		private PetriNet net;
+
+		[XmlIgnore]
+		public PetriNet Net
+		{
+			get { return net; }
+			set { net = value; }
+		}
+	}
+}
