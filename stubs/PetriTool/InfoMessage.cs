@@ -1,0 +1,34 @@
+// Stand-in for the editor's message windows.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using PetriNetBase.PNException;
+
+namespace PetriTool.InfoMessage
+{
+    /// <summary>Shows an exception's message and stack trace.</summary>
+    public class ExceptionMessage : Form
+    {
+        public ExceptionMessage(Exception exception)
+        {
+            Text = "Error";
+            Size = new Size(600, 400);
+            string message = exception.Message;
+            PetriNetException pnException = exception as PetriNetException;
+            if (pnException != null)
+                message = pnException.ErrorMessage ?? pnException.InternalErrorMessage ?? message;
+            TextBox box = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Both };
+            box.Text = message + Environment.NewLine + Environment.NewLine + exception.StackTrace;
+            Controls.Add(box);
+            Console.Error.WriteLine(message);
+        }
+    }
+
+    public static class InfoMessageHelper
+    {
+        public static void ShowInfoMessage(string message)
+        {
+            MessageBox.Show(message, "Information");
+        }
+    }
+}
