@@ -882,7 +882,7 @@ namespace PetriNetBase
             // points at a non-reference place, even when the caller passed a reference place.
             while (parentPlace is ReferencePlace)
             {
-                parentPlace = (parentPlace as ReferencePlace).ReferenceParent;
+                parentPlace = (Place)(parentPlace as ReferencePlace).ReferenceParent;
             }
             //first create reference place in subnet of coarse transition
             subnetplace = new ReferencePlace(coarseTransition.AttachedNet, parentPlace);

@@ -275,7 +275,7 @@ namespace PetriNetBase
         private void DrawTokens(GraphicsAdapter g, Color color, AppMode appMode)
         {
             // Editing mode shows the initial marking; other modes show the current token count.
-            switch ((appMode==AppMode.Editing?initialTokenCount:tokenCount))
+            switch ((appMode==AppMode.DesignMode?initialTokenCount:tokenCount))
             {
                 case 0:
                     break;
@@ -305,7 +305,7 @@ namespace PetriNetBase
                     StringFormat sf = new StringFormat();
                     sf.Alignment = StringAlignment.Center;
                     sf.LineAlignment = StringAlignment.Center;
-                    g.DrawString((appMode==AppMode.Editing?initialTokenCount.ToString():tokenCount.ToString()),
+                    g.DrawString((appMode==AppMode.DesignMode?initialTokenCount.ToString():tokenCount.ToString()),
                                   font,b,rect,sf);
                     b.Dispose();
                     break;

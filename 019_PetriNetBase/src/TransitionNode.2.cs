@@ -395,10 +395,10 @@ namespace PetriNetBase
         public override void Draw(GraphicsAdapter g, AppMode appMode, List<TransitionNode> EnabledTransitions)
         {
             VisualPack vp = this.customVP == null ? this.ownVP : this.customVP; //If customVP is assigned to this object use it, else use ownVP
-            // A transition is drawn as a 10x20 rectangle for Top orientation and as 20x10
+            // A transition is drawn as a 10x20 rectangle for Vertical orientation and as 20x10
             // otherwise.
-            int halfLength = orientation == Directions.Top ? 5 : 10;
-            int halfWidth = orientation == Directions.Top ? 10 : 5;
+            int halfLength = orientation == TransitionOrientation.Vertical ? 5 : 10;
+            int halfWidth = orientation == TransitionOrientation.Vertical ? 10 : 5;
             // Enabled transitions get a red hatched fill and a 2px red border instead of their
             // normal colours.
             if (!EnabledTransitions.Contains(this))

@@ -61,6 +61,14 @@ namespace PetriNetBase
             this.attachedNet = attachedNet;
         }
 
+        public override Element Clone(PetriNet containingNet)
+        {
+            // The copy gets a new empty subnet of its own.
+            CoarseTransition ct = new CoarseTransition(containingNet, containingNet.AddSubnet()) { Coordinate = Coordinate };
+            ct.CopyAttributesFromOtherElement(this);
+            return ct;
+        }
+
         /// <summary>
         /// Geter for attached network
         /// </summary>

@@ -315,7 +315,7 @@ namespace PetriNetBase.CPN
         /// </summary>
         private void DrawTokens(GraphicsAdapter g, Color color, AppMode appMode)
         {
-            int tokenCount = (appMode == AppMode.Editor) ? this.initialTokens.ElementCount : this.tokens.ElementCount;
+            int tokenCount = (appMode == AppMode.DesignMode) ? this.initialTokens.ElementCount : this.tokens.ElementCount;
             switch (tokenCount)
             {
                 case 0:
@@ -453,6 +453,15 @@ namespace PetriNetBase.CPN
             this.initialTokens.CopyTo(this.tokens);
             this.unlockedTokens.Clear();
             this.initialTokens.CopyTo(this.unlockedTokens);
+        }
+
+        public override Element Clone(PetriNet containingNet)
+        {
+            ColouredPlace newPlace = new ColouredPlace(containingNet) { Coordinate = this.Coordinate, TokenType = this.TokenType };
+            newPlace.CopyAttributesFromOtherNode(this);
+            if (this.TokenType != null)
+                newPlace.InitialTokensString = this.InitialTokensString;
+            return newPlace;
         }
 
         public override void Kill()

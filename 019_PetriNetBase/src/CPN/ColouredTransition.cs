@@ -366,6 +366,16 @@ namespace PetriNetBase.CPN
             FillColor = VisualizeSettings.ColouredNodeDefaultColor;
 		}
 
+        public override Element Clone(PetriNet containingNet)
+        {
+            // As in Transition.Clone, Priority goes before Distrib, whose setter would be undone.
+            return new ColouredTransition(containingNet)
+            {
+                Coordinate = Coordinate, Command = Command, FillColor = FillColor, Name = Name, Orientation = Orientation,
+                Priority = Priority, Guard = Guard, Distrib = Distrib == null ? null : Distrib.Copy(),
+            };
+        }
+
         public ColouredTransition(PetriNet containingNet, XmlNode xmlnode)
             : base(containingNet, xmlnode)
         {
@@ -425,8 +435,8 @@ namespace PetriNetBase.CPN
         {
 			VisualPack pack = customVP == null ? ownVP : customVP;
 
-            int width = (orientation == Orientation.Horizontal ? 5 : 10);
-	        int height = (orientation == Orientation.Horizontal ? 10 : 5);
+            int width = (orientation == TransitionOrientation.Vertical ? 5 : 10);
+	        int height = (orientation == TransitionOrientation.Vertical ? 10 : 5);
 
             if (!EnabledTransitions.Contains(this))
             {

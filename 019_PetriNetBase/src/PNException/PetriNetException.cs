@@ -60,6 +60,11 @@ namespace PetriNetBase.PNException
 
         public bool ContinuePossible { get; set; }
 
+        /// <summary>
+        /// The given text, or the code table's text when none was given.
+        /// </summary>
+        public override string Message => ErrorMessage ?? InternalErrorMessage;
+
         public PetriNetException(int errorCode)
         {
             ErrorCode = errorCode;

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+
+namespace PetriNetBase.CPN.Binding
+{
+    /// <summary>
+    /// A binary operator of a guard ('&amp;' or '|') over its operands.
+    /// </summary>
+    [Serializable]
+    public abstract class BooleanConstraint : Constraint
+    {
+        protected List<Constraint> constraints = new List<Constraint>();
+
+        public void AddConstraint(Constraint constraint)
+        {
+            constraints.Add(constraint);
+        }
+
+        /// <summary>
+        /// Visits the operands after the operator itself.
+        /// </summary>
+        protected void AcceptOperands(IConstraintVisitor visitor)
+        {
+            foreach (Constraint c in constraints)
+                c.Accept(visitor);
+        }
+
+        protected T CloneOperands<T>(T clone) where T : BooleanConstraint
+        {
+            foreach (Constraint c in constraints)
+                clone.AddConstraint(c.Clone());
+            return clone;
+        }
+    }
+
+    /// <summary>
+    /// Conjunction: impossible if any operand is, possible if any is still open.
+    /// </summary>
+    [Serializable]
+    public class ANDConstraint : BooleanConstraint
+    {
+        public override ConstraintSatisfaction Eval()
+        {
+            if (constantSatisfactionSet)
+                return constantSatisfaction;
+            ConstraintSatisfaction result = ConstraintSatisfaction.Satisfied;
+            foreach (Constraint c in constraints)
+            {
+                ConstraintSatisfaction s = c.Eval();
+                if (s == ConstraintSatisfaction.Impossible)
+                    return s;
+                if (s == ConstraintSatisfaction.Possible)
+                    result = s;
+            }
+            return result;
+        }
+
+        public override Constraint Clone()
+        {
+            return CloneOperands(new ANDConstraint());
+        }
+
+        public override void Accept(IConstraintVisitor visitor)
+        {
+            visitor.Visit(this);
+            AcceptOperands(visitor);
+        }
+    }
+
+    /// <summary>
+    /// Disjunction: satisfied if any operand is, possible if any is still open.
+    /// </summary>
+    [Serializable]
+    public class ORConstraint : BooleanConstraint
+    {
+        public override ConstraintSatisfaction Eval()
+        {
+            if (constantSatisfactionSet)
+                return constantSatisfaction;
+            ConstraintSatisfaction result = ConstraintSatisfaction.Impossible;
+            foreach (Constraint c in constraints)
+            {
+                ConstraintSatisfaction s = c.Eval();
+                if (s == ConstraintSatisfaction.Satisfied)
+                    return s;
+                if (s == ConstraintSatisfaction.Possible)
+                    result = s;
+            }
+            return result;
+        }
+
+        public override Constraint Clone()
+        {
+            return CloneOperands(new ORConstraint());
+        }
+
+        public override void Accept(IConstraintVisitor visitor)
+        {
+            visitor.Visit(this);
+            AcceptOperands(visitor);
+        }
+    }
+}
