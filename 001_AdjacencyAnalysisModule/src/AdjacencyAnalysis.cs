@@ -64,7 +64,7 @@ namespace AdjacencyAnalysisModule
     [ToolVersion("1.2")]
     [MenuGroupName("Analysis")]
 
-    public class AdjacencyAnalysis
+    public class AdjacencyAnalysis : IPetriNetAnalyzer
     {
         bool DEBUG = true;
         public bool Debug

@@ -293,14 +293,14 @@ namespace AdjacencyAnalysisModule
         private bool AllElementsZeroBelow(int columnID, int rowID)
         {
             for (int i = rowID+1; i < Rows; i++)
-                if (GetItem(columnID, i).ToInt32(null) != 0)
+                if (!calculator.IsZero(GetItem(columnID, i)))
                     return false;
             return true;
         }
         private int FindNonZeroItemInColumnBelow(int columnID, int rowID)
         {
             for (int i = rowID + 1; i < Rows; i++)
-                if (GetItem(columnID,i).ToInt32(null)!=0)
+                if (!calculator.IsZero(GetItem(columnID,i)))
                     return i;
             // Returns -1 when no row below rowID has a nonzero entry in this column.
             return -1;
