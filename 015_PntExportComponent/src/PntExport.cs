@@ -30,11 +30,13 @@ namespace PntExportComponent
             try
             {
 
-                // These dictionaries are instance fields reused across runs, so they are emptied
-                // first; otherwise places and transitions from an earlier export would be written
-                // again.
+                // These dictionaries and warning flags are instance fields reused across runs, so
+                // they are reset first; otherwise places, transitions and warnings from an earlier
+                // export would come back.
                 placenrs.Clear();
                 transnrs.Clear();
+                inhibitorWarning = false;
+                distributionWarning = false;
 
                 var f = new SaveFileDialog();
                 f.Filter = "PNT files (*.pnt)|*.pnt";
