@@ -74,12 +74,15 @@ namespace NuSMVExporterComponent
                 // disjuncts below, TRANS allows one of these per step.
                 foreach (Place p in petriNet.GetPlaces())
                 {
-                    if (!first)
+                    if (!(p is ReferencePlace))
                     {
-                        twriter.WriteLine(" | ");
+                        if (!first)
+                        {
+                            twriter.WriteLine(" | ");
+                        }
+                        first = false;
+                        twriter.Write("( next({0})={0} )", p.Name);
                     }
-                    first = false;
-                    twriter.Write("( next({0})={0} )", p.Name);
                 }
 
 
