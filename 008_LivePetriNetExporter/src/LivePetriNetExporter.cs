@@ -28,7 +28,11 @@ namespace LivePetriNetExporter {
             {
                 if (place.HasReference())
                 {
-                    MessageBox.Show("References are currently not supported.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    if (useGui) {
+                        MessageBox.Show("References are currently not supported.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    } else {
+                        Console.WriteLine("References are currently not supported.");
+                    }
                     return;
                 }
             }
