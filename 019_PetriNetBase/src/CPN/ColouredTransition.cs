@@ -111,7 +111,9 @@ namespace PetriNetBase.CPN
                             throw new NotImplementedException("Not implemented case in ColouredTransition.GetPossibleBindings.");
                         }
                     }
-                    else
+                    // A constant on an input arc keeps its token; enumerating the place's values
+                    // for it would only repeat every binding. The lock check tests its presence.
+                    else if (!sv.IsConstant)
                     {
                         var intersection = presenceByValue[multiVal][0].Tokens.MakeCopy();
                         for (int j = 1; j < presenceByValue[multiVal].Count; ++j)
