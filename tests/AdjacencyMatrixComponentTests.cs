@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AdjacencyMatrixComponent;
+using PetriNetBase;
+using PetriTool;
+using Xunit;
+
+namespace Tests
+{
+    public class AdjacencyMatrixComponentTests
+    {
+        private static string[][] Cells(DataGridView grid)
+        {
+            return grid.Rows.Cast<DataGridViewRow>()
+                .Select(r => r.Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.Value)).ToArray()).ToArray();
+        }
+
+        [Fact]
+        public void FormAdjacencyMatrix_SampleNetAndTransposed()
+        {
+            PetriNet pn = PnmlReader.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", "sample.pnml"));
+            using (FormAdjacencyMatrix f = new FormAdjacencyMatrix())
+            {
+                f.PetriNetToAnalyze = pn;
+                f.Show();
+                BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                DataGridView grid = (DataGridView)typeof(FormAdjacencyMatrix).GetField("dgAdjacencyMatrix", flags).GetValue(f);
+                Assert.Equal(new[] { new[] { " ", "t1" }, new[] { "p1", "-1" }, new[] { "p2", "1" } }, Cells(grid));
+
+                ((Button)typeof(FormAdjacencyMatrix).GetField("btnTranspose", flags).GetValue(f)).PerformClick();
+                Assert.Equal(new[] { new[] { " ", "p1", "p2" }, new[] { "t1", "-1", "1" } }, Cells(grid));
+                f.Close();
+            }
+        }
+    }
+}
