@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace DebugComponent
 {
 	[AddinAuthor("Petridotnet Research Team"), ToolVersion("1.0"), MenuItemName("Diagnostics")]
-    public class Diagnostics : IPDNPlugin
+    public class Diagnostics : IPDNPlugin, IPetriNetAnalyzer
     {
         private PDNAppDescriptor appDescriptor;
         /// <summary>

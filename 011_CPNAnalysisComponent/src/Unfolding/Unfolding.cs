@@ -5,7 +5,7 @@ using PetriNetBase.CPN;
 using PetriTool;
 using PetriNetBase;
 using PetriNetBase.CPN.Binding;
-using PetriNetBase.CPN.Binding.Constraint;
+using static PetriNetBase.CPN.Binding.Constraint;
 using System.Drawing;
 
 namespace CPNAnalysisComponent.Unfolding
@@ -69,7 +69,7 @@ namespace CPNAnalysisComponent.Unfolding
                         // Values must be bound to the variables before the guard and arc
                         // expressions are evaluated.
                         pbg.SetBindendTokensToVariables();
-                        if (tr.GuardConstraint.Eval() == ConstraintSatisfaction.True)
+                        if (tr.GuardConstraint.Eval() == ConstraintSatisfaction.Satisfied)
                         {
                             var binding = pbg.CreateGlobalBindingFromCurrent();
                             var newTransition = urn.AddTransition(
