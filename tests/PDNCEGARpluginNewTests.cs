@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using PDN_CEGAR_plugin;
 using PDN_CEGAR_plugin.New;
 using PetriNetBase;
@@ -94,6 +96,32 @@ namespace Tests
         {
             // x = (t0, t1) solves the state equation, but t0 needs two tokens on b and only one comes
             Assert.Equal(ReachabilityResult.ResultType.NotReachable, Run(Matrix("stuck.pnml"), "c=1").Result);
+        }
+
+        [Fact]
+        public void IsReachable_TinvariantCycle_FilterEndsSearch_WithoutFilterRunsUntilStopped()
+        {
+            // Each increment makes the solver add the T-invariant t1 t2 once more; firing it carries
+            // the one token back and forth and ends where the last partial solution ended.
+            PetriNetMatrix matrix = Matrix("tinv.pnml");
+            Assert.Equal(ReachabilityResult.ResultType.FilteredSolutions, Run(matrix, "a=1 c=1").Result);
+
+            FieldInfo filter = typeof(Reachability).Assembly.GetType("PDN_CEGAR_plugin.New.Config").GetField("FilterByTinvariants", BindingFlags.NonPublic | BindingFlags.Static);
+            filter.SetValue(null, false);
+            try
+            {
+                Caller caller = new Caller();
+                Reachability reach = Create(matrix, "a=1 c=1", caller);
+                Task run = Task.Run(() => reach.IsReachable());
+                Assert.False(run.Wait(1000));
+                reach.Stop();
+                Assert.True(run.Wait(10000));
+                Assert.Equal(ReachabilityResult.ResultType.Stopped, caller.Result.Result);
+            }
+            finally
+            {
+                filter.SetValue(null, true);
+            }
         }
     }
 }

@@ -1,4 +1,8 @@
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// Global switches read across the plugin. LogToConsole takes 0 to 3; the other flags turn

@@ -3,7 +3,11 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
 
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// Ordered list of constraints. In RemoveRedundancy, the entry at index i is lp_solve row i+1.

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using lpsolve55;
 
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// Derives increment constraints for a partial solution whose remaining transitions cannot

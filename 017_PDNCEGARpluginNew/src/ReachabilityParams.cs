@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using lpsolve55;
 
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// Either an exact target marking (Reachability) or a list of target predicates (Coverability);

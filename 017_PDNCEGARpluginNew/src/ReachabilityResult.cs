@@ -1,4 +1,8 @@
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// Solution fields are filled only for Reachable. For that result fullSolution must be

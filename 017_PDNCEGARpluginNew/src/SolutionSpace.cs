@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 
+#if BFS
+namespace PDN_CEGAR_plugin.Bfs
+#else
 namespace PDN_CEGAR_plugin.New
+#endif
 {
     /// <summary>
     /// One level of the search space, where both lists are used as stacks.

@@ -1,6 +1,5 @@
 using System;
 using lpsolve55;
-using PNapi;
 
 
 namespace PDN_CEGAR_plugin.Bfs

@@ -1,5 +1,4 @@
 using System;
-using PNapi;
 using lpsolve55;
 
 

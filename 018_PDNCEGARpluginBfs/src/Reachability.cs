@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
 
-using PNapi;
 using lpsolve55;
-using PDN_CEGAR_plugin.UI;
 
 using System.Diagnostics;
 
