@@ -365,6 +365,15 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
             return nodeStorage[level].NewNode();
         }
 
+        /// <summary>
+        /// EDD levels cannot be swapped: the edge labels would have to be moved along with the
+        /// nodes, which the EDD containers do not support.
+        /// </summary>
+        public override void SwapLevels(int j)
+        {
+            throw new NotSupportedException();
+        }
+
 
         /// <summary>
         /// Counts paths by their total weight, as a map from distance to number of states. Levels

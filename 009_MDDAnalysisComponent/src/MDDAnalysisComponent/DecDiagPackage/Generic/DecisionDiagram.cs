@@ -23,6 +23,12 @@ namespace MDDAnalysisComponent.DecDiagPackage.Generic
         /// Do no forget to separate the BDD kernel methods from executive methods.
         /// </summary>
         public abstract void ClearCaches();
+
+        /// <summary>
+        /// Swaps level j with level j - 1 (ISwap); LevelsDescriptor.SwapLevels calls it on every
+        /// registered diagram.
+        /// </summary>
+        public abstract void SwapLevels(int j);
         #endregion AbstractMethodInterface
 
         protected LevelsDescriptor<NodeType, FactoryType> levelsDescriptor = null;

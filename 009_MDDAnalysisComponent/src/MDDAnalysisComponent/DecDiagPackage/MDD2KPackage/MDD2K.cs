@@ -36,6 +36,15 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDD2KPackage
             return this.nodeStorage[level].NewNode();
         }
 
+        /// <summary>
+        /// MDD2K levels cannot be swapped: a state level is a pair of levels here, and the
+        /// MDD2K containers have no swap operation.
+        /// </summary>
+        public override void SwapLevels(int j)
+        {
+            throw new NotSupportedException();
+        }
+
         public MDD2KLevelsDescriptor LevelsDescriptorNative
         {
             get { return (MDD2KLevelsDescriptor)this.levelsDescriptor; }

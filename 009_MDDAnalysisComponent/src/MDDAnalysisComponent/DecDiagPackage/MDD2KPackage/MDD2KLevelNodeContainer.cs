@@ -99,6 +99,14 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDD2KPackage
             return retNode;
         }
 
+        /// <summary>
+        /// Node factory method: not supported for MDD2K nodes.
+        /// </summary>
+        public override MDD2KNode NewNode<T>(T extra)
+        {
+            throw new NotSupportedException();
+        }
+
         public MDD2KNode UnionNodeLocal(MDD2KNode p, MDD2KNode q)
         {
             MDD2KNode res = this.DoUnionNodeLocal(p, q);

@@ -28,7 +28,7 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDDPackage
         /// <summary>
         /// DIFFRENCE cache
         /// </summary>
-        protected Dictionary<SortedNodeNodePair, MDDNode> diffrenceCache = new Dictionary<SortedNodeNodePair, MDDNode>();
+        protected Dictionary<Tuple<int, int>, MDDNode> diffrenceCache = new Dictionary<Tuple<int, int>, MDDNode>();
 
         #region check-in
         /// <summary>
@@ -96,13 +96,12 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDDPackage
         #region DIFFRENCE
         internal void PutInCacheDIFFRENCE(MDDNode node1, MDDNode node2, MDDNode result)
         {
-            // The difference cache also keys on a sorted pair, so (a, b) and (b, a) land on the
-            // same entry.
-            diffrenceCache.Add(new SortedNodeNodePair(node1, node2), result);
+            // Difference is not symmetric, so the key keeps the order of the ids.
+            diffrenceCache.Add(new Tuple<int, int>(node1.Id, node2.Id), result);
         }
         internal MDDNode GetFromCacheDIFFRENCE(MDDNode node1, MDDNode node2)
         {
-            SortedNodeNodePair key = new SortedNodeNodePair(node1, node2);
+            Tuple<int, int> key = new Tuple<int, int>(node1.Id, node2.Id);
             MDDNode result;
             if (diffrenceCache.TryGetValue(key, out result))
             {
@@ -204,9 +203,10 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDDPackage
             public SwapDescriptor(MDDNode localRoot)
             {
                 upperDimension = localRoot.EdgeCount;
-                // Child 0 stands for every child, so all children of a node are assumed to have
-                // the same edge count.
-                lowerDimension = localRoot[0].EdgeCount;
+                // Children may have different edge counts, so the widest one sets the dimension.
+                lowerDimension = 0;
+                for (int i = 0; i < upperDimension; i++)
+                    lowerDimension = Math.Max(lowerDimension, localRoot[i].EdgeCount);
                 upperContainer = localRoot.ContainerNative;
                 lowerContainer = localRoot[0].ContainerNative;
 
