@@ -102,9 +102,12 @@ namespace Tests
             // Adding a relation already contained gives the same canonical node.
             Assert.Same(u, rel.UnionNodeLocal(u, r1));
 
-            // Union with r3 (level 2 steps 1 -> 0).
-            MDD2KNode r3 = Step(rel, 2, 1, 0, one);
-            Assert.Equal(new[] { "0>1", "1>0" }, Pairs(rel.UnionNodeLocal(r1, r3).GetAllPossibleTransitions(2)));
+            // Union of whole relations: r1 with one built in another MDD2K (level 2 steps 1 -> 0).
+            MDD2K other = new MDD2K(descriptor);
+            other.Root = Step(other, 2, 1, 0, one);
+            rel.Root = r1;
+            rel.Union(other);
+            Assert.Equal(new[] { "0>1", "1>0" }, Pairs(rel.Root.GetAllPossibleTransitions(2)));
         }
 
         #region Helpers

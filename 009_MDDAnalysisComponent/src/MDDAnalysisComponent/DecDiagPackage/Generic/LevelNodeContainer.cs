@@ -233,8 +233,8 @@ namespace MDDAnalysisComponent.DecDiagPackage.Generic
 		internal void CopyTo(LevelNodeContainer<NodeType, FactoryType> destContainer, Dictionary<int, NodeType> copyDictionary)
 		{
 			// The destination keeps its own zero node and does not clone it; ids map old zero to
-			// new zero.
-			copyDictionary.Add(zeroNode.Id, destContainer.ZeroNode);
+			// new zero. Levels that share one zero node (MDD2K) map it once per level.
+			copyDictionary[zeroNode.Id] = destContainer.ZeroNode;
 			foreach (NodeType node in nodes.Keys)
 				if ((node as object) != (zeroNode as object))
 				{
