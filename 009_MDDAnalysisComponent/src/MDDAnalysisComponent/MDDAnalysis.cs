@@ -26,10 +26,8 @@ using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking;
 using MDDAnalysisComponent.Garvevex.OperationData;
 using MDDAnalysisComponent.Garvevex.OperationData.ShortestPath;
-using PDNUserException;
 using PetriNetBase;
 using PetriTool;
-using URI.PetriAdjazenz;
 
 namespace MDDAnalysisComponent
 {
@@ -177,7 +175,7 @@ namespace MDDAnalysisComponent
 					new AutomatedMeasurement().Measure(appDescriptor);
 					break;
 				case GUIFunctions.R3CopTestGenerator:
-					Truc.OperationData.ShortestPath.R3CopTestGeneration.R3CopTestGenerator.Generate(petriNet, ownerWindow);
+					MDDAnalysisComponent.Garvevex.OperationData.ShortestPath.R3CopTestGeneration.R3CopTestGenerator.Generate(petriNet, ownerWindow);
 					break;
 				case GUIFunctions.AutomatonTester:
 					RunAutomatonTester(ownerWindow);
@@ -1455,7 +1453,7 @@ namespace MDDAnalysisComponent
 
 		private void RunLtlSaturationMeasurementCampaign(PetriNet model, IWin32Window ownerWindow, bool silent = false, bool terminateWhenFinished = false)
 		{
-			var form = new ExtendedMeasurementCampaignForm(model);
+			var form = new MeasurementCampaignForm(model);
 			if (form.ShowDialog(ownerWindow) != DialogResult.OK)
 			{
 				return;
@@ -1522,7 +1520,7 @@ namespace MDDAnalysisComponent
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("WARNING: Could not read skip list.", e);
+				Console.WriteLine("WARNING: Could not read skip list. " + e.Message);
 			}
 			//--------------
 			var autbg = new BackgroundWorker();
@@ -1894,7 +1892,7 @@ namespace MDDAnalysisComponent
 					}
 					catch (Exception e)
 					{
-						Console.WriteLine("WARNING: Could not update skip list.", e);
+						Console.WriteLine("WARNING: Could not update skip list. " + e.Message);
 					}
 					//------------
 					progressWindow.UpdateReport();

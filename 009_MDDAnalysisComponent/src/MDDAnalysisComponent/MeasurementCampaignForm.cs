@@ -103,7 +103,7 @@ namespace MDDAnalysisComponent
                 ExecutionTimes = Convert.ToInt32(timesNUD.Value),
                 Specification = expressionTB.Text,
                 Format = format,
-                Goal = satisfiabiltyRB.Checked ? VerificationGoal.Satisfiable : VerificationGoal.Valid,
+                Goal = satisfiabiltyRB.Checked ? VerificationGoal.Satisfiability : VerificationGoal.Validity,
                 ProductAlgorithm = (ProductAlgorithm)Enum.Parse(typeof(ProductAlgorithm), algorithmCBX.Text),
                 LocalityFactor = 1, // Hardwire default locality factor to 1
                 OptimizeAutomaton = optAutCB.Checked,
@@ -217,7 +217,7 @@ namespace MDDAnalysisComponent
             sb.Append(job.Specification);
             sb.Append("]];");
             sb.Append("Check=[[");
-            sb.Append(job.Goal == VerificationGoal.Satisfiable ? satisfiabiltyRB.Text : validityRB.Text);
+            sb.Append(job.Goal == VerificationGoal.Satisfiability ? satisfiabiltyRB.Text : validityRB.Text);
             sb.Append("]];");
             sb.Append("OptimizeExpression=[[");
             sb.Append(job.OptimizeExpression);

@@ -220,7 +220,7 @@ namespace LtlChecker.Expressions
                     name = name.Substring(1);
                 }
             }
-            token = Binding.Parser.ParseDescartesToken(name, colouredSubject.TokenType);
+            token = PetriNetBase.CPN.Binding.Parser.ParseDescartesToken(name, colouredSubject.TokenType);
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LtlChecker.Expressions
 {
     /// <summary>
@@ -54,6 +56,42 @@ namespace LtlChecker.Expressions
         public override bool IsBasic
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// Nothing to fold at this level; only the argument is reduced.
+        /// </summary>
+        public override Node ReduceOperators()
+        {
+            Argument = Argument.ReduceOperators();
+            return this;
+        }
+
+        /// <summary>
+        /// A past formula looks back, not forward, so it is neither kind.
+        /// </summary>
+        public override bool IsPureEventuality
+        {
+            get { return false; }
+        }
+
+        public override bool IsPureUniversality
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// E a = a &amp; WP(E a): the argument holds now and held at every step before (weak
+        /// previous, so the first step needs no predecessor).
+        /// </summary>
+        public override List<List<Expression>> Preconditions
+        {
+            get
+            {
+                List<List<Expression>> result = new List<List<Expression>>();
+                result.Add(new List<Expression> { new Expression(Argument), new Expression(new PreviousDual(this)) });
+                return result;
+            }
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LtlChecker.Expressions
 {
     /// <summary>
@@ -76,6 +78,20 @@ namespace LtlChecker.Expressions
         public override bool IsBasic
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// F a = a | X(F a): the argument holds now, or the Future is passed on to the next step.
+        /// </summary>
+        public override List<List<Expression>> Preconditions
+        {
+            get
+            {
+                List<List<Expression>> result = new List<List<Expression>>();
+                result.Add(new List<Expression> { new Expression(Argument) });
+                result.Add(new List<Expression> { new Expression(new Next(this)) });
+                return result;
+            }
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LtlChecker.Expressions
 {
     /// <summary>
@@ -77,6 +79,19 @@ namespace LtlChecker.Expressions
         public override bool IsBasic
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// G a = a &amp; X(G a): the argument holds now and the Globally is passed on to the next step.
+        /// </summary>
+        public override List<List<Expression>> Preconditions
+        {
+            get
+            {
+                List<List<Expression>> result = new List<List<Expression>>();
+                result.Add(new List<Expression> { new Expression(Argument), new Expression(new Next(this)) });
+                return result;
+            }
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LtlChecker.Expressions
 {
     /// <summary>
@@ -53,6 +55,42 @@ namespace LtlChecker.Expressions
         public override bool IsBasic
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// Nothing to fold at this level; only the argument is reduced.
+        /// </summary>
+        public override Node ReduceOperators()
+        {
+            Argument = Argument.ReduceOperators();
+            return this;
+        }
+
+        /// <summary>
+        /// A past formula looks back, not forward, so it is neither kind.
+        /// </summary>
+        public override bool IsPureEventuality
+        {
+            get { return false; }
+        }
+
+        public override bool IsPureUniversality
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// O a = a | P(O a): the argument holds now, or the Once held at the previous step.
+        /// </summary>
+        public override List<List<Expression>> Preconditions
+        {
+            get
+            {
+                List<List<Expression>> result = new List<List<Expression>>();
+                result.Add(new List<Expression> { new Expression(Argument) });
+                result.Add(new List<Expression> { new Expression(new Previous(this)) });
+                return result;
+            }
         }
     }
 }

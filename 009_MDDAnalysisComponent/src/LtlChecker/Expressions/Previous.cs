@@ -69,5 +69,27 @@ namespace LtlChecker.Expressions
         {
             get { throw new InvalidOperationException(); }
         }
+
+        /// <summary>
+        /// Nothing to fold at this level; only the argument is reduced.
+        /// </summary>
+        public override Node ReduceOperators()
+        {
+            Argument = Argument.ReduceOperators();
+            return this;
+        }
+
+        /// <summary>
+        /// A past formula looks back, not forward, so it is neither kind.
+        /// </summary>
+        public override bool IsPureEventuality
+        {
+            get { return false; }
+        }
+
+        public override bool IsPureUniversality
+        {
+            get { return false; }
+        }
     }
 }

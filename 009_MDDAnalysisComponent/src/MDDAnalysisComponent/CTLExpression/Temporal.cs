@@ -2,10 +2,8 @@ using System;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 
 
-using DrawHelper = MDDAnalysisComponent.DIDPackage.GraphvizDrawingHelper;
 using System.IO;
 using PetriNetBase;
-using MDDAnalysisComponent.Garvevex.OperationData.Traces;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
 
 namespace MDDAnalysisComponent.CTLExpression

@@ -31,7 +31,7 @@ namespace MDDAnalysisComponent.MeasurementCampaign
 				// In binary form the serialized Specification is returned and any value set
 				// through Expression is ignored. In other forms the non-serialized backing field
 				// is returned, which is null after deserialization until it is set again.
-				return Format == MDDAnalysisComponent.SpecificationForm.Binary ? Specification : expression;
+				return Format == SpecificationForm.BA ? Specification : expression;
 			}
 			// Only writes the backing field and never touches Specification, so a value set here
 			// is lost when the job is serialized.

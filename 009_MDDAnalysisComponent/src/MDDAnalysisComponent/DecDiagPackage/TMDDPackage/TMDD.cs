@@ -3,18 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Common;
-using MDDAnalysisComponent.DecDiagPackage.Common;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
-using MDDAnalysisComponent.DecDiagPackage.CommonTransitionManagerPackage;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using System.Windows.Forms;
-using MDDAnalysisComponent.DecDiagPackage.StateManipulatorPackage;
-using MDDAnalysisComponent.DecDiagPackage.UnaryOperatorPackage;
 using MDDAnalysisComponent.Tracer;
 using MDDAnalysisComponent.Tracer.Entries.Saturation;
 using PetriNetBase;
-using MDDAnalysisComponent.DecDiagPackage.EFDecDiagPackage;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation;
 
 namespace MDDAnalysisComponent.DecDiagPackage.TMDDPackage

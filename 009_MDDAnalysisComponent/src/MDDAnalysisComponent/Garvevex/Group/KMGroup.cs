@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MDDAnalysisComponent.Garvevex.Groups;
 using PetriNetBase;
-using PetriDotNet;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.Garvevex.Events;
@@ -348,7 +347,7 @@ namespace MDDAnalysisComponent.Garvevex.Group
             }
             KroeneckerMatrix αKM = GetKroeneckerMatrix(α);
             // NORMAL uses GetFromItem, and the transposed direction uses GetToItem.
-            if (transposedKroenecker == Transposed.NORMAL)
+            if (transposedKroenecker == Transposed.No)
             {
                 return αKM.GetFromItem(i);
             }
@@ -381,7 +380,7 @@ namespace MDDAnalysisComponent.Garvevex.Group
             }
             else if (αKM != null)
             {
-                if (transposedKroenecker == Transposed.NORMAL)  // forward
+                if (transposedKroenecker == Transposed.No)  // forward
                 {
                     foreach (int i in αKM.GetPossibleToStates())
                     {

@@ -285,7 +285,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                 if (pbg.IsFullyDefined)
                 {
                     pbg.SetBindendTokensToVariables();
-                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.SATISFIED)
+                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied)
                     {
                         ValueTokenPair[] vTPA = pbg.CreateGlobalBindingFromCurrent().GetAllBinding();
                         // Sorted so the path is built from the lowest variable level up; distinct
@@ -497,7 +497,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                 if (pbg.IsFullyDefined)
                 {
                     pbg.SetBindendTokensToVariables();
-                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.SATISFIED)
+                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied)
                     {
                         bool ok = TryToLockCurrentBinding(ctrans, colouredPlaces);
                         if (ok)

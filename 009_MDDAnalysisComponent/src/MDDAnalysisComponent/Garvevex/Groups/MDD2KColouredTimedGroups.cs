@@ -10,7 +10,7 @@ using PetriNetBase.CPN.Binding;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.OperationData;
-using PetriNetBase.Distribution;
+using static PetriNetBase.Distribution;
 using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 
@@ -129,7 +129,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
             maxVariableLevel = groups.Count - 1;
             foreach (ColouredTransition transition in pn.GetColouredTransitions())
             {
-                if (transition.IsTimed && transition.Distrib.Type != DistributionType.DETERMINISTIC)
+                if (transition.IsTimed && transition.Distrib.Type != DistributionType.Fix)
                 {
                     HashSet<ColouredPlace> flushPlacesOfThisLevel = new HashSet<ColouredPlace>();
                     ColouredStatesDescriptor desc = new ColouredStatesDescriptor(flushPlacesOfThisLevel);
@@ -180,7 +180,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
             int maxTop = 0;
             foreach (Coloured2KTimedEvent coloured2KEvent in events.Values)
             {
-                if (coloured2KEvent.ColouredTransition.IsTimed && coloured2KEvent.ColouredTransition.Distrib.Type != DistributionType.DETERMINISTIC)
+                if (coloured2KEvent.ColouredTransition.IsTimed && coloured2KEvent.ColouredTransition.Distrib.Type != DistributionType.Fix)
                 {
                     cLevel++;
                     coloured2KEvent.AffectsLevel(cLevel);
@@ -189,11 +189,11 @@ namespace MDDAnalysisComponent.Garvevex.Groups
 
                     // An exponential level's domain size is the third distribution parameter plus
                     // 1; an immediate level has 2 values.
-                    if(coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.EXPONENTIAL)
+                    if(coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.Exponential)
                     {
                         infiniteMap.Add(cLevel, (int)coloured2KEvent.ColouredTransition.Distrib.GetParam(2) + 1);
                     }
-                    else if (coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.IMMEDIATE)
+                    else if (coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.Immediate)
                     {
                         infiniteMap.Add(cLevel, 2);
                     }
@@ -206,7 +206,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                 // deterministic event, is known before the untimed events are handled.
                 if(coloured2KEvent.ColouredTransition.IsTimed)
                 {
-                    if(coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.DETERMINISTIC)
+                    if(coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.Fix)
                     {
                         maxTop = Math.Max(maxTop, coloured2KEvent.Top);
                     }
@@ -291,7 +291,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
 
             TurnVariablesIntoLevels(totalVariables, e.AffectedVariableLevels, e);
 
-            if (e.ColouredTransition.IsTimed && e.ColouredTransition.Distrib.Type != DistributionType.DETERMINISTIC)
+            if (e.ColouredTransition.IsTimed && e.ColouredTransition.Distrib.Type != DistributionType.Fix)
             {
                 int transitionLevel = transitionMap[e];
                 List<int> lis = new List<int>();
@@ -349,7 +349,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                 if (pbg.IsFullyDefined)
                 {
                     pbg.SetBindendTokensToVariables();
-                    if (guardConstraint.Eval() == Constraint.ConstraintSatisfaction.EVALUATES_TO_TRUE)
+                    if (guardConstraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied)
                     {
                         ValueTokenPair[] vTPA = pbg.CreateGlobalBindingFromCurrent().GetAllBinding();
                         // Sorting by level makes each path get built from the lowest variable
@@ -473,7 +473,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                     {
                         Coloured2KTimedEvent coloured2KEvent = this.GetGroup(levelNumber).Events[ctr] as Coloured2KTimedEvent;
                         if (coloured2KEvent.isTimed &&
-                            coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.DETERMINISTIC
+                            coloured2KEvent.ColouredTransition.Distrib.Type == DistributionType.Fix
                             )
                         {
                             prevdiagram = tmdd2K.UnionNodeLocal(prevdiagram, coloured2KEvent.EnableRoot);

@@ -146,9 +146,9 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking{
             if(petriNet.GetNetType().HasColouredNode){
                 foreach (AtomicProposition p in automaton.Alphabet)
                     p.CompileColoured(petriNet.GetColouredPlaces());
-                MDD2KColouredGroups groupsBoost = Truc.OperationData.Factory.MDD2KColouredDJSaturationFactory.GetSingletonInstance().CreateGroups();
+                MDD2KColouredGroups groupsBoost = MDDAnalysisComponent.Garvevex.OperationData.Factory.MDD2KColouredDJSaturationFactory.GetSingletonInstance().CreateGroups();
 
-                groupsBoost.Factory = Truc.OperationData.Factory.MDD2KColouredDJSaturationFactory.GetSingletonInstance();
+                groupsBoost.Factory = MDDAnalysisComponent.Garvevex.OperationData.Factory.MDD2KColouredDJSaturationFactory.GetSingletonInstance();
                 groups = new MDD2KLTLGroups<MDD2KColouredGroups, Coloured2KEvent>(groupsBoost, automaton, statesList);
             }
             else{

@@ -13,7 +13,6 @@ using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.OperationData.Factory;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
-using MDDAnalysisComponent.Garvevex.QueryVisitors;
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.Garvevex.Andor;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex.Groups;

@@ -13,17 +13,13 @@ using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
-using MDDAnalysisComponent.Garvevex.Groups.KPetrinet;
 
 using MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation;
 
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
-using MDDAnalysisComponent.Garvevex.ModelChecking;
 using MDDAnalysisComponent.Garvevex.Events;
-using MDDAnalysisComponent.Garvevex.Events.KPEvent;
-using MDDAnalysisComponent.DecDiagPackage.BDDPackage;
 
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using MDDAnalysisComponent.Component;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation;

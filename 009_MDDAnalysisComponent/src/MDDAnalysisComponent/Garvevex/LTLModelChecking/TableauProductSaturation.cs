@@ -8,7 +8,6 @@ using LtlChecker.Expressions;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.ILP;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex.Groups;

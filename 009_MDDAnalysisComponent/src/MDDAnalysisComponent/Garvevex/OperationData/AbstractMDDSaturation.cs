@@ -1,8 +1,7 @@
 using System.Windows.Forms;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.Garvevex.Checker;
-using MDDAnalysisComponent.Garvevex.Common;
+using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
 using MDDAnalysisComponent.Garvevex.StateDescriptor;
@@ -12,7 +11,6 @@ using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using System;
 using MDDAnalysisComponent.Garvevex.OperationData;
-using MDDAnalysisComponent.Garvevex.DataStructures;
 
 
 namespace MDDAnalysisComponent.Garvevex.OperationData

@@ -8,7 +8,6 @@ using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
 using PetriNetBase;
-using MDDAnalysisComponent.DecDiagPackage.MDDPackage.UintMDD;
 
 namespace MDDAnalysisComponent.Garvevex.OperationData
 {

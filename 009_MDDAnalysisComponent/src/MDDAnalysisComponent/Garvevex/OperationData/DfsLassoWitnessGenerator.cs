@@ -8,15 +8,13 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
     using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
     using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
     using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-    using MDDAnalysisComponent.Garvevex.Common;
+    using MDDAnalysisComponent.Common;
     using MDDAnalysisComponent.Garvevex.Group;
     using MDDAnalysisComponent.Garvevex.Groups;
     using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
     using MDDAnalysisComponent.Garvevex.StateDescriptor;
 
-    using PetriDotNet;
 
-    using Label = MDDAnalysisComponent.DecDiagPackage.MDD2KPackage.Label;
 
     /// <summary>
     /// Prints a lasso-shaped run (a prefix into a loop) through the given EG states.

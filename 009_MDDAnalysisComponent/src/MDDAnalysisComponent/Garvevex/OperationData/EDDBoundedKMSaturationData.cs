@@ -12,7 +12,6 @@ using MDDAnalysisComponent.Garvevex.OperationData;
 using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
-using MDDAnalysisComponent.DecDiagPackage.ZeroSetPackage;
 using System.IO;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 

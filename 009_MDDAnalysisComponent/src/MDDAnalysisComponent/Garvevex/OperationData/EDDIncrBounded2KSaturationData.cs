@@ -5,17 +5,16 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
     using System.Diagnostics;
     using System.Linq;
     using System.Threading;
-    using Common;
-    using CTLExpression;
-    using DecDiagPackage.EDDPackage;
-    using DecDiagPackage.Generic;
-    using DecDiagPackage.MDD2KPackage;
-    using DecDiagPackage.MDDPackage;
+    using MDDAnalysisComponent.Common;
+    using MDDAnalysisComponent.CTLExpression;
+    using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
+    using MDDAnalysisComponent.DecDiagPackage.Generic;
+    using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
+    using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
     using PetriNetBase;
-    using Truc.Group;
-    using Truc.Groups;
-    using Truc.OperationData.ModelChecking;
-    using Truc.Visitors;
+    using MDDAnalysisComponent.Garvevex.Group;
+    using MDDAnalysisComponent.Garvevex.Groups;
+    using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
 
     public class EDDIncrBounded2KSaturationData : EDDBoundedSaturationData
     {

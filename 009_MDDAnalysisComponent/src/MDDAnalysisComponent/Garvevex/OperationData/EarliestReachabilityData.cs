@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PetriNetBase;
-using PetriNetBase.CTL;
-using PetriNetBase.PetriStandard;
 using PetriTool;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
@@ -11,7 +9,6 @@ using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
 using MDDAnalysisComponent.Garvevex;
 using MDDAnalysisComponent.Garvevex.Groups;
-using MDDAnalysisComponent.AlgorithmContainer;
 using MDDAnalysisComponent.Common;
 
 namespace MDDAnalysisComponent.Garvevex.OperationData

@@ -92,7 +92,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                             if (!isRelevant)
                             {
                                 var matrix = group.GetKroeneckerMatrix(α);
-                                if (transposedKroenecker == Transposed.notTransposed)
+                                if (transposedKroenecker == Transposed.No)
                                 {
                                     isRelevant = matrix.IsItemToSpecificState(j); // or if not K; * , enable reevaluation
                                 }

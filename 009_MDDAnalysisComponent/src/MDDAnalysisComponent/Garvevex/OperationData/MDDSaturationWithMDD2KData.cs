@@ -14,15 +14,11 @@ using PetriNetBase;
 using System;
 using PetriTool;
 using PetriTool.InfoMessage;
-using PetriDotNet.UserInteraction;
 using MDDAnalysisComponent.Garvevex.Events;
-using PetriNetBase.PNException.GUIExceptions;
 using PetriNetBase.PNException;
-using PetriNetBase.NetType;
 using System.Linq;
-using PetriNetBase.Distribution;
+using static PetriNetBase.Distribution;
 
-using PetriNetBase.NetType.Net2K;
 
 
 

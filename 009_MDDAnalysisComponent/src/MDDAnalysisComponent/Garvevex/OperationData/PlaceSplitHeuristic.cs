@@ -227,7 +227,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             {
                 // Only guards that evaluate to a definite false are removed; guards that may still
                 // hold are kept.
-                if (t.GuardConstraint.Eval() == Constraint.ConstraintSatisfaction.false_)
+                if (t.GuardConstraint.Eval() == Constraint.ConstraintSatisfaction.Impossible)
                 {
                     // we remove it
                     RemoveTransitionAndConnectedEdges(t);
@@ -354,12 +354,12 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             {
                 switch (operatorType)
                 {
-                    case RelationConstraint.OperatorType.greater:
+                    case RelationConstraint.OperatorType.gt:
                         // A strict bound moves by one: x > 5 gives a minimum of 6.
                         return Math.Max(oldmin, newval + 1);
-                    case RelationConstraint.OperatorType.greaterOrEqual:
+                    case RelationConstraint.OperatorType.ge:
                     // An assignment pins both ends, so min and max both become the assigned value.
-                    case RelationConstraint.OperatorType.assign:
+                    case RelationConstraint.OperatorType.eq:
                         return Math.Max(oldmin, newval);
                     default:
                         return oldmin;
@@ -370,11 +370,11 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             {
                 switch (operatorType)
                 {
-                    case RelationConstraint.OperatorType.less:
+                    case RelationConstraint.OperatorType.lt:
                         // x < 5 gives a maximum of 4.
                         return Math.Min(oldmax, newval - 1);
-                    case RelationConstraint.OperatorType.lessOrEqual:
-                    case RelationConstraint.OperatorType.assign:
+                    case RelationConstraint.OperatorType.le:
+                    case RelationConstraint.OperatorType.eq:
                         return Math.Min(oldmax, newval);
                     default:
                         return oldmax;

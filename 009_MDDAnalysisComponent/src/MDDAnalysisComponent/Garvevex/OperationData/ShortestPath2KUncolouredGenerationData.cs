@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
-using MDDAnalysisComponent.DecDiagPackage.Common;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using PetriTool.InfoMessage;

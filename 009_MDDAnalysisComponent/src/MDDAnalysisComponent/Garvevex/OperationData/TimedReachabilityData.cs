@@ -12,7 +12,6 @@ using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex;
 using MDDAnalysisComponent.Properties;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
-using MDDAnalysisComponent.DecDiagPackage.Interfaces;
 
 namespace MDDAnalysisComponent.Garvevex.OperationData
 {
@@ -365,7 +364,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             foreach (ITimedEvent e in this.TimedGroups.TimedEvents)
             {
                 /////////////////// Idő behúzása a gráfba ///////////////////
-                if (e.IsTimed && e.Distribution.Type != PetriNetBase.Distribution.DistributionType.CTD)
+                if (e.IsTimed && e.Distribution.Type != PetriNetBase.Distribution.DistributionType.Fix)
                 {
                     int level = this.TimedGroups.TransitionMap[e];
                     MDDNode Nr1 = this.EnableTime(mdd, level, Ns, e.EnableRoot, e); //Marking remaining
@@ -409,7 +408,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
                 // For an EXP event, a state whose clock is already 0 is rescheduled to 1 if it is
                 // still enabled.
-                if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.EXP && !Ns[0].IsZeroNode)
+                if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.Exponential && !Ns[0].IsZeroNode)
                 {
                     Nt[1] = mdd.UnionNodeLocal(Nt[1], Ns[0]);
                 }
@@ -431,14 +430,14 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                         tmpN4_0 = IsEnabled2(mdd, Ns[c_i], Nr, null);
                     }
 
-                    if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.DUNIFORM)
+                    if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.Uniform)
                     {
                         for (int i = (int)e.Distribution.GetParam(1); i <= (int)e.Distribution.GetParam(2); i++)
                         {
                             Nt[i] = mdd.UnionNodeLocal(Nt[i], tmpN4_0);
                         }
                     }
-                    else if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.EXP)
+                    else if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.Exponential)
                     {
                         Nt[1] = mdd.UnionNodeLocal(Nt[1], tmpN4_0);
                     }
@@ -698,7 +697,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             MDD2KNode finiteMDD2K = this.groups.Mdd2K.LevelsDescriptor.TerminalZERO;
             foreach (Abstract2KEvent e in this.groups.Events)
             {
-                if (e.isTimed && ((ITimedEvent)e).Distribution.Type == PetriNetBase.Distribution.DistributionType.CTD)
+                if (e.isTimed && ((ITimedEvent)e).Distribution.Type == PetriNetBase.Distribution.DistributionType.Fix)
                 {
                     finiteMDD2K = this.groups.Mdd2K.UnionNodeLocal(finiteMDD2K, e.Root);
                 }

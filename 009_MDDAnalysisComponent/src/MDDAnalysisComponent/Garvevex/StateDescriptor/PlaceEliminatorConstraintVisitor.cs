@@ -27,7 +27,7 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
         public override void Visit(PresenceConstraint constraint)
         {
             if (placesToKeep.Contains(constraint.Place) == false)
-                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.False);
+                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.Impossible);
         }
 
         public override void Visit(RelationConstraint constraint)
@@ -40,13 +40,13 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
             // dropped side decides the result.
             if (variablesToKeep.Contains<SingleValue>(constraint.LeftValue) == false && constraint.LeftValue is Variable)
             {
-                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.False);
+                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.Impossible);
                 return;
             }
 
             if (variablesToKeep.Contains<SingleValue>(constraint.RightValue) == false && constraint.RightValue is Variable)
             {
-                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.False);
+                constraint.SetConstantSatisfactionValue(Constraint.ConstraintSatisfaction.Impossible);
                 return;
             }
         }

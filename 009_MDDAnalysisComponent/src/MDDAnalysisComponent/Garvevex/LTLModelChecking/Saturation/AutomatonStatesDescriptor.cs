@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PetriNetBase;
-using MDDAnalysisComponent.Garvevex.GenericComponents;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.Garvevex.StateDescriptor;

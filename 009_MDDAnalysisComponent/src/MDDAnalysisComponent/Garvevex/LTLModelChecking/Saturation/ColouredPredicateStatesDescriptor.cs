@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using MDDAnalysisComponent.Component;
-using MDDAnalysisComponent.Component.Representations;
 using MDDAnalysisComponent.Garvevex.StateDescriptor;
 
 using PetriNetBase;
@@ -14,7 +12,6 @@ using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 
 using LtlChecker.Expressions;
 
-using IOPackage;
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation
 {

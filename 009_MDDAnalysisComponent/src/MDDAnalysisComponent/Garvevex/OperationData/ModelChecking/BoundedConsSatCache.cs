@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using MDDAnalysisComponent.CTLExpression;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.Garvevex.Common;
+using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.StateDescriptor;
