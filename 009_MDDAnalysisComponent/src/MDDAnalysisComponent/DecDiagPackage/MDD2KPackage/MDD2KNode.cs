@@ -401,13 +401,13 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDD2KPackage
         }
 
         /// <summary>
-        /// The from level of state level lvl; the node must not sit above it.
+        /// The from level of state level lvl; the node must not sit above it, nor on its to level.
         /// </summary>
         private int CheckQueryLevel(int lvl)
         {
             int fromLevel = lvl * 2;
-            if (lvl < 1 || LevelNumber > fromLevel)
-                throw new ArgumentException("The node is above state level " + lvl + ".");
+            if (lvl < 1 || LevelNumber > fromLevel || LevelNumber == fromLevel - 1)
+                throw new ArgumentException("The node is not a relation node of state level " + lvl + ".");
             return fromLevel;
         }
 
