@@ -137,6 +137,8 @@ namespace PDN_CEGAR_plugin.New
         private void btnRun_Click(object sender, EventArgs e)
         {
             ReachabilityParams reachParams;
+            dgPlaces.EndEdit();
+            dgTransitions.EndEdit();
             try
             {
                 reachParams = ReadParams();
