@@ -148,8 +148,7 @@ namespace DebugComponent
                 {
                     ColouredPlace cp = (ColouredPlace)n;
                     sb.Append(": colour set " + cp.TokenType
-                        + ", initial " + (cp.InitialTokens == null ? "-" : Parser.TokensToString(cp.InitialTokens))
-                        + ", tokens " + (cp.Tokens == null ? "-" : Parser.TokensToString(cp.Tokens)));
+                        + ", initial " + Marking(cp.InitialTokens) + ", tokens " + Marking(cp.Tokens));
                 }
                 else if (n is Place)
                 {
@@ -228,6 +227,12 @@ namespace DebugComponent
             if (n != null)
                 return string.Format("{0} {1} [{2}]", el.GetType().Name, n.Name, el.Id);
             return string.Format("{0} [{1}]", el.GetType().Name, el.Id);
+        }
+
+        private static string Marking(MultiSet<ColouredDescartesToken> tokens)
+        {
+            string text = tokens == null ? "" : Parser.TokensToString(tokens);
+            return text == "" ? "empty" : text;
         }
 
         private static string YesNo(bool value)

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using CPNAnalysisComponent;
+using CPNAnalysisComponent.Unfolding;
+using PetriNetBase;
+using PetriTool;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The host as the program builds it: a main window with the net opened, and the descriptor plug-ins get.</summary>
+    internal static class ToolsTestHost
+    {
+        public static string Data(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "tools", name);
+        }
+
+        public static string Net(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", name);
+        }
+
+        public static PDNAppDescriptor Descriptor(FormMain main, string netPath)
+        {
+            if (netPath != null)
+                typeof(FormMain).GetMethod("OpenFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { netPath });
+            return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { main, new List<string>(), new Dictionary<string, string>() });
+        }
+    }
+
+    public class CPNAnalysisComponentTests
+    {
+        /// <summary>The steps of the "CPN\Reachability graph" handler on the internal CReachabilityGraph.</summary>
+        private static object ReachabilityGraph(string path)
+        {
+            Type type = typeof(CPNAnalysis).Assembly.GetType("CPNAnalysisComponent.CReachabilityGraph");
+            object rg = Activator.CreateInstance(type, PnmlReader.Read(path));
+            // A state that is not recognised again never ends the search.
+            Assert.True(Task.Run(() => type.GetMethod("CreateReachabilityGraph").Invoke(rg, null)).Wait(30000));
+            return rg;
+        }
+
+        private static T Get<T>(object rg, string property)
+        {
+            return (T)rg.GetType().GetProperty(property).GetValue(rg);
+        }
+
+        [Fact]
+        public void ReachabilityGraph_GuardLetsOneColourThroughThenDeadlock()
+        {
+            object rg = ReachabilityGraph(ToolsTestHost.Net("coloured.pnml"));
+            Assert.Equal(2, Get<int>(rg, "NodeCount"));
+            Assert.True(Get<bool>(rg, "HasDeadlock"));
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                rg.GetType().GetMethod("SaveReachabilityGraph").Invoke(rg, new object[] { file });
+                string[] lines = File.ReadAllLines(file);
+                Assert.Contains("label=\"Format: (p1, p2)\"", lines);
+                Assert.Single(lines, l => l.EndsWith("[ label = \"t1 with x=two\" ];"));
+                Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one]++1`[two],)\"];"));
+                Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one],1`[two])\"];"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ReachabilityGraph_FiringBackToTheSameMarkingIsOneNodeWithoutDeadlock()
+        {
+            object rg = ReachabilityGraph(ToolsTestHost.Data("colouredloop.pnml"));
+            Assert.Equal(1, Get<int>(rg, "NodeCount"));
+            Assert.False(Get<bool>(rg, "HasDeadlock"));
+        }
+
+        [Fact]
+        public void Unfolding_CurrentNetBecomesPlaceTransitionNet()
+        {
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = ToolsTestHost.Descriptor(main, ToolsTestHost.Net("coloured.pnml"));
+                PetriNet coloured = descriptor.CurrentPetriNet;
+                new CPNUnfolding(descriptor).CreateUnfoldedNet(null, EventArgs.Empty);
+
+                PetriNet pn = descriptor.CurrentPetriNet;
+                Assert.NotSame(coloured, pn);
+                Assert.Equal(new[] { "p1--{one}:1", "p1--{two}:1", "p2--{one}:0", "p2--{two}:0" },
+                    pn.GetPlaces().Select(p => p.Name + ":" + p.InitialTokenCount));
+                Transition t = Assert.Single(pn.GetTransitions());
+                Assert.Equal("t1_where_x_two", t.Name);
+                Assert.Equal(new[] { "p1--{two}->t1_where_x_two", "t1_where_x_two->p2--{two}" },
+                    pn.Elements.OfType<Edge>().Select(e => ((Node)e.Source).Name + "->" + ((Node)e.Target).Name));
+            }
+        }
+    }
+}

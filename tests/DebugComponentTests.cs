@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DebugComponent;
+using PetriNetBase;
+using PetriTool;
+using Xunit;
+
+namespace Tests
+{
+    public class DebugComponentTests
+    {
+        /// <summary>The form the plug-in shares between its menu item and Analyze.</summary>
+        private static DiagnosticsForm Form(Diagnostics diagnostics)
+        {
+            return (DiagnosticsForm)typeof(Diagnostics).GetField("dForm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(diagnostics);
+        }
+
+        private static string Text(DiagnosticsForm form)
+        {
+            return form.Controls.OfType<TextBox>().Single().Text;
+        }
+
+        [Fact]
+        public void Analyze_SampleNetReport()
+        {
+            string path = ToolsTestHost.Net("sample.pnml");
+            IPetriNetAnalyzer analyzer = new Diagnostics();
+            analyzer.Analyze(PnmlReader.Read(path), null);
+            DiagnosticsForm form = Form((Diagnostics)analyzer);
+            try
+            {
+                Assert.True(form.Visible);
+                string expected = string.Join(Environment.NewLine,
+                    "Net: net (Id: net)",
+                    "File: " + path,
+                    "",
+                    "Net type",
+                    "  Coloured nodes:    no",
+                    "  Inhibitor arcs:    no",
+                    "  Capacities:        no",
+                    "  Priorities:        no",
+                    "  Timed transitions: no",
+                    "  Hierarchy:         no",
+                    "",
+                    "Root net net (Id: net)",
+                    "Places (2)",
+                    "  Place p1 [p1] at 100,100: initial 1, tokens 1, capacity Unlimited",
+                    "  Place p2 [p2] at 300,100: initial 0, tokens 0, capacity Unlimited",
+                    "Transitions (1)",
+                    "  Transition t1 [t1] at 200,100: priority 100, enabled",
+                    "Edges (2)",
+                    "  a1: Place p1 [p1] -> Transition t1 [t1], weight 1",
+                    "  a2: Transition t1 [t1] -> Place p2 [p2], weight 1",
+                    "",
+                    "Problems",
+                    "  none",
+                    "");
+                Assert.Equal(expected, Text(form));
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ClosedWindowIsShownAgainWithTheNextNet()
+        {
+            Diagnostics diagnostics = new Diagnostics();
+            diagnostics.Analyze(PnmlReader.Read(ToolsTestHost.Net("sample.pnml")), null);
+            DiagnosticsForm form = Form(diagnostics);
+            try
+            {
+                form.Close();
+                Assert.False(form.IsDisposed);
+                Assert.False(form.Visible);
+
+                diagnostics.Analyze(PnmlReader.Read(ToolsTestHost.Data("isolated.pnml")), null);
+                Assert.True(form.Visible);
+                Assert.EndsWith("Problems" + Environment.NewLine + "  Place p1 [p1] has no edges" + Environment.NewLine, Text(form));
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+    }
+}
