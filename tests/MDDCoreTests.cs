@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
@@ -7,7 +8,12 @@ using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.Garvevex.Group;
+using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.StateDescriptor;
+using PetriNetBase;
+using PetriNetBase.CPN;
+using PetriNetBase.CPN.Binding;
+using PetriTool;
 using Xunit;
 
 namespace Tests
@@ -42,6 +48,49 @@ namespace Tests
             Assert.Equal(new[] { "2.2" }, States(a.DiffrenceNodeLocal(bInA, a.Root)));
             // An empty result is the zero node of its level.
             Assert.True(a.DiffrenceNodeLocal(a.Root, a.Root).IsZeroNode);
+        }
+
+        [Fact]
+        public void MddComplementIsTakenOverTheGroupsReachableLocalStates()
+        {
+            var ld = new LevelsDescriptor<MDDNode, MDDFactory>(3);
+            ld.SetEdgeCount(1, 3);
+            ld.SetEdgeCount(2, 3);
+            // Level 2 has reached {0,1,2}, level 1 only {0,1} (local state 2 is not reached).
+            var groups = new FakeGroups(new FakeGroup(0, 1, 2), new FakeGroup(0, 1));
+            MDD a = Build(ld, "0.0", "0.1", "1.1");
+
+            // Top 0 is full (no state), top 1 lacks 1.0, top 2 is empty (all reached states below).
+            MDD inverse = a.MakeInverse(groups);
+            Assert.Equal(new[] { "1.0", "2.0", "2.1" }, States(inverse.Root));
+            Assert.Equal(3, inverse.Root.SolutionCount);
+            Assert.Equal(new[] { "0.0", "0.1", "1.1" }, States(inverse.MakeInverse(groups).Root));
+        }
+
+        [Fact]
+        public void ColouredStatesAreCapturedAndRestoredByMarking()
+        {
+            PetriNet net = PnmlReader.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", "coloured.pnml"));
+            ColouredPlace p1 = net.GetColouredPlaces().Single(p => p.Name == "p1");
+            ColouredTransition t1 = net.GetColouredTransitions().Single();
+            var descriptor = new ColouredStatesDescriptor(net.GetColouredPlaces());
+            var counts = new List<int>();
+            descriptor.Attach(new CountObserver(counts));
+
+            Assert.Equal(0, descriptor.GetCurrentStateId());
+            Assert.True(descriptor.IsTransitionEnabled(t1));
+            // Only x = two passes the guard x>1: [two] moves from p1 to p2.
+            t1.Fire();
+            Assert.Equal(1, descriptor.GetCurrentStateId());
+            Assert.False(descriptor.IsTransitionEnabled(t1));
+
+            descriptor.RestoreState(0);
+            Assert.Equal("1`[one]++1`[two]", Parser.TokensToString(p1.Tokens));
+            Assert.Equal(0, descriptor.GetCurrentStateId());
+            // Firing after a restore leaves the stored state 0 as it was.
+            t1.Fire();
+            Assert.Equal(1, descriptor.GetCurrentStateId());
+            Assert.Equal(new[] { 1, 2 }, counts);
         }
 
         [Fact]
@@ -200,6 +249,27 @@ namespace Tests
             public int StatesCount { get { return GloballyReachableStates.Count; } }
 
             public IStatesDescriptor StatesDescriptor { get { return null; } }
+        }
+
+        private class FakeGroups : IGroups
+        {
+            private readonly IGroup[] groups;
+
+            /// <summary>Group n is level n; index 0 is unused.</summary>
+            public FakeGroups(params IGroup[] topDown) { groups = new IGroup[] { null }.Concat(topDown.Reverse()).ToArray(); }
+
+            public int GroupCount { get { return groups.Length; } }
+
+            public IGroup GetAbstractGroup(int groupNumber) { return groups[groupNumber]; }
+        }
+
+        private class CountObserver : IEdgeCountObserver
+        {
+            private readonly List<int> counts;
+
+            public CountObserver(List<int> counts) { this.counts = counts; }
+
+            public void SetEdgeCount(int edgeCount) { counts.Add(edgeCount); }
         }
 
         #endregion

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using PetriNetBase;
+using PetriNetBase.CPN;
+using PetriNetBase.CPN.Binding;
+
+namespace MDDAnalysisComponent.Garvevex.StateDescriptor
+{
+    /// <summary>
+    /// Provides a representation of the states of the set of coloured places.
+    /// </summary>
+    public class ColouredStatesDescriptor : AbstractStatesDescriptor<ColouredPlace>
+    {
+        /// <summary>
+        /// The captured states, each holding a copy of the token multiset of every place of the
+        /// set.
+        /// </summary>
+        protected List<MultiSet<ColouredDescartesToken>[]> states = new List<MultiSet<ColouredDescartesToken>[]>();
+
+        /// <summary>
+        /// Returned as is by GloballyReachableStates; nothing in this class adds to it.
+        /// </summary>
+        private HashSet<int> globallyReachable = new HashSet<int>();
+
+        /// <summary>
+        /// Creates a new descriptor for a given set of places.
+        /// </summary>
+        /// <param name="places"> The places of the descriptor. Cannot be null.</param>
+        public ColouredStatesDescriptor(ICollection<ColouredPlace> places) : base(places)
+        {
+
+        }
+
+        /// <summary>
+        /// Returns the index of the stored state whose multisets equal the current tokens,
+        /// capturing a new state when none matches. The search is linear in the number of stored
+        /// states.
+        /// </summary>
+        public override int GetCurrentStateId()
+        {
+            for (int i = 0; i < states.Count; i++)
+            {
+                MultiSet<ColouredDescartesToken>[] state = states[i];
+
+                bool noMatch = false;
+                foreach (ColouredPlace pl in placeMap.Keys)
+                {
+                    if (!pl.Tokens.Equals(state[placeMap[pl]]))
+                    {
+                        noMatch = true;
+                        break;
+                    }
+                }
+
+                if (!noMatch)
+                {
+                    return i;
+                }
+            }
+
+            return CaptureCurrentState();
+        }
+
+        /// <summary>
+        /// Appends a copy of the current marking and notifies listeners. The new state's id is its
+        /// index, so ids stay dense and start at 0.
+        /// </summary>
+        protected virtual int CaptureCurrentState()
+        {
+            MultiSet<ColouredDescartesToken>[] state = new MultiSet<ColouredDescartesToken>[placeMap.Keys.Count];
+
+            foreach (ColouredPlace pl in placeMap.Keys)
+            {
+                state[placeMap[pl]] = pl.Tokens.MakeCopy();
+            }
+
+            states.Add(state);
+            NotifyAll();
+
+            return (states.Count - 1);
+        }
+
+        /// <summary>
+        /// Each place gets a copy of the stored multiset, so firing afterwards leaves the stored
+        /// state as it was.
+        /// </summary>
+        public override void RestoreState(int stateId)
+        {
+            MultiSet<ColouredDescartesToken>[] state = states[stateId];
+
+            foreach (ColouredPlace pl in placeMap.Keys)
+            {
+                pl.Tokens = state[placeMap[pl]].MakeCopy();
+            }
+        }
+
+        /// <summary>
+        /// Tests enablement using only the places of this set: some binding satisfies the guard
+        /// (cut down to these places) and its tokens can be taken from these places. Arcs from
+        /// places outside the set are not checked, but the variables they bind still take their
+        /// values from those places' tokens.
+        /// </summary>
+        public override bool IsTransitionEnabled(TransitionNode transition)
+        {
+            ColouredTransition ctrans = transition as ColouredTransition;
+            if (ctrans == null)
+            {
+                throw new ArgumentException("The given transition is not coloured.");
+            }
+            ctrans.ContainingNet.ColouredNetData.ResetAllVariables();
+            ColouredTransition.PossibleBindingGenerator pbg = ctrans.CreatePossibleBindingGenerator();
+            Constraint constraint = ctrans.GuardConstraint.Clone();
+            constraint.Accept(new PlaceEliminatorConstraintVisitor(this.Places, null));
+            while (pbg.NextBinding())
+            {
+                if (pbg.IsFullyDefined)
+                {
+                    pbg.SetBindendTokensToVariables();
+                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied && TryToLockCurrentBinding(ctrans))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Locks, on the places of this set, every token the current binding takes; two arcs
+        /// needing the same single token fail. All locks are cleared before returning. (The same
+        /// check as MDD2KColouredGroups.TryToLockCurrentBinding, on this set's places.)
+        /// </summary>
+        private bool TryToLockCurrentBinding(ColouredTransition ctransition)
+        {
+            bool success = true;
+            ICollection<ColouredPlace> lockedPlaces = new HashSet<ColouredPlace>();
+            foreach (Edge edge in ctransition.InputEdges)
+            {
+                ColouredEdge cedge = edge as ColouredEdge;
+                if (cedge == null)
+                    continue;
+
+                ColouredPlace cplace = cedge.RealSource as ColouredPlace;
+                if (cplace != null && placeMap.ContainsKey(cplace))
+                {
+                    foreach (MultiValue mv in cedge.ArcExpressionValues)
+                    {
+                        success = cplace.LockToken(mv.Token);
+                        lockedPlaces.Add(cplace);
+                        if (!success)
+                            break;
+                    }
+                }
+                if (!success)
+                    break;
+            }
+            foreach (ColouredPlace cp in lockedPlaces)
+            {
+                cp.ClearTokenLocks();
+            }
+            return success;
+        }
+
+        protected override void ClearStates()
+        {
+            states.Clear();
+        }
+
+        public override ICollection<int> GloballyReachableStates
+        {
+            get
+            {
+                return globallyReachable;
+            }
+        }
+
+        public override int StatesCount
+        {
+            get
+            {
+                return states.Count;
+            }
+        }
+
+        /// <summary>
+        /// Writes the globally reachable states with the tokens of every place to the console.
+        /// </summary>
+        internal void WriteGloballyStates()
+        {
+            foreach (int i in globallyReachable)
+            {
+                System.Console.WriteLine("{0}:: {1}", i, StateWriter(states[i]));
+            }
+            System.Console.WriteLine();
+            System.Console.WriteLine();
+        }
+
+        private string StateWriter(MultiSet<ColouredDescartesToken>[] state)
+        {
+            string t = "";
+            foreach (ColouredPlace p in placeMap.Keys)
+            {
+                t += p + "=" + Parser.TokensToString(state[placeMap[p]]) + " ";
+            }
+            return t;
+        }
+    }
+}
