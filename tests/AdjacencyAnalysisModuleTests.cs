@@ -63,7 +63,8 @@ namespace Tests
             {
                 IntPtr handle = owner.Handle; // Invoke needs the handle
                 string text = Run(aa.MartinezSilvaT, owner);
-                Assert.EndsWith("{t1, t2}" + Environment.NewLine, text);
+                // listed once, right after the blank line that follows the header
+                Assert.EndsWith(Environment.NewLine + Environment.NewLine + "{t1, t2}" + Environment.NewLine, text);
                 Assert.Equal(1, owner.OwnedForms.OfType<ShowInvariants>().Single().Controls.OfType<ListBox>().Single().Items.Count);
             }
         }

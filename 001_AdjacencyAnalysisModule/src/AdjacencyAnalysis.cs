@@ -510,15 +510,6 @@ namespace AdjacencyAnalysisModule
             infoForm.WriteLine(string.Format("Calculation finished in {0}. (places={1}, transitions={2})",
                 AnalysisComponentHelper.EndRuntimeTimer(), placeIDdict.Keys.Count, transitionIDdict.Keys.Count));
             infoForm.WriteLine();
-            foreach (HashSet<int> hsti in _invariants)
-            {
-                List<int> listi = hsti.ToList();
-                listi.Sort();
-                infoForm.Write("{");
-                for (int i = 0; i < listi.Count; i++)
-                    infoForm.Write(transitionIDdict[listi[i]].Name + (i < listi.Count - 1 ? ", " : ""));
-                infoForm.WriteLine("}");
-            }
             ShowInvariants sif = new ShowInvariants();
             sif.PetriNet = petrinet;
             sif.NetOwner = ownerform;

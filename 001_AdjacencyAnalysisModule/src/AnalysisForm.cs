@@ -137,7 +137,8 @@ namespace AdjacencyAnalysisModule
             // flpFunctions
             // 
             this.flpFunctions.AutoScroll = true;
-            this.flpFunctions.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.flpFunctions.Location = new System.Drawing.Point(6, 19);
+            this.flpFunctions.Size = new System.Drawing.Size(318, 225);
             this.flpFunctions.FlowDirection = System.Windows.Forms.FlowDirection.TopDown;
             this.flpFunctions.Name = "flpFunctions";
             this.flpFunctions.WrapContents = false;
@@ -162,7 +163,8 @@ namespace AdjacencyAnalysisModule
             this.TimeColumn,
             this.ProgressColumn,
             this.StopColumn});
-            this.dgTasks.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.dgTasks.Location = new System.Drawing.Point(6, 19);
+            this.dgTasks.Size = new System.Drawing.Size(408, 225);
             this.dgTasks.Name = "dgTasks";
             this.dgTasks.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgTasks_CellContentClick);
             // 
