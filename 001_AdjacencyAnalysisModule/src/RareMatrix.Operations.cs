@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -11,23 +10,8 @@ namespace AdjacencyAnalysisModule
         /// </summary>
         public void AddItem(int columnID, int rowID, ValueType value)
         {
-            // Same bounds check as OverwriteItem.
-            if (columnID > NCOL || rowID > NROW)
-                throw new ArgumentOutOfRangeException();
-            SortedList<int, ValueType> rowsorted = rows[rowID];
-            if (rowsorted == null)
-            {
-                rows[rowID] = rowsorted = new SortedList<int, ValueType>();
-            }
-
-            if (rowsorted.ContainsKey(columnID))
-            {
-                rowsorted[columnID] = calculator.Add(rowsorted[columnID], value);
-            }
-            else
-            {
-                rowsorted.Add(columnID, value);
-            }
+            ValueType old;
+            OverwriteItem(columnID, rowID, SafeGetItem(columnID, rowID, out old) ? calculator.Add(old, value) : value);
         }
 
         /// <summary>
