@@ -5,18 +5,12 @@ using System.Windows.Forms;
 using System.Xml;
 using AdjacencyAnalysisModule;
 using PetriNetBase;
-using PetriTool;
 using Xunit;
 
 namespace Tests
 {
     public class AdjacencyAnalysisModuleTests
     {
-        private static string Data(string name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "adjacency", name);
-        }
-
         /// <summary>The analysis as the host's menu creates it (headless: the window is not shown).</summary>
         private static AdjacencyAnalysis Analysis(PetriNet pn)
         {
@@ -26,10 +20,10 @@ namespace Tests
         }
 
         /// <summary>Runs one analysis function like its button does and returns the text of its InfoForm.</summary>
-        private static string Run(Func<InfoForm, AnalysisTaskMessenger, Form, bool> function, Form owner)
+        private static string Run(Func<InfoForm, bool> function)
         {
             InfoForm info = new InfoForm();
-            Assert.True(function(info, null, owner));
+            Assert.True(function(info));
             info.Show();
             string text = info.Controls.OfType<TextBox>().Single().Text;
             info.Close();
@@ -39,12 +33,12 @@ namespace Tests
         [Fact]
         public void MartinezSilvaP_CycleGivesOneWeightedInvariantAndHighlightsIt()
         {
-            PetriNet pn = PnmlReader.Read(Data("cycle.pnml"));
+            PetriNet pn = TestHost.Net("testdata", "adjacency", "cycle.pnml");
             AdjacencyAnalysis aa = Analysis(pn);
             using (Form owner = new Form())
             {
                 IntPtr handle = owner.Handle; // Invoke needs the handle
-                string text = Run(aa.MartinezSilvaP, owner);
+                string text = Run(info => aa.MartinezSilvaP(info, null, owner));
                 Assert.Contains("(places=2, transitions=2)", text);
                 Assert.EndsWith("{1 × p1, 1 × p2}" + Environment.NewLine, text);
 
@@ -58,11 +52,11 @@ namespace Tests
         [Fact]
         public void MartinezSilvaT_CycleGivesBothTransitions()
         {
-            AdjacencyAnalysis aa = Analysis(PnmlReader.Read(Data("cycle.pnml")));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
             using (Form owner = new Form())
             {
                 IntPtr handle = owner.Handle; // Invoke needs the handle
-                string text = Run(aa.MartinezSilvaT, owner);
+                string text = Run(info => aa.MartinezSilvaT(info, null, owner));
                 // listed once, right after the blank line that follows the header
                 Assert.EndsWith(Environment.NewLine + Environment.NewLine + "{t1, t2}" + Environment.NewLine, text);
                 Assert.Equal(1, owner.OwnedForms.OfType<ShowInvariants>().Single().Controls.OfType<ListBox>().Single().Items.Count);
@@ -72,7 +66,7 @@ namespace Tests
         [Fact]
         public void SaveMMLAdjacencyMatrix_CycleRowsPerTransition()
         {
-            AdjacencyAnalysis aa = Analysis(PnmlReader.Read(Data("cycle.pnml")));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
             string file = Path.GetTempFileName();
             try
             {
@@ -98,7 +92,7 @@ namespace Tests
         [Fact]
         public void AdjacencyMatrix_SumsArcsSkipsInhibitorsResolvesReferences()
         {
-            AdjacencyAnalysis aa = Analysis(PnmlReader.Read(Data("rules.pnml")));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "rules.pnml"));
             AdjacencyMatrix<short, ShortCalculator> am = aa.AdjacencyMatrix;
             Assert.Equal(new[] { "p1", "p2" }, aa.PlaceIDdict.Values.Select(p => p.Name));
             Assert.Equal(new[] { "t1", "t2" }, aa.TransitionIDdict.Values.Select(t => t.Name));
@@ -113,12 +107,8 @@ namespace Tests
         [Fact]
         public void MakeUpperTriangularForm_RankAndBasis()
         {
-            AdjacencyAnalysis aa = Analysis(PnmlReader.Read(Data("cycle.pnml")));
-            InfoForm info = new InfoForm();
-            Assert.True(aa.CayirUcerTInvariantMethod(info, null));
-            info.Show();
-            string text = info.Controls.OfType<TextBox>().Single().Text;
-            info.Close();
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
+            string text = Run(info => aa.CayirUcerTInvariantMethod(info, null));
             Assert.Contains("A mátrix rangja: 1", text);
             Assert.EndsWith("{t1, t2}" + Environment.NewLine, text);
 

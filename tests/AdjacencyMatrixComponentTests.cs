@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AdjacencyMatrixComponent;
 using PetriNetBase;
-using PetriTool;
 using Xunit;
 
 namespace Tests
@@ -21,7 +19,7 @@ namespace Tests
         [Fact]
         public void FormAdjacencyMatrix_SampleNetAndTransposed()
         {
-            PetriNet pn = PnmlReader.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", "sample.pnml"));
+            PetriNet pn = TestHost.Net("nets", "sample.pnml");
             using (FormAdjacencyMatrix f = new FormAdjacencyMatrix())
             {
                 f.PetriNetToAnalyze = pn;

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using CPNAnalysisComponent;
 using CPNAnalysisComponent.Unfolding;
@@ -12,35 +10,13 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The host as the program builds it: a main window with the net opened, and the descriptor plug-ins get.</summary>
-    internal static class ToolsTestHost
-    {
-        public static string Data(string name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "tools", name);
-        }
-
-        public static string Net(string name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", name);
-        }
-
-        public static PDNAppDescriptor Descriptor(FormMain main, string netPath)
-        {
-            if (netPath != null)
-                typeof(FormMain).GetMethod("OpenFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { netPath });
-            return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
-                .Invoke(new object[] { main, new List<string>(), new Dictionary<string, string>() });
-        }
-    }
-
     public class CPNAnalysisComponentTests
     {
         /// <summary>The steps of the "CPN\Reachability graph" handler on the internal CReachabilityGraph.</summary>
-        private static object ReachabilityGraph(string path)
+        private static object ReachabilityGraph(PetriNet pn)
         {
             Type type = typeof(CPNAnalysis).Assembly.GetType("CPNAnalysisComponent.CReachabilityGraph");
-            object rg = Activator.CreateInstance(type, PnmlReader.Read(path));
+            object rg = Activator.CreateInstance(type, pn);
             // A state that is not recognised again never ends the search.
             Assert.True(Task.Run(() => type.GetMethod("CreateReachabilityGraph").Invoke(rg, null)).Wait(30000));
             return rg;
@@ -54,7 +30,7 @@ namespace Tests
         [Fact]
         public void ReachabilityGraph_GuardLetsOneColourThroughThenDeadlock()
         {
-            object rg = ReachabilityGraph(ToolsTestHost.Net("coloured.pnml"));
+            object rg = ReachabilityGraph(TestHost.Net("nets", "coloured.pnml"));
             Assert.Equal(2, Get<int>(rg, "NodeCount"));
             Assert.True(Get<bool>(rg, "HasDeadlock"));
 
@@ -77,7 +53,7 @@ namespace Tests
         [Fact]
         public void ReachabilityGraph_FiringBackToTheSameMarkingIsOneNodeWithoutDeadlock()
         {
-            object rg = ReachabilityGraph(ToolsTestHost.Data("colouredloop.pnml"));
+            object rg = ReachabilityGraph(TestHost.Net("testdata", "tools", "colouredloop.pnml"));
             Assert.Equal(1, Get<int>(rg, "NodeCount"));
             Assert.False(Get<bool>(rg, "HasDeadlock"));
         }
@@ -87,7 +63,7 @@ namespace Tests
         {
             using (FormMain main = new FormMain())
             {
-                PDNAppDescriptor descriptor = ToolsTestHost.Descriptor(main, ToolsTestHost.Net("coloured.pnml"));
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("nets", "coloured.pnml"));
                 PetriNet coloured = descriptor.CurrentPetriNet;
                 new CPNUnfolding(descriptor).CreateUnfoldedNet(null, EventArgs.Empty);
 

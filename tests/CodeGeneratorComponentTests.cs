@@ -22,9 +22,9 @@ namespace Tests
             {
                 using (FormCodeGenerator form = new FormCodeGenerator())
                 {
-                    form.PNet = PntExportComponentTests.Net("nets", "sample.pnml");
+                    form.PNet = TestHost.Net("nets", "sample.pnml");
                     MethodInfo ok = typeof(FormCodeGenerator).GetMethod("bOK_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-                    PntExportComponentTests.WithDialogsClosed(() => ok.Invoke(form, new object[] { null, EventArgs.Empty }));
+                    TestHost.WithDialogsClosed(() => ok.Invoke(form, new object[] { null, EventArgs.Empty }));
                 }
                 Assert.Contains("#define TRANSITIONS 1\n#define PLACES 2\nint M[] = {1,0};\nint Wminus[] = {1,0};\nint Wplus[] = {0,1};",
                     File.ReadAllText(Path.Combine(dir, "net.c")).Replace("\r\n", "\n"));

@@ -25,7 +25,7 @@ namespace Tests
         [Fact]
         public void Analyze_SampleNetReport()
         {
-            string path = ToolsTestHost.Net("sample.pnml");
+            string path = TestHost.FilePath("nets", "sample.pnml");
             IPetriNetAnalyzer analyzer = new Diagnostics();
             analyzer.Analyze(PnmlReader.Read(path), null);
             DiagnosticsForm form = Form((Diagnostics)analyzer);
@@ -69,7 +69,7 @@ namespace Tests
         public void ClosedWindowIsShownAgainWithTheNextNet()
         {
             Diagnostics diagnostics = new Diagnostics();
-            diagnostics.Analyze(PnmlReader.Read(ToolsTestHost.Net("sample.pnml")), null);
+            diagnostics.Analyze(TestHost.Net("nets", "sample.pnml"), null);
             DiagnosticsForm form = Form(diagnostics);
             try
             {
@@ -77,7 +77,7 @@ namespace Tests
                 Assert.False(form.IsDisposed);
                 Assert.False(form.Visible);
 
-                diagnostics.Analyze(PnmlReader.Read(ToolsTestHost.Data("isolated.pnml")), null);
+                diagnostics.Analyze(TestHost.Net("testdata", "tools", "isolated.pnml"), null);
                 Assert.True(form.Visible);
                 Assert.EndsWith("Problems" + Environment.NewLine + "  Place p1 [p1] has no edges" + Environment.NewLine, Text(form));
             }

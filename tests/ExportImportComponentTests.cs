@@ -13,7 +13,7 @@ namespace Tests
         /// <summary>What "Import\From .net file" does once the file is chosen: a new net by Commands.CreateNew, then the file read into it.</summary>
         private static PetriNet Import(FormMain main, string file)
         {
-            new ExportImport().Initialize(ToolsTestHost.Descriptor(main, null));
+            new ExportImport().Initialize(TestHost.Descriptor(main, null));
             PetriNet pn = ImportHelper.NewNet();
             new FromNetFile(pn, file).ImportFromFile();
             return pn;
@@ -29,7 +29,7 @@ namespace Tests
         {
             using (FormMain main = new FormMain())
             {
-                PetriNet pn = Import(main, ToolsTestHost.Data("demo.net"));
+                PetriNet pn = Import(main, TestHost.FilePath("testdata", "tools", "demo.net"));
                 Assert.Same(pn, ImportHelper.AppDescriptor.CurrentPetriNet);
                 Assert.Equal("demo", pn.Name);
                 Assert.Equal(new[] { "a:2", "b:0", "c:1", "d:0" }, pn.GetPlaces().Select(p => p.Name + ":" + p.InitialTokenCount));
@@ -43,7 +43,7 @@ namespace Tests
         {
             using (FormMain main = new FormMain())
             {
-                Exception e = Assert.Throws<Exception>(() => Import(main, ToolsTestHost.Data("unknown.net")));
+                Exception e = Assert.Throws<Exception>(() => Import(main, TestHost.FilePath("testdata", "tools", "unknown.net")));
                 Assert.Equal("Unknown command at line 4: arc a t1", e.Message);
             }
         }

@@ -14,7 +14,7 @@ namespace Tests
             Directory.CreateDirectory(dir);
             // what the folder dialog's OK branch runs: new Export(pn).CreateFiles(folder)
             object export = Activator.CreateInstance(typeof(NuSMVExporter).Assembly.GetType("GPenSimExporterComponent.Export"),
-                PntExportComponentTests.Net("nets", "sample.pnml"));
+                TestHost.Net("nets", "sample.pnml"));
             export.GetType().GetMethod("CreateFiles").Invoke(export, new object[] { dir });
 
             string def = File.ReadAllText(Path.Combine(dir, "pn_def.m"));

@@ -31,7 +31,7 @@ namespace Tests
         public void CommandLine_OneEnabledTransitionFiresEveryIteration()
         {
             int exitCode;
-            string output = RunLss(ToolsTestHost.Data("selfloop.pnml"), 5, out exitCode);
+            string output = RunLss(TestHost.FilePath("testdata", "tools", "selfloop.pnml"), 5, out exitCode);
             Assert.Equal(0, exitCode);
             Assert.Contains("# Results after 5 firing: " + Environment.NewLine + "t1;5" + Environment.NewLine, output);
         }
@@ -40,7 +40,7 @@ namespace Tests
         public void CommandLine_DeadlockPrintsNoCountsAndStillExits()
         {
             int exitCode;
-            string output = RunLss(ToolsTestHost.Net("sample.pnml"), 5, out exitCode);
+            string output = RunLss(TestHost.FilePath("nets", "sample.pnml"), 5, out exitCode);
             Assert.Equal(0, exitCode);
             Assert.Contains("Deadlock occured at iteration 2.", output);
             Assert.DoesNotContain("t1;", output);

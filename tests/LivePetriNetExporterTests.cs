@@ -8,18 +8,17 @@ namespace Tests
     public class LivePetriNetExporterTests
     {
         /// <summary>Export(pn, false) as plugin:PNML2LPN runs it: writes the net's file name with .lpn.</summary>
-        private static string Convert(string source, out string console)
+        private static string Convert(PetriNet pn, out string console)
         {
             string dir = Path.Combine(Path.GetTempPath(), "lpn_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            PetriNet pn = PntExportComponentTests.Net(source.Split('/'));
             pn.FileName = Path.Combine(dir, "net.pnml");
             StringWriter output = new StringWriter();
             TextWriter old = Console.Out;
             Console.SetOut(output);
             try
             {
-                PntExportComponentTests.WithDialogsClosed(() => new LivePetriNetExporter.LivePetriNetExporter().Export(pn, false));
+                TestHost.WithDialogsClosed(() => new LivePetriNetExporter.LivePetriNetExporter().Export(pn, false));
             }
             finally
             {
@@ -36,7 +35,7 @@ namespace Tests
         public void Export_Batch_SampleNet()
         {
             string console;
-            Assert.Equal("2\np1:1\np2:0\n1\n1\n0 0 1\n1\n0 1 1\n", Convert("nets/sample.pnml", out console).Replace("\r\n", "\n"));
+            Assert.Equal("2\np1:1\np2:0\n1\n1\n0 0 1\n1\n0 1 1\n", Convert(TestHost.Net("nets", "sample.pnml"), out console).Replace("\r\n", "\n"));
             Assert.Contains("Successfully exported to ", console);
         }
 
@@ -44,7 +43,7 @@ namespace Tests
         public void Export_Batch_ReferencePlaceRefusedOnConsole()
         {
             string console;
-            Assert.Null(Convert("testdata/export/rules.pnml", out console));
+            Assert.Null(Convert(TestHost.Net("testdata", "export", "rules.pnml"), out console));
             Assert.Contains("References are currently not supported.", console);
         }
     }

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Windows.Forms;
 using PetriNetBase;
-using PetriTool;
 using PntExportComponent;
 using Xunit;
 
@@ -13,22 +10,6 @@ namespace Tests
     public class PntExportComponentTests
     {
         private const BindingFlags Flags = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        internal static PetriNet Net(params string[] path)
-        {
-            return PnmlReader.Read(Path.Combine(new[] { AppDomain.CurrentDomain.BaseDirectory }.Concat(path).ToArray()));
-        }
-
-        /// <summary>Runs the action while a timer closes every dialog and message box it opens (as Cancel).</summary>
-        internal static void WithDialogsClosed(Action action)
-        {
-            using (Timer timer = new Timer { Interval = 200 })
-            {
-                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
-                timer.Start();
-                action();
-            }
-        }
 
         private static string SaveToPnt(PntExport export, PetriNet pn)
         {
@@ -46,21 +27,21 @@ namespace Tests
             Assert.Equal("P   M   PRE,POST  NETZ 1:net             " + n + "  0 1    , 1" + n + "  1 0    1" + n + "@" + n
                 + "place nr.             name capacity time" + n + "       0: p1                    oo    0" + n + "       1: p2                    oo    0" + n + "@" + n
                 + "trans nr.             name priority time" + n + "       1: t1                    100    0" + n + "@" + n,
-                SaveToPnt(new PntExport(), Net("nets", "sample.pnml")));
+                SaveToPnt(new PntExport(), TestHost.Net("nets", "sample.pnml")));
         }
 
         [Fact]
         public void SaveToPnt_WeightsReferencesWarnings_ResetByNextExport()
         {
             PntExport export = new PntExport();
-            string text = SaveToPnt(export, Net("testdata", "export", "rules.pnml"));
+            string text = SaveToPnt(export, TestHost.Net("testdata", "export", "rules.pnml"));
             // p1 feeds t1 with weight 2 and t2 through its reference; the inhibitor arc from p3 is left out
             Assert.Contains("  0 2    , 1:2 2" + Environment.NewLine + "  1 0    1" + Environment.NewLine + "  2 0    " + Environment.NewLine + "@", text);
             Assert.True((bool)typeof(PntExport).GetField("inhibitorWarning", Flags).GetValue(export));
             Assert.True((bool)typeof(PntExport).GetField("distributionWarning", Flags).GetValue(export));
 
             // the next export (dialog cancelled) starts without the old warnings
-            WithDialogsClosed(() => export.Analyze(Net("nets", "sample.pnml"), null));
+            TestHost.WithDialogsClosed(() => export.Analyze(TestHost.Net("nets", "sample.pnml"), null));
             Assert.False((bool)typeof(PntExport).GetField("inhibitorWarning", Flags).GetValue(export));
             Assert.False((bool)typeof(PntExport).GetField("distributionWarning", Flags).GetValue(export));
         }

@@ -12,7 +12,7 @@ namespace Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "net.sal");
             typeof(SALExporter).GetMethod("SaveToSAL", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(new SALExporter(), new object[] { file, PntExportComponentTests.Net("nets", "sample.pnml") });
+                .Invoke(new SALExporter(), new object[] { file, TestHost.Net("nets", "sample.pnml") });
             Assert.Equal("net: CONTEXT = \nBEGIN\nmain: MODULE =\nBEGIN\nLOCAL p1: [0..*]\nLOCAL p2: [0..*]\nINITIALIZATION\n    p1 = 1;\n    p2 = 0;\nTRANSITION\n[\n    %t1\n"
                 + "    p1>=1 --> p1' = p1 - 1; p2' = p2 + 1; \n]\nEND;\n\n% kifejez?sek helye\n%teszt: THEOREM main |- EF(P1s = 25);\nEND\n",
                 File.ReadAllText(file).Replace("\r\n", "\n"));

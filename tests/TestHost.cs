@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PetriNetBase;
+using PetriTool;
+
+namespace Tests
+{
+    /// <summary>What the plug-in tests share: files beside the tests (nets/, testdata/), the host's reader and descriptor.</summary>
+    internal static class TestHost
+    {
+        /// <summary>A file beside the test assembly, e.g. FilePath("nets", "sample.pnml").</summary>
+        public static string FilePath(params string[] parts)
+        {
+            return Path.Combine(new[] { AppDomain.CurrentDomain.BaseDirectory }.Concat(parts).ToArray());
+        }
+
+        /// <summary>A PNML net beside the test assembly, read by the host's reader.</summary>
+        public static PetriNet Net(params string[] parts)
+        {
+            return PnmlReader.Read(FilePath(parts));
+        }
+
+        /// <summary>The descriptor the host hands to plug-ins, with the net opened in the main window first (none when null).</summary>
+        public static PDNAppDescriptor Descriptor(FormMain main, string netPath)
+        {
+            if (netPath != null)
+                typeof(FormMain).GetMethod("OpenFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { netPath });
+            return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { main, new List<string>(), new Dictionary<string, string>() });
+        }
+
+        /// <summary>Runs the action while a timer closes every dialog and message box it opens (as Cancel).</summary>
+        public static void WithDialogsClosed(Action action)
+        {
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                timer.Start();
+                action();
+            }
+        }
+    }
+}
