@@ -14,7 +14,6 @@ namespace PetriNetBase
         public bool IsUnlimited
         {
             get { return isUnlimited; }
-            set { isUnlimited = value; }
         }
 
         /// <summary>

@@ -9,18 +9,6 @@ namespace PetriNetBase.Properties
     /// </summary>
     internal static class Resources
     {
-        private static ResourceManager resourceMan;
-
-        internal static ResourceManager ResourceManager
-        {
-            get
-            {
-                if (resourceMan == null)
-                    resourceMan = new ResourceManager("PetriNetBase.Properties.Resources", typeof(Resources).Assembly);
-                return resourceMan;
-            }
-        }
-
         /// <summary>
         /// Lines of "code;message", read by PetriNetException, which splits at Environment.NewLine.
         /// </summary>
@@ -28,7 +16,8 @@ namespace PetriNetBase.Properties
         {
             get
             {
-                return ResourceManager.GetString("ErrorCodes", CultureInfo.InvariantCulture)
+                return new ResourceManager("PetriNetBase.Properties.Resources", typeof(Resources).Assembly)
+                    .GetString("ErrorCodes", CultureInfo.InvariantCulture)
                     .Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
             }
         }

@@ -25,6 +25,26 @@ namespace PetriNetBase.CPN.Binding
                 c.Accept(visitor);
         }
 
+        /// <summary>
+        /// 'decisive' as soon as an operand gives it, possible if an operand is still open, else
+        /// 'otherwise'.
+        /// </summary>
+        protected ConstraintSatisfaction EvalOperands(ConstraintSatisfaction decisive, ConstraintSatisfaction otherwise)
+        {
+            if (constantSatisfactionSet)
+                return constantSatisfaction;
+            ConstraintSatisfaction result = otherwise;
+            foreach (Constraint c in constraints)
+            {
+                ConstraintSatisfaction s = c.Eval();
+                if (s == decisive)
+                    return s;
+                if (s == ConstraintSatisfaction.Possible)
+                    result = s;
+            }
+            return result;
+        }
+
         protected T CloneOperands<T>(T clone) where T : BooleanConstraint
         {
             foreach (Constraint c in constraints)
@@ -41,18 +61,7 @@ namespace PetriNetBase.CPN.Binding
     {
         public override ConstraintSatisfaction Eval()
         {
-            if (constantSatisfactionSet)
-                return constantSatisfaction;
-            ConstraintSatisfaction result = ConstraintSatisfaction.Satisfied;
-            foreach (Constraint c in constraints)
-            {
-                ConstraintSatisfaction s = c.Eval();
-                if (s == ConstraintSatisfaction.Impossible)
-                    return s;
-                if (s == ConstraintSatisfaction.Possible)
-                    result = s;
-            }
-            return result;
+            return EvalOperands(ConstraintSatisfaction.Impossible, ConstraintSatisfaction.Satisfied);
         }
 
         public override Constraint Clone()
@@ -75,18 +84,7 @@ namespace PetriNetBase.CPN.Binding
     {
         public override ConstraintSatisfaction Eval()
         {
-            if (constantSatisfactionSet)
-                return constantSatisfaction;
-            ConstraintSatisfaction result = ConstraintSatisfaction.Impossible;
-            foreach (Constraint c in constraints)
-            {
-                ConstraintSatisfaction s = c.Eval();
-                if (s == ConstraintSatisfaction.Satisfied)
-                    return s;
-                if (s == ConstraintSatisfaction.Possible)
-                    result = s;
-            }
-            return result;
+            return EvalOperands(ConstraintSatisfaction.Satisfied, ConstraintSatisfaction.Impossible);
         }
 
         public override Constraint Clone()
