@@ -21,9 +21,18 @@ namespace PDN_CEGAR_plugin.New
         /// </summary>
         public static Vector Solve(PetriNetMatrix netMatrix, List<PredicateConstraint> preds, ConstrList extra, Vector objective)
         {
-            int lp = MakeLp(netMatrix.TransitionCount);
+            lpsolve.Init("./add-in/lpsolve");
+            int lp = lpsolve.make_lp(0, netMatrix.TransitionCount);
+            if (lp == 0)
+                throw new LpSolveException("LPsolve make error");
             try
             {
+                double[] obj = new double[netMatrix.TransitionCount + 1];
+                for (int t = 0; t < netMatrix.TransitionCount; t++)
+                {
+                    lpsolve.set_int(lp, t + 1, true);
+                    obj[t + 1] = objective == null ? 1 : objective[t];
+                }
                 foreach (PredicateConstraint pred in preds)
                 {
                     lpsolve.add_constraint(lp, pred.GetLpSolveArray(), pred.LpSolveConstrType, pred.RightHand);
@@ -35,13 +44,19 @@ namespace PDN_CEGAR_plugin.New
                         lpsolve.add_constraint(lp, constraint.GetLpSolveArray(), constraint.LpSolveConstrType, constraint.RightHand);
                     }
                 }
-                double[] obj = new double[netMatrix.TransitionCount + 1];
-                for (int t = 0; t < netMatrix.TransitionCount; t++)
+                lpsolve.set_obj_fn(lp, obj);
+                lpsolve.set_minim(lp);
+                lpsolve.lpsolve_return result = lpsolve.solve(lp);
+                switch (result)
                 {
-                    obj[t + 1] = objective == null ? 1 : objective[t];
+                    case lpsolve.lpsolve_return.OPTIMAL:
+                    case lpsolve.lpsolve_return.SUBOPTIMAL:
+                        break;
+                    case lpsolve.lpsolve_return.INFEASIBLE:
+                        return null;
+                    default:
+                        throw new LpSolveException("Error solving LP, return: " + result);
                 }
-                if (!SolveLp(lp, obj))
-                    return null;
 
                 double[] vars = new double[netMatrix.TransitionCount];
                 lpsolve.get_variables(lp, vars);
@@ -63,27 +78,14 @@ namespace PDN_CEGAR_plugin.New
         /// </summary>
         public static bool StateEqationTest(PetriNetMatrix netMatrix, Vector m0, HashSet<int> places, int sum, lpsolve.lpsolve_constr_types type)
         {
-            int lp = MakeLp(netMatrix.TransitionCount);
-            try
+            int[] arr = new int[netMatrix.PlaceCount];
+            foreach (int p in places)
             {
-                AddNonNegativeMarking(lp, netMatrix, m0);
-                double[] row = new double[netMatrix.TransitionCount + 1];
-                int rh = sum;
-                foreach (int p in places)
-                {
-                    for (int t = 0; t < netMatrix.TransitionCount; t++)
-                    {
-                        row[t + 1] += netMatrix[p, t];
-                    }
-                    rh -= m0[p];
-                }
-                lpsolve.add_constraint(lp, row, type, rh);
-                return SolveLp(lp, Ones(netMatrix.TransitionCount));
+                arr[p] = 1;
             }
-            finally
-            {
-                lpsolve.delete_lp(lp);
-            }
+            List<PredicateConstraint> preds = MarkingBounds(netMatrix, m0, new Vector(netMatrix.PlaceCount));
+            preds.Add(new Predicate(arr, type, sum).ToConstraint(netMatrix, m0));
+            return Solve(netMatrix, preds, null, null) != null;
         }
 
         /// <summary>
@@ -92,81 +94,22 @@ namespace PDN_CEGAR_plugin.New
         /// </summary>
         public static bool TransitionUsabilityTest(PetriNetMatrix netMatrix, Vector m0, Vector pre)
         {
-            int lp = MakeLp(netMatrix.TransitionCount);
-            try
-            {
-                for (int p = 0; p < netMatrix.PlaceCount; p++)
-                {
-                    double[] row = new double[netMatrix.TransitionCount + 1];
-                    for (int t = 0; t < netMatrix.TransitionCount; t++)
-                    {
-                        row[t + 1] = netMatrix[p, t];
-                    }
-                    lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.GE, pre[p] - m0[p]);
-                }
-                return SolveLp(lp, Ones(netMatrix.TransitionCount));
-            }
-            finally
-            {
-                lpsolve.delete_lp(lp);
-            }
-        }
-
-        private static int MakeLp(int columns)
-        {
-            lpsolve.Init("./add-in/lpsolve");
-            int lp = lpsolve.make_lp(0, columns);
-            if (lp == 0)
-                throw new LpSolveException("LPsolve make error");
-            lpsolve.set_verbose(lp, 1);
-            for (int t = 1; t <= columns; t++)
-            {
-                lpsolve.set_int(lp, t, true);
-            }
-            return lp;
-        }
-
-        private static void AddNonNegativeMarking(int lp, PetriNetMatrix netMatrix, Vector m0)
-        {
-            for (int p = 0; p < netMatrix.PlaceCount; p++)
-            {
-                double[] row = new double[netMatrix.TransitionCount + 1];
-                for (int t = 0; t < netMatrix.TransitionCount; t++)
-                {
-                    row[t + 1] = netMatrix[p, t];
-                }
-                lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.GE, -m0[p]);
-            }
-        }
-
-        private static double[] Ones(int columns)
-        {
-            double[] obj = new double[columns + 1];
-            for (int t = 1; t <= columns; t++)
-            {
-                obj[t] = 1;
-            }
-            return obj;
+            return Solve(netMatrix, MarkingBounds(netMatrix, m0, pre), null, null) != null;
         }
 
         /// <summary>
-        /// Minimizes obj; true when a solution was found, false when the system is infeasible.
+        /// The place predicates m[p] >= bound[p] as constraints on x.
         /// </summary>
-        private static bool SolveLp(int lp, double[] obj)
+        private static List<PredicateConstraint> MarkingBounds(PetriNetMatrix netMatrix, Vector m0, Vector bound)
         {
-            lpsolve.set_obj_fn(lp, obj);
-            lpsolve.set_minim(lp);
-            lpsolve.lpsolve_return result = lpsolve.solve(lp);
-            switch (result)
+            var preds = new List<PredicateConstraint>();
+            for (int p = 0; p < netMatrix.PlaceCount; p++)
             {
-                case lpsolve.lpsolve_return.OPTIMAL:
-                case lpsolve.lpsolve_return.SUBOPTIMAL:
-                    return true;
-                case lpsolve.lpsolve_return.INFEASIBLE:
-                    return false;
-                default:
-                    throw new LpSolveException("Error solving LP, return: " + result);
+                int[] arr = new int[netMatrix.PlaceCount];
+                arr[p] = 1;
+                preds.Add(new Predicate(arr, lpsolve.lpsolve_constr_types.GE, bound[p]).ToConstraint(netMatrix, m0));
             }
+            return preds;
         }
     }
 }

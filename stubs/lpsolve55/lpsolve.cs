@@ -13,11 +13,9 @@ namespace lpsolve55
     {
         public enum lpsolve_constr_types
         {
-            FR = 0,
             LE = 1,
             GE = 2,
             EQ = 3,
-            OF = 4,
         }
 
         public enum lpsolve_return
@@ -87,7 +85,7 @@ namespace lpsolve55
         }
 
         /// <summary>Returns a handle, 0 on failure. The verbosity starts at the documented default 1
-        /// (CRITICAL): Debian's build would otherwise print its solver log on every solve.</summary>
+        /// (CRITICAL): Debian's build starts at 4 (NORMAL) and would print its solver log on every solve.</summary>
         public static int make_lp(int rows, int columns)
         {
             IntPtr p = native_make_lp(rows, columns);
@@ -143,11 +141,6 @@ namespace lpsolve55
         public static bool set_int(int lp, int column, bool must_be_int)
         {
             return native_set_int(Ptr(lp), column, (byte)(must_be_int ? 1 : 0)) != 0;
-        }
-
-        public static void set_verbose(int lp, int verbose)
-        {
-            native_set_verbose(Ptr(lp), verbose);
         }
 
         public static lpsolve_return solve(int lp)
