@@ -30,10 +30,8 @@ namespace PDN_CEGAR_plugin.New
         private static readonly string[] Relations = { "=", ">=", "<=" };
         private static readonly string[] ConditionRelations = { "", "=", ">=", "<=" };
 
-        private PetriNet pn;
         private PetriNetMatrix netMatrix;
         private Reachability reachability;
-        private Thread worker;
 
         private Label lblNet;
         private DataGridView dgPlaces;
@@ -48,7 +46,7 @@ namespace PDN_CEGAR_plugin.New
         public PluginForm(PDNAppDescriptor appDescriptor)
         {
             InitializeComponent();
-            pn = appDescriptor.CurrentPetriNet;
+            PetriNet pn = appDescriptor.CurrentPetriNet;
             if (pn == null)
             {
                 lblNet.Text = "Please open a net first!";
@@ -154,7 +152,7 @@ namespace PDN_CEGAR_plugin.New
             btnStop.Enabled = true;
             reachability = new Reachability(netMatrix, this, reachParams);
             Reachability run = reachability;
-            worker = new Thread(() =>
+            Thread worker = new Thread(() =>
             {
                 try
                 {
