@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using PDN_CEGAR_plugin;
 using PDN_CEGAR_plugin.New;
@@ -18,7 +17,6 @@ namespace Tests
         private class Caller : ICaller
         {
             public ReachabilityResult Result;
-            public StringBuilder Log = new StringBuilder();
 
             public void ReachabilityFinishedCallback(ReachabilityResult result)
             {
@@ -27,7 +25,6 @@ namespace Tests
 
             public void WriteToConsole(string text)
             {
-                Log.Append(text);
             }
         }
 
