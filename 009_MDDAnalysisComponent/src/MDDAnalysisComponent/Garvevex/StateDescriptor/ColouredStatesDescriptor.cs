@@ -189,20 +189,15 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
         {
             foreach (int i in globallyReachable)
             {
-                System.Console.WriteLine("{0}:: {1}", i, StateWriter(states[i]));
+                string t = "";
+                foreach (ColouredPlace p in placeMap.Keys)
+                {
+                    t += p + "=" + Parser.TokensToString(states[i][placeMap[p]]) + " ";
+                }
+                System.Console.WriteLine("{0}:: {1}", i, t);
             }
             System.Console.WriteLine();
             System.Console.WriteLine();
-        }
-
-        private string StateWriter(MultiSet<ColouredDescartesToken>[] state)
-        {
-            string t = "";
-            foreach (ColouredPlace p in placeMap.Keys)
-            {
-                t += p + "=" + Parser.TokensToString(state[placeMap[p]]) + " ";
-            }
-            return t;
         }
     }
 }
