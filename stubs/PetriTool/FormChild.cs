@@ -38,8 +38,6 @@ namespace PetriTool
         {
             net = newNet;
             DocumentPath = path;
-            if (net != null && path != null)
-                net.FileName = path;
             Text = net == null ? "(no net)" : (net.Name ?? net.Id) + (path == null ? "" : " - " + path);
             SignalPetriNetChanged();
         }

@@ -29,9 +29,7 @@ namespace PetriTool
             MainMenuStrip = menu;
             Controls.Add(menu);
             AddMenuItem("File\\Open...", (s, e) => OpenWithDialog());
-            AddMenuItem("File\\New net", (s, e) => Invoke(Commands.CreateNew, null));
             AddMenuItem("File\\Exit", (s, e) => Close());
-            AddMenuItem("Help\\About", (s, e) => Invoke(Commands.AboutBox, null));
         }
 
         /// <summary>The current net window, or null.</summary>

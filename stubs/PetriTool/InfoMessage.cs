@@ -20,7 +20,6 @@ namespace PetriTool.InfoMessage
             TextBox box = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Both };
             box.Text = message + Environment.NewLine + Environment.NewLine + exception.StackTrace;
             Controls.Add(box);
-            Console.Error.WriteLine(message);
         }
     }
 

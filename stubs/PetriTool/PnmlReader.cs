@@ -26,28 +26,18 @@ namespace PetriTool
             string text = Regex.Replace(File.ReadAllText(path), "\\sxmlns=\"[^\"]*\"", "");
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(text);
-            PetriNet net = Read(doc);
-            net.FileName = path;
-            return net;
-        }
-
-        public static PetriNet Read(XmlDocument doc)
-        {
             SetTool(doc);
-            XmlNode netNode = doc.DocumentElement.LocalName == "net" ? doc.DocumentElement : doc.DocumentElement["net"];
+            XmlNode netNode = doc.DocumentElement["net"];
             PetriNet root = new PetriNet(netNode.Attributes["id"].InnerText, XmlHelper.GetTextOrValue(netNode["name"]));
             XmlNode tool = XmlHelper.GetToolspecificNode(netNode.ChildNodes);
             if (tool != null)
                 ReadConfigurations(root, tool);
             if (netNode["declaration"] != null)
                 root.ColouredNetData = new ColouredNetData(root, netNode["declaration"]);
-            // Pages may stand directly in the net or inside one top-level page.
-            XmlNode content = netNode;
-            if (netNode["page"] != null && XmlHelper.GetToolspecificNode(netNode["page"].ChildNodes)?["coarsetransition"] == null)
-                content = netNode["page"];
-            ReadContent(root, content, new Dictionary<string, Node>());
+            ReadContent(root, netNode, new Dictionary<string, Node>());
             root.RefreshNextId();
             root.ResetNet();
+            root.FileName = path;
             return root;
         }
 
