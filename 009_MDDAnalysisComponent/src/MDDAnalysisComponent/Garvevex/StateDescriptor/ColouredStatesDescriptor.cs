@@ -199,5 +199,15 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
             System.Console.WriteLine();
             System.Console.WriteLine();
         }
+
+        /// <summary>
+        /// The number of the given tokens on the place in the given state; with a null token, the
+        /// number of all its tokens. Throws if the place is not part of this set.
+        /// </summary>
+        public int GetTokenCount(int stateID, ColouredPlace place, ColouredDescartesToken token)
+        {
+            MultiSet<ColouredDescartesToken> tokens = states[stateID][placeMap[place]];
+            return token == null ? tokens.ElementCount : tokens[token];
+        }
     }
 }

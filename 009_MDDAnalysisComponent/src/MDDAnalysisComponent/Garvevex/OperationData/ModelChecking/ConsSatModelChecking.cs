@@ -401,5 +401,20 @@ namespace MDDAnalysisComponent.Garvevex.OperationData.ModelChecking
             P.Intersect(stateSpace);
             return !P.Root.IsZeroNode;
         }
+
+        public bool EGbool(MDD P)
+        {
+            return ModelCheckingHelper.ContainsInitialState(EG(P));
+        }
+
+        public bool EXbool(MDD P)
+        {
+            return ModelCheckingHelper.ContainsInitialState(EX(P));
+        }
+
+        public bool EUbool(MDD P, MDD Q)
+        {
+            return ModelCheckingHelper.ContainsInitialState(EU(P, Q));
+        }
     }
 }
