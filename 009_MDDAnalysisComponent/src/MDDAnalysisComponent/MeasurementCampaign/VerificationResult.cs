@@ -33,7 +33,11 @@ namespace MDDAnalysisComponent.MeasurementCampaign
 			/// <summary>
 			/// Finished is for a run that ended without any of the outcomes listed above.
 			/// </summary>
-			Finished
+			Finished,
+			/// <summary>
+			/// No result has been given.
+			/// </summary>
+			Unspecified
 		}
 
 		/// <summary>

@@ -24,5 +24,9 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
         /// SatRecFire.
         /// </summary>
         DetectCircles,
+        /// <summary>
+        /// One step of the circle detection.
+        /// </summary>
+        DoStep,
     }
 }

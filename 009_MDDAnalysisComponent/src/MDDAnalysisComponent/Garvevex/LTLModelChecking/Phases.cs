@@ -33,6 +33,16 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
         /// <summary>
         /// Currently detecting circles.
         /// </summary>
-        CircleDetection
+        CircleDetection,
+
+        /// <summary>
+        /// Currently checking for accepting loops symbolically.
+        /// </summary>
+        SymbolicLoopCheck,
+
+        /// <summary>
+        /// Currently checking for accepting loops symbolically, the alternative way.
+        /// </summary>
+        SymbolicLoopCheckAlternative
     }
 }

@@ -837,7 +837,6 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 
             #region Cache
             
-            int j;
             for (i = 0; i < this.cacheHits.Length; ++i)
             {
                 yield return Enum.GetName(typeof(Caches), i) + " total hits";       // SuccessorCache_Total_Hits
@@ -845,7 +844,7 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
                 yield return Enum.GetName(typeof(Caches), i) + " total miss";
                 yield return Enum.GetName(typeof(Caches), i) + " total miss (%)";
 
-                for (j = 0; j < this.cacheHitsInPhase.Length; ++j)
+                for (int j = 0; j < this.cacheHitsInPhase.Length; ++j)
                 {
                     yield return Enum.GetName(typeof(Caches), i) + " hits in phase " + Enum.GetName(typeof(Phases), j);
                     yield return Enum.GetName(typeof(Caches), i) + " hits in phase " + Enum.GetName(typeof(Phases), j) + " (%)";
