@@ -197,7 +197,7 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation
             base.InitialMDD2Ks(levelsDescriptor);
 
             // Seulelment un seul DD constructeur pour l'instant
-            innerGroups.Mdd2K = new Ltl2KMDDWrapper((MDDSet)mdd2K);
+            innerGroups.Mdd2K = new Ltl2KMDDWrapper(mdd2K);
         }
 
         #region Computing Level Size

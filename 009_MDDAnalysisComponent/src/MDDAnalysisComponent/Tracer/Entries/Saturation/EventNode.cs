@@ -1,5 +1,6 @@
 using System;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
+using MDDAnalysisComponent.Garvevex;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation;
 

@@ -1,0 +1,32 @@
+using PetriNetBase;
+
+namespace MDDAnalysisComponent.Garvevex.Events
+{
+    /// <summary>
+    /// Event of an uncoloured transition: its relation is the intersection of its event groups'.
+    /// </summary>
+    public class UnColoured2KEvent : Abstract2KEvent, IUnColouredEvent
+    {
+        private Transition transition;
+
+        public UnColoured2KEvent(Transition transition)
+        {
+            this.transition = transition;
+        }
+
+        public Transition Transition
+        {
+            get { return transition; }
+        }
+
+        public void AddEventGroup(UnColouredEventGroup eventGroup)
+        {
+            base.AddEventGroup(eventGroup);
+        }
+
+        public override string ToString()
+        {
+            return transition.Name;
+        }
+    }
+}
