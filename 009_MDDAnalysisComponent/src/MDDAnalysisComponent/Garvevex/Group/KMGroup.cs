@@ -295,9 +295,9 @@ namespace MDDAnalysisComponent.Garvevex.Group
             else
             {
                 var KM = GetKroeneckerMatrix(e);
-                // Only one target per source state is recorded here, through GetToItem.
+                // The to side holds the source state (see Confirm), so each pair is (GetToItem(i), i).
                 foreach (int i in KM.GetPossibleFromStates())
-                    result.Add(new IJPair(i, KM.GetToItem(i)));
+                    result.Add(new IJPair(KM.GetToItem(i), i));
             }
             return result;
         }
@@ -324,8 +324,9 @@ namespace MDDAnalysisComponent.Garvevex.Group
                     // changed after transitionsCache was built.
                     if (kronecker == null)
                         throw new Exception("Indentity Kroenecker @ level:" + LevelNumber.ToString() + ", event: " + item.Name);
-                    // Records the local step i -> firedToItem for this transition.
-                    kronecker.AddItem(i, firedToItem);  // save information about new kroenecker item
+                    // Records the local step i -> firedToItem for this transition. The matrix is read
+                    // with its to side as the source (FillScriptL, GetJItem), so i goes there.
+                    kronecker.AddItem(firedToItem, i);  // save information about new kroenecker item
                 }
             }
             // i is marked reachable only after all its outgoing items are recorded.
