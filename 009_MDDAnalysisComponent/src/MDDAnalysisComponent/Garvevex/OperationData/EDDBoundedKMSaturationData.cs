@@ -351,7 +351,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                         var exe = new EDDBoundedKMSaturationData(pn);
                         // Any method name containing "pprox" selects approximate truncation; every
                         // other name selects exact truncation.
-                        exe.SetTruncateMethod(method.Contains("pprox") ? EDDBoundedSaturationData.TruncateMethod.Approx : EDDBoundedSaturationData.TruncateMethod.Exact);
+                        exe.SetTruncateMethod(method.Contains("pprox") ? EDDBoundedSaturationData.TruncateMethod.TruncateApprox : EDDBoundedSaturationData.TruncateMethod.TruncateExact);
                         switch (variant)
                         {
                             case "P-invariants":
