@@ -57,7 +57,7 @@ namespace AnalysisComponent
             if (appDescriptor.CommandLineArguments.Contains("plugin:AUTOMEAS"))
             {
                 Console.WriteLine("AUTOMEASURING...");
-                RunMDDAnalysis(MDDAnalysis.GUIFunctions.AutoMeasure);
+                RunMDDAnalysis(MDDAnalysis.GUIFunctions.AutomatedMeasurement);
                 // Exit code 0 is returned whatever the measurement did; RunMDDAnalysis silently
                 // does nothing when no net is loaded.
                 Environment.Exit(0);
@@ -96,7 +96,7 @@ namespace AnalysisComponent
         /// </summary>
         private void LtlModelChecking(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.LTLModelChecking);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.LTLSaturation);
         }
 
         private void EvolutionOfAutomatons(object sender, EventArgs e)
@@ -126,22 +126,22 @@ namespace AnalysisComponent
 
         private void ProfileLtlModelChecking(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.ProfileLTLModelChecking);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.ProfileLTL);
         }
         
         private void TraceLtlModelChecking(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.TraceLTLModelChecking);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.TraceLTL);
         }
 
         private void CompareBoostedLtl(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompareBoostedLTL);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoostedCompare);
         }
 
         private void CompareAbstractionSaturation(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompareAbstractionSaturation);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompareAbstraction);
         }
 
         private void AutomatonTester(object sender, EventArgs e)
@@ -161,7 +161,7 @@ namespace AnalysisComponent
 
         private void ShowSaturationStatistics(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.GenerateStatistics);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.ShowSaturationStatistics);
         }
 
         /// <summary>
@@ -180,27 +180,27 @@ namespace AnalysisComponent
 
         private void MDDSSAnalysis(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDBasedSS_AndClassicMC);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDSSAnalysis);
         }
 
         private void MDD2KSSAnalysis(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDBasedSS_MDD2K_ConstrainedMC);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDSSAnalysisWithMDD2K);
         }
 
         private void MDD2KLazySSAnalysis(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDBasedSS_Lazy);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDSSAnalysisWithMDD2KLazy);
         }
 
         private void BoundedSSAnalysis(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoundedSS_AndClassicMC);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoundedSSAnalysis);
         }
 
         private void BoundedSSAnalysisWithMDD2K(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoundedSS_MDD2K_ConstrainedMC);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoundedSSAnalysisWithMDD2K);
         }
 
         private void BoundedIncrementalModelChecking(object sender, EventArgs e)
@@ -220,7 +220,7 @@ namespace AnalysisComponent
 
         private void Test(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.Test);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.TEST);
         }
 
         private void CompactingBoundedSaturation(object sender, EventArgs e)
@@ -230,12 +230,12 @@ namespace AnalysisComponent
 
         private void CompactingBoundedWithShortestPathGen(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompactingBoundedShortestPath);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompactingBoundedWithShortestPathGen);
         }
 
         private void R3CopTestGenerator(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.R3COPTestInputGenerator);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.R3CopTestGenerator);
         }
 
         /// <summary>
