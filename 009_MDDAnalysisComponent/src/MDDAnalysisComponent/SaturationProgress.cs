@@ -25,6 +25,7 @@ namespace MDDAnalysisComponent
         private volatile bool timeout;
         private bool retired;
         private Stopwatch runTime = new Stopwatch();
+        private int currentRun = -1;
 
         private Label lbCurrent;
         private ProgressBar pbLevels;
@@ -123,7 +124,6 @@ namespace MDDAnalysisComponent
         /// </summary>
         public void InitJob(int groupCount)
         {
-            runTime.Restart();
             OnUIThread(() =>
             {
                 pbLevels.Maximum = Math.Max(1, groupCount);
@@ -190,10 +190,16 @@ namespace MDDAnalysisComponent
         private void timer_Tick(object sender, EventArgs e)
         {
             int running = Array.IndexOf(results, VerificationResult.ResultEnum.Running);
-            if (running < 0 || !runTime.IsRunning)
+            if (running < 0)
             {
                 lbCurrent.Text = "";
                 return;
+            }
+            // a run's time counts from the first tick that sees it running
+            if (running != currentRun)
+            {
+                currentRun = running;
+                runTime.Restart();
             }
             lbCurrent.Text = string.Format("Run {0} of {1}, {2:0} s", running + 1, results.Length, runTime.Elapsed.TotalSeconds);
             if (campaign.Timeout > 0 && runTime.Elapsed.TotalSeconds > campaign.Timeout && !timeout)
