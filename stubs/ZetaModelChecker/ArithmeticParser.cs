@@ -16,6 +16,8 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic.FunctionExtensions
     public interface IFunctionBuilder
     {
         bool Builds(string name);
+        /// <summary>Whether a plain name may stand as a parameter of this builder's functions (e.g. a reward name).</summary>
+        bool DeclaresParameter(string name);
         Function Build(string name, IList<Expression> parameters);
     }
 
@@ -34,6 +36,7 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic.FunctionExtensions
         }
 
         public bool Builds(string name) { return name == this.name; }
+        public bool DeclaresParameter(string name) { return false; }
 
         public Function Build(string name, IList<Expression> parameters)
         {
@@ -116,6 +119,7 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic
             private readonly IVariableBuilder[] variables;
             private readonly bool allowUndeclared;
             private int position;
+            private IFunctionBuilder enclosingFunction;
 
             public Parser(string text, IFunctionBuilder[] functions, IVariableBuilder[] variables, bool allowUndeclared)
             {
@@ -246,6 +250,10 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic
                     if (Peek() == "(")
                     {
                         Next();
+                        var builder = functions.FirstOrDefault(f => f.Builds(token));
+                        if (builder == null) throw Error("Unknown function '" + token + "'");
+                        var outer = enclosingFunction;
+                        enclosingFunction = builder;
                         var parameters = new List<Expression>();
                         if (Peek() != ")")
                         {
@@ -257,15 +265,15 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic
                             }
                         }
                         Expect(")");
-                        var builder = functions.FirstOrDefault(f => f.Builds(token));
-                        if (builder == null) throw Error("Unknown function '" + token + "'");
+                        enclosingFunction = outer;
                         return builder.Build(token, parameters);
                     }
                     if (token == "e")
                     {
                         return new ConstantEulersNumber();
                     }
-                    if (!allowUndeclared && !variables.Any(v => v.Declares(token)))
+                    if (!allowUndeclared && !variables.Any(v => v.Declares(token))
+                        && (enclosingFunction == null || !enclosingFunction.DeclaresParameter(token)))
                     {
                         throw Error("Unknown variable '" + token + "'");
                     }
