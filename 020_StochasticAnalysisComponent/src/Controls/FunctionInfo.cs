@@ -3,8 +3,6 @@ using PDN.Analysis.Common;
 using PetriNetBase;
 using PetriNetBase.Reward;
 using StochasticAnalysisComponent.Windows;
-using StochasticAnalysisComponent.Windows.Controls;
-using StochasticAnalysisComponent.Windows.Utils;
 using System.Windows.Forms;
 
 namespace StochasticAnalysisComponent.Controls

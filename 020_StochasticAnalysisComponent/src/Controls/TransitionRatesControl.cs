@@ -10,7 +10,6 @@ using PDN.Analysis.PetriNet;
 using PetriNetBase;
 using PetriNetBase.Sensitivity;
 
-using PDN.Analysis.Common.Forms;
 
 using ZetaModelChecker.TemporalLogics.Arithmetic;
 using ZetaModelChecker.TemporalLogics.Arithmetic.Transformers;
@@ -18,19 +17,6 @@ using ZetaModelChecker.TemporalLogics.Common.ExpressionTree;
 
 namespace StochasticAnalysisComponent.Controls
 {
-    /// <summary>
-    /// Describes one entry of the insert box: the text to insert and where to put the caret
-    /// afterwards, measured from the insert point. A SelectionLength of 0 only places the caret.
-    /// </summary>
-    internal class FunctionInfo
-    {
-        public string FunctionText { get; set; }
-
-        public int SelectionOffset { get; set; }
-
-        public int SelectionLength { get; set; }
-    }
-
     public class TransitionRatesControl : UserControl
     {
 

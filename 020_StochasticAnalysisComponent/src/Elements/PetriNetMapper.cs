@@ -28,7 +28,7 @@ namespace StochasticAnalysisComponent.Elements
                 // Only the copy is read here; the transition's own distribution is left untouched.
                 var distribution = transition.Distrib.Copy();
 
-                if (distribution == null ||  distribution.Type != PetriNetBase.Distribution.DistributionType.EXPONENTIAL)
+                if (distribution == null ||  distribution.Type != PetriNetBase.Distribution.DistributionType.Exponential)
                 {
                     throw new NotSupportedException("Only exponentially distributed transition firing rates are supported.");
                 }

@@ -136,9 +136,9 @@ namespace StochasticAnalysisComponent.MenuItem
 
             // Reward selection only applies to runs that need a steady state. Otherwise every
             // reward list and the parameter map stay empty.
-            if (rewardsAvailable && analysisConfiguration.WorkflowTermination == WorkflowTermination.RequiredSteady)
+            if (rewardsAvailable && analysisConfiguration.WorkflowTermination == WorkflowTermination.ALL)
             {
-                var selectRewards = new RewardsToCalculateForm(net, analysisConfiguration.StateSpaceType == StateSpaceType.StochasticState, analysisConfiguration.AnalysisType == AnalysisType.HQRAndSk);
+                var selectRewards = new RewardsToCalculateForm(net, analysisConfiguration.StateSpaceType == StateSpaceType.EXPLICIT, analysisConfiguration.AnalysisType == AnalysisType.STEADY_STATE);
 
                 var selectRewardsResult = selectRewards.ShowDialog(descriptor.CurrentFormChild());
 
@@ -163,10 +163,10 @@ namespace StochasticAnalysisComponent.MenuItem
             {
                 switch (analysisConfiguration.PartitionType.GetValueOrDefault())
                 {
-                    case PartitionType.Coarse:
+                    case PartitionType.ONE_TRANSITION:
                         analysisConfiguration.Partitions = PDN.Analysis.PetriNet.NetUtils.AssembleCoarsePartition(descriptor.CurrentPetriNet);
                         break;
-                    case PartitionType.KSize:
+                    case PartitionType.K_PLACE:
                         // KSize requires KPartitionSize to be set, and Value throws otherwise.
                         analysisConfiguration.Partitions = PDN.Analysis.PetriNet.NetUtils.AssembleKPartition(descriptor.CurrentPetriNet, analysisConfiguration.KPartitionSize.Value);
                         break;
