@@ -249,9 +249,80 @@ namespace MDDAnalysisComponent.Garvevex.Groups
             FromCode(pn);
         }
 
+        /// <summary>
+        /// P-invariant leveling: the places of each P-semiflow not yet placed form a level, in the
+        /// order the semiflows are found; each place outside every semiflow gets a level of its own.
+        /// </summary>
         internal override void CreateLevels(PetriNet pn)
         {
-            throw new NotSupportedException();
+            List<Place> places = PlacesOf(pn);
+            HashSet<Place> placed = new HashSet<Place>();
+            leveling = new List<List<PlaceNode>>();
+            foreach (int[] semiflow in PSemiflows(pn, places))
+            {
+                List<PlaceNode> thelevel = new List<PlaceNode>();
+                for (int i = 0; i < places.Count; i++)
+                {
+                    if (semiflow[i] != 0 && placed.Add(places[i]))
+                    {
+                        thelevel.Add(places[i]);
+                    }
+                }
+                if (thelevel.Count > 0)
+                {
+                    leveling.Add(thelevel);
+                }
+            }
+            foreach (Place p in places.Where(p => !placed.Contains(p)))
+            {
+                leveling.Add(new List<PlaceNode>() { p });
+            }
+            FromCode(pn);
+        }
+
+        /// <summary>
+        /// The P-semiflows (y >= 0, y.C = 0) by Farkas' algorithm on [C | I]: for every transition,
+        /// rows of opposite sign are combined, then the rows not yet zero on it are dropped.
+        /// </summary>
+        private static List<int[]> PSemiflows(PetriNet pn, List<Place> places)
+        {
+            List<Transition> transitions = pn.GetTransitions();
+            int n = places.Count, m = transitions.Count;
+            List<int[]> rows = new List<int[]>();
+            for (int i = 0; i < n; i++)
+            {
+                int[] row = new int[m + n];
+                row[m + i] = 1;
+                rows.Add(row);
+            }
+            for (int j = 0; j < m; j++)
+            {
+                foreach (Edge e in transitions[j].InputEdges.Concat(transitions[j].OutputEdges))
+                {
+                    Place p = (e.Source is Transition ? e.Target : e.Source) as Place;
+                    if (e is VisualEdge || e.Inhibitor || p == null)
+                    { continue; }
+                    if (p.HasParentReference())
+                    { p = p.ReferenceParent as Place; }
+                    int i = places.IndexOf(p);
+                    if (i >= 0)
+                    { rows[i][j] += e.Source is Transition ? e.Weight : -e.Weight; }
+                }
+            }
+            for (int j = 0; j < m; j++)
+            {
+                List<int[]> next = rows.Where(r => r[j] == 0).ToList();
+                foreach (int[] r1 in rows.Where(r => r[j] > 0))
+                {
+                    foreach (int[] r2 in rows.Where(r => r[j] < 0))
+                    {
+                        int a = -r2[j], b = r1[j];
+                        next.Add(r1.Select((x, k) => a * x + b * r2[k]).ToArray());
+                    }
+                }
+                rows = next;
+            }
+            return rows.Select(r => r.Skip(m).ToArray()).ToList();
         }
 
         /// <summary>

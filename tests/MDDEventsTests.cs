@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using System.Linq;
+using MDDAnalysisComponent;
+using MDDAnalysisComponent.DecDiagPackage.Generic;
+using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
+using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
+using MDDAnalysisComponent.Garvevex;
+using MDDAnalysisComponent.Garvevex.Events;
+using MDDAnalysisComponent.Garvevex.Groups;
+using PetriNetBase;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 009's events and group registries: a net cut into levels, the events' next-state relations
+    /// extended by Confirm, and the reachable states found through them.
+    /// </summary>
+    public class MDDEventsTests
+    {
+        [Fact]
+        public void TransitionEnablednessIsReadOnTheGroupsOwnPlaces()
+        {
+            PetriNet net = TestHost.Net("testdata", "mdd", "mutex.pnml");
+            // Levels: {p1, p2} below {m} below {q1, q2}.
+            MDD2KUnColouredGroups groups = Prepare(net, LevelDecompositionMode.FromCode, "p1,p2", "m", "q1,q2");
+            Transition t1 = net.GetTransitions().Single(t => t.Name == "t1");
+            Place m = net.GetPlaces().Single(p => p.Name == "m");
+
+            m.TokenCount = 0;
+            // The mutex is on another level: level 1 alone still enables t1, level 2 does not.
+            Assert.True(groups.GetGroup(1).IsTransitionEnabled(t1));
+            Assert.False(groups.GetGroup(2).IsTransitionEnabled(t1));
+            // t1 moves p1's token to p2: level 1 from local state 0 (p1) to a new state 1 (p2).
+            groups.Confirm(1, 0);
+            groups.Confirm(2, 0);
+            groups.GetGroup(1).RestoreState(1);
+            Assert.Equal(1, groups.GetGroup(1).GetTokenCount(1, net.GetPlaces().Single(p => p.Name == "p2")));
+            Assert.False(groups.GetGroup(1).IsTransitionEnabled(t1));
+        }
+
+        [Fact]
+        public void ConfirmBuildsTheNextStateRelationOfEachEventOverItsLevels()
+        {
+            PetriNet net = TestHost.Net("testdata", "mdd", "shuttle.pnml");
+            // Level 1 = {p1} (3 tokens: local state 0), level 2 = {p2} (empty: local state 0).
+            MDD2KUnColouredGroups groups = Prepare(net, LevelDecompositionMode.Every1);
+            groups.Confirm(1, 0);
+            groups.Confirm(2, 0);
+            UnColoured2KEvent t1 = Event(groups, "t1"), t2 = Event(groups, "t2");
+
+            // t1 (p1 -> p2): level 2 goes 0 -> 1 (p2 = 1) and level 1 goes 0 -> 1 (p1 = 2).
+            Assert.Equal(new[] { "0>1 0>1" }, Steps(t1.Root, 2));
+            Assert.Equal(2, t1.Top);
+            Assert.Equal(1, t1.Bot);
+            // t2 needs a token on p2: no step yet.
+            Assert.Empty(Steps(t2.Root, 2));
+
+            // p2 = 1 reached: both events learn the steps from it.
+            groups.Confirm(2, 1);
+            Assert.Equal(new[] { "0>1 0>1", "1>2 0>1" }, Steps(t1.Root, 2));
+            Assert.Equal(new[] { "1>0 0>2" }, Steps(t2.Root, 2));
+            Assert.Equal(4, groups.GetGroup(1).GetTokenCount(2, net.GetPlaces().Single(p => p.Name == "p1")));
+        }
+
+        [Fact]
+        public void ReachableStatesOfPTNetsAreFoundThroughTheEvents()
+        {
+            // p1's three tokens split between p1 and p2: 3+0, 2+1, 1+2, 0+3.
+            Assert.Equal(4, ReachableCount(Prepare(TestHost.Net("testdata", "mdd", "shuttle.pnml"), LevelDecompositionMode.Every1)));
+            // P-semiflows p1+p2, q1+q2, p2+m+q2: the third level keeps only m.
+            MDD2KUnColouredGroups mutex = Prepare(TestHost.Net("testdata", "mdd", "mutex.pnml"), LevelDecompositionMode.PInvariants);
+            Assert.Equal("p1 p2|q1 q2|m", string.Join("|", mutex.Leveling.Select(l => string.Join(" ", l.Select(p => p.Name)))));
+            // Both idle, p critical, q critical; never both critical.
+            Assert.Equal(3, ReachableCount(mutex));
+        }
+
+        [Fact]
+        public void ReachableStatesOfAColouredNetAreFoundThroughTheEvents()
+        {
+            PetriNet net = TestHost.Net("nets", "coloured.pnml");
+            var groups = new MDD2KColouredGroups();
+            // The guard x>1 lets only [two] move to p2: two states.
+            Assert.Equal(2, ReachableCount(Prepare(groups, net, LevelDecompositionMode.Every1)));
+        }
+
+        private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode, params string[] levels)
+        {
+            var groups = new MDD2KUnColouredGroups();
+            groups.Leveling = levels.Select(l => l.Split(',').Select(n => (PlaceNode)net.GetPlaces().Single(p => p.Name == n)).ToList()).ToList();
+            return Prepare(groups, net, mode);
+        }
+
+        /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>
+        private static T Prepare<T>(T groups, PetriNet net, LevelDecompositionMode mode) where T : MDD2KGroups
+        {
+            net.ResetNet();
+            groups.CreateGroups(net, mode);
+            var levelDescriptor = new LevelsDescriptor<MDDNode, MDDFactory>(groups.GroupCount);
+            groups.LevelDescriptor = levelDescriptor;
+            groups.InitialMDD2Ks(levelDescriptor);
+            groups.CreateEvents();
+            return groups;
+        }
+
+        private static UnColoured2KEvent Event(MDD2KGroups groups, string name)
+        {
+            return groups.Events.Cast<UnColoured2KEvent>().Single(e => e.Transition.Name == name);
+        }
+
+        /// <summary>
+        /// Fires the events from every state found, confirming each new local state as saturation
+        /// does, so the relations grow as the states are found.
+        /// </summary>
+        private static int ReachableCount(MDD2KGroups groups)
+        {
+            int top = groups.TopGroupNumber;
+            for (int level = 1; level <= top; level++)
+                groups.Confirm(level, 0);
+            var seen = new HashSet<string> { string.Join(".", new int[top + 1]) };
+            var queue = new Queue<int[]>(new[] { new int[top + 1] });
+            while (queue.Count > 0)
+            {
+                int[] state = queue.Dequeue();
+                foreach (Abstract2KEvent e in groups.Events)
+                    foreach (int[] next in Successors(e.Root, top, state))
+                    {
+                        for (int level = 1; level <= top; level++)
+                            if (!groups.GetMDD2KGroup(level).GloballyReachableStates.Contains(next[level]))
+                                groups.Confirm(level, next[level]);
+                        if (seen.Add(string.Join(".", next)))
+                            queue.Enqueue(next);
+                    }
+            }
+            return seen.Count;
+        }
+
+        private static IEnumerable<int[]> Successors(MDD2KNode node, int level, int[] state)
+        {
+            if (level == 0)
+            {
+                if (!node.IsZeroNode)
+                    yield return (int[])state.Clone();
+                yield break;
+            }
+            foreach (int to in node.GetPossibleToStates(level, state[level]).ToList())
+                foreach (int[] next in Successors(node.GetChildren(level, state[level], to), level - 1, state))
+                {
+                    next[level] = to;
+                    yield return next;
+                }
+        }
+
+        /// <summary>The relation's steps, "from>to" per level from the given one down.</summary>
+        private static string[] Steps(MDD2KNode node, int level)
+        {
+            if (level == 0)
+                return node.IsZeroNode ? new string[0] : new[] { "" };
+            return node.GetAllPossibleTransitions(level)
+                .SelectMany(p => Steps(node.GetChildren(level, p.I, p.J), level - 1).Select(s => (p.I + ">" + p.J + " " + s).Trim()))
+                .OrderBy(s => s).ToArray();
+        }
+    }
+}
