@@ -39,10 +39,5 @@ namespace MDDAnalysisComponent.Garvevex.Events
                 SetRoot(mdd2K.IntersectNodeLocal(root, GuardEventGroup.Root));
             }
         }
-
-        public override string ToString()
-        {
-            return colouredTransition.Name;
-        }
     }
 }

@@ -23,10 +23,5 @@ namespace MDDAnalysisComponent.Garvevex.Events
         {
             base.AddEventGroup(eventGroup);
         }
-
-        public override string ToString()
-        {
-            return transition.Name;
-        }
     }
 }
