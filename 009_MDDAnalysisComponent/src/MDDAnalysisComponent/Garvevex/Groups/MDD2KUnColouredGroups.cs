@@ -317,12 +317,20 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                     foreach (int[] r2 in rows.Where(r => r[j] < 0))
                     {
                         int a = -r2[j], b = r1[j];
-                        next.Add(r1.Select((x, k) => a * x + b * r2[k]).ToArray());
+                        int[] row = r1.Select((x, k) => a * x + b * r2[k]).ToArray();
+                        // Divided by the common divisor, so the entries stay small.
+                        int gcd = row.Aggregate(0, (g, x) => Gcd(g, Math.Abs(x)));
+                        next.Add(row.Select(x => x / gcd).ToArray());
                     }
                 }
                 rows = next;
             }
             return rows.Select(r => r.Skip(m).ToArray()).ToList();
+        }
+
+        private static int Gcd(int a, int b)
+        {
+            return b == 0 ? a : Gcd(b, a % b);
         }
 
         /// <summary>
