@@ -19,7 +19,7 @@ namespace Tests
         // two places per level, so enter1 (wait1, cs1 | m) skips level 3 as identity.
         [Theory]
         [InlineData("ring.pnml", LevelDecompositionMode.Every1, 6)]
-        [InlineData("mutex.pnml", LevelDecompositionMode.Every2, 8)]
+        [InlineData("mutex-wait.pnml", LevelDecompositionMode.Every2, 8)]
         public void KroneckerSaturationCountsTheReachableStates(string file, LevelDecompositionMode mode, long states)
         {
             PetriNet net = TestHost.Net("testdata", "mdd", file);
