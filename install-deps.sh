@@ -5,6 +5,7 @@ need=()
 command -v mono >/dev/null 2>&1 || need+=(mono-devel)
 command -v xvfb-run >/dev/null 2>&1 || need+=(xvfb xauth)
 command -v dot >/dev/null 2>&1 || need+=(graphviz)
+command -v xdg-open >/dev/null 2>&1 || need+=(xdg-utils)
 [ -e /usr/lib/lp_solve/liblpsolve55.so ] || need+=(lp-solve)
 command -v gcc >/dev/null 2>&1 || need+=(gcc)
 if [ ${#need[@]} -gt 0 ]; then

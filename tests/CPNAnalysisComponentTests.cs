@@ -59,6 +59,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ReachabilityGraph_EqualMarkingsReachedInOtherOrderAreOneNode()
+        {
+            object rg = ReachabilityGraph(TestHost.Net("testdata", "tools", "colouredreturn.pnml"));
+            Assert.Equal(7, Get<int>(rg, "NodeCount"));
+            string file = Path.GetTempFileName();
+            rg.GetType().GetMethod("SaveReachabilityGraph").Invoke(rg, new object[] { file });
+            Assert.Equal(8, File.ReadAllLines(file).Count(l => l.Contains(" -> ")));
+            File.Delete(file);
+        }
+
+        [Fact]
         public void Unfolding_CurrentNetBecomesPlaceTransitionNet()
         {
             using (FormMain main = new FormMain())

@@ -66,6 +66,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Analyze_CoarseTransitionWithLinksIsConnected()
+        {
+            Diagnostics diagnostics = new Diagnostics();
+            diagnostics.Analyze(TestHost.Net("testdata", "export", "rules.pnml"), null);
+            DiagnosticsForm form = Form(diagnostics);
+            try
+            {
+                Assert.Contains("-> CoarseTransition sub [ct1]", Text(form));
+                Assert.DoesNotContain("has no edges", Text(form));
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
         public void ClosedWindowIsShownAgainWithTheNextNet()
         {
             Diagnostics diagnostics = new Diagnostics();

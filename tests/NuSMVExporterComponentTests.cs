@@ -31,6 +31,7 @@ namespace Tests
             string text = SaveToNuSMV(TestHost.Net("testdata", "export", "rules.pnml"));
             Assert.Single(Regex.Matches(text, @"next\(p1\)=p1"));
             Assert.Contains("(p1>=1)) & (next(p1) = (p1 - 1))", text);
+            Assert.Contains("(p3<1)", text);
         }
     }
 }

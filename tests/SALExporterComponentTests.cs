@@ -18,5 +18,15 @@ namespace Tests
                 File.ReadAllText(file).Replace("\r\n", "\n"));
             File.Delete(file);
         }
+
+        [Fact]
+        public void SaveToSAL_InhibitorGuardBlocksAtWeight()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "rules.sal");
+            typeof(SALExporter).GetMethod("SaveToSAL", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new SALExporter(), new object[] { file, TestHost.Net("testdata", "export", "rules.pnml") });
+            Assert.Contains("p3<1", File.ReadAllText(file));
+            File.Delete(file);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using PetriNetBase;
@@ -215,7 +216,8 @@ namespace DebugComponent
 
         private static void CheckConnected(Node n, List<string> problems)
         {
-            if (n.InputEdges.Count == 0 && n.OutputEdges.Count == 0 && !(n is ReferencePlace))
+            if (n.InputEdges.Count == 0 && n.OutputEdges.Count == 0 && !(n is ReferencePlace)
+                && !n.ContainingNet.Elements.OfType<VisualEdge>().Any(e => e.CoarseTransitionEnd == n))
                 problems.Add(Describe(n) + " has no edges");
         }
 

@@ -142,7 +142,7 @@ namespace NuSMVExporterComponent
                 {
                     // An inhibitor arc only gates firing; it never enters the token change, so the
                     // place keeps its count unless another arc touches it.
-                    enable += "(" + p.Name + "<=" + e.Weight + ")";
+                    enable += "(" + p.Name + "<" + e.Weight + ")";
                 }
             }            
 

@@ -130,7 +130,7 @@ namespace SALExporterComponent
                 else
                 {
                     // An inhibitor edge only guards the firing and changes no token count.
-                    condition += p.Name + "<=" + edge.Weight;
+                    condition += p.Name + "<" + edge.Weight;
                 }
             }
 

@@ -66,7 +66,7 @@ namespace PetriTool
             items.Add(new ToolStripMenuItem(parts[parts.Length - 1], null, (s, e) => RunGuarded(handler, s, e)));
         }
 
-        private void RunGuarded(EventHandler handler, object sender, EventArgs e)
+        internal void RunGuarded(EventHandler handler, object sender, EventArgs e)
         {
             try
             {

@@ -31,7 +31,7 @@ namespace PetriTool
             // The command-line net is loaded before the plug-ins are created: plugin:* modes use
             // it inside Initialize.
             if (netPath != null)
-                main.OpenFile(netPath);
+                main.RunGuarded((s, e) => main.OpenFile(netPath), null, EventArgs.Empty);
             main.LoadPlugins(new PDNAppDescriptor(main, arguments, parameters));
             Application.Run(main);
         }

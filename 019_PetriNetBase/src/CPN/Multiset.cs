@@ -276,7 +276,7 @@ namespace PetriNetBase.CPN
             int ret = 1;
             foreach (var pair in set)
             {
-                ret *= pair.Key.GetHashCode();
+                ret += pair.Key.GetHashCode();
                 ret += 31;
             }
             return ret;
