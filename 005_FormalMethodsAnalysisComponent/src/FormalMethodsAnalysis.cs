@@ -31,7 +31,7 @@ namespace FormalMethodsAnalysisComponent
                 if (appDescriptor.CurrentPetriNet == null)
                     return null;
                 MDDAnalysis mddAnalysis = new MDDAnalysis();
-                analysisResult = mddAnalysis.MDDKMSSAnalyze(appDescriptor.CurrentPetriNet, LevelDecompositionMode.Maximal);
+                analysisResult = mddAnalysis.MDDKMSSAnalyze(appDescriptor.CurrentPetriNet, LevelDecompositionMode.Every1);
 
                 return analysisResult;
             }

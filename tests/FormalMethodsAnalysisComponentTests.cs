@@ -1,0 +1,93 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using FormalMethodsAnalysisComponent;
+using MDDAnalysisComponent;
+using PetriTool;
+using Xunit;
+
+namespace Tests
+{
+    public class FormalMethodsAnalysisComponentTests
+    {
+        /// <summary>The plug-in's window on a net of testdata/formal, as its menu item opens it.</summary>
+        private static FormNetProperties Form(FormMain main, string file)
+        {
+            PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", file));
+            return new FormNetProperties(descriptor.CurrentPetriNet, descriptor, new FormalMethodsAnalysis(descriptor));
+        }
+
+        private static object Call(FormNetProperties form, string method, params object[] args)
+        {
+            return typeof(FormNetProperties).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+        }
+
+        /// <summary>The shown values: pureness, subclass, boundedness, deadlock freedom, reversibility, persistency, B-fairness, states.</summary>
+        private static string[] Properties(FormMain main, string file)
+        {
+            FormNetProperties form = Form(main, file);
+            // what the window does when it is shown
+            Call(form, "CalculateDynamicProperties");
+            return new[] { "tflPure", "lblSubclassValue", "tflBounded", "tflDeadlockFree", "tflReversible", "tflPersistent", "tflBFair", "lblNumberOfStatesValue" }
+                .Select(name => ((Label)typeof(FormNetProperties).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text).ToArray();
+        }
+
+        [Fact]
+        public void Properties_BoundedLiveNet()
+        {
+            using (FormMain main = new FormMain())
+                Assert.Equal(new[] { "tiszta", "jelölt gráf és állapotgép", "biztonságos (1-korlátos)", "holtpontmentes", "megfordítható", "perzisztens", "B-fair", "2" },
+                    Properties(main, "cycle.pnml"));
+        }
+
+        [Fact]
+        public void Properties_UnboundedPlaceAndDeadlock()
+        {
+            using (FormMain main = new FormMain())
+                Assert.Equal(new[] { "nem tiszta", "szabad választású háló", "nem korlátos", "holtpont van", "ismeretlen", "ismeretlen", "ismeretlen", "végtelen" },
+                    Properties(main, "generator.pnml"));
+        }
+
+        [Fact]
+        public void Properties_BoundedNetWithConflictAndLoop()
+        {
+            using (FormMain main = new FormMain())
+                Assert.Equal(new[] { "nem tiszta", "állapotgép", "2-korlátos", "holtpont van", "nem megfordítható", "nem perzisztens", "nem B-fair", "6" },
+                    Properties(main, "choice.pnml"));
+        }
+
+        [Fact]
+        public void SaveGraphs_ReachabilityAndCoverability()
+        {
+            string file = Path.GetTempFileName();
+            using (FormMain main = new FormMain())
+            {
+                Call(Form(main, "cycle.pnml"), "SaveReachabilityGraph", file);
+                string[] lines = File.ReadAllLines(file);
+                Assert.Contains("label=\"Format: (p1, p2)\"", lines);
+                Assert.Single(lines, l => l.EndsWith("[ label = \"(1,0)\"];"));
+                Assert.Single(lines, l => l.EndsWith("[ label = \"(0,1)\"];"));
+                Assert.Equal(2, lines.Count(l => l.Contains(" -> ")));
+
+                Call(Form(main, "generator.pnml"), "SaveCoverabilityGraph", file);
+                Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("[ label = \"(1,ω,0)\"];"));
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void AnalysisResult_ReachableAndUnreachableState()
+        {
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", "cycle.pnml"));
+                MDDKMAnalysisResult result = (MDDKMAnalysisResult)typeof(FormalMethodsAnalysis)
+                    .GetProperty("AnalysisResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new FormalMethodsAnalysis(descriptor));
+                // what the state link asks for the entered state
+                Assert.True(result.ModelCheck("EF(p1=0 & p2=1)"));
+                Assert.False(result.ModelCheck("EF(p1=1 & p2=1)"));
+            }
+        }
+    }
+}
