@@ -332,7 +332,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 {
                     current = mdd.NewNode(level);
                     MDD2KColouredTimedGroups Tgroup = (MDD2KColouredTimedGroups)this.TimedGroups;
-                    int contVariableLevel = Tgroup.reverseVariableMap[level * 2];
+                    var contVariableLevel = Tgroup.reverseVariableMap[level * 2];
 
                     current[this.TimedGroups.InfiniteMap[level]] = terminalONE;
                     current = mdd.CheckInKill(current.LevelNumber, current);

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using PetriNetBase;
+using PetriNetBase.CPN;
+using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
+using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
+using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
+using MDDAnalysisComponent.Garvevex.OperationData;
+
+namespace MDDAnalysisComponent.Garvevex.Events
+{
+    /// <summary>
+    /// Event of a coloured transition in timed reachability. Next to the relation it keeps, in the
+    /// timed diagram (TimedReachabilityData.tmdd), the markings where it is enabled (EnableRoot:
+    /// the intersection of its event groups' and its guard's enable diagrams) and where it is not
+    /// (DisableRoot).
+    /// </summary>
+    public class Coloured2KTimedEvent : Coloured2KEvent, ITimedEvent
+    {
+        private HashSet<int> affectedVariableLevels = new HashSet<int>();
+
+        private MDDNode enableRoot;
+
+        public Coloured2KTimedEvent(ColouredTransition transition)
+            : base(transition)
+        {
+        }
+
+        /// <summary>
+        /// The levels of the transition's variables.
+        /// </summary>
+        public HashSet<int> AffectedVariableLevels
+        {
+            get { return affectedVariableLevels; }
+        }
+
+        public override bool isTimed
+        {
+            get { return ColouredTransition.IsTimed; }
+        }
+
+        public bool IsTimed
+        {
+            get { return isTimed; }
+        }
+
+        public Distribution Distribution
+        {
+            get { return ColouredTransition.Distrib; }
+        }
+
+        public MDDNode EnableRoot
+        {
+            get { return enableRoot; }
+        }
+
+        /// <summary>
+        /// The markings (over the state levels) where the event is not enabled.
+        /// </summary>
+        public MDDNode DisableRoot
+        {
+            get { return TimedReachabilityData.tmdd.Inverse(enableRoot); }
+        }
+
+        /// <summary>
+        /// Rebuilds the relation and the enable diagram. A group that has found no enabling state
+        /// yet leaves the event disabled everywhere.
+        /// </summary>
+        public override void Build(MDD2K mdd2K)
+        {
+            base.Build(mdd2K);
+
+            TMDD tmdd = TimedReachabilityData.tmdd;
+            MDDNode enabled = tmdd.LevelsDescriptor.TerminalONE;
+            List<AbstractEventGroup> eventGroups = new List<AbstractEventGroup>(EventGroups);
+            if (GuardEventGroup != null)
+            {
+                eventGroups.Add(GuardEventGroup);
+            }
+            foreach (ColouredTimedEventGroup eventGroup in eventGroups)
+            {
+                if (eventGroup.EnableRoot == null)
+                {
+                    enabled = tmdd.LevelsDescriptor.TerminalZERO;
+                    break;
+                }
+                enabled = tmdd.IntersectNodeLocal(enabled, eventGroup.EnableRoot);
+            }
+            enableRoot = enabled;
+        }
+
+        /// <summary>
+        /// Builds the event and then keeps only the firings from markings outside prevdiagram (where
+        /// an event of priority is enabled).
+        /// </summary>
+        public void BuildWithPriority(MDDNode prevdiagram, MDD2K mdd2K)
+        {
+            Build(mdd2K);
+            if (root != null)
+            {
+                MDDNode allowed = TimedReachabilityData.tmdd.Inverse(prevdiagram);
+                SetRoot(mdd2K.IntersectNodeLocal(root, mdd2K.ConvertFromMDD(allowed, new Dictionary<MDDNode, MDD2KNode>())));
+            }
+        }
+    }
+}
