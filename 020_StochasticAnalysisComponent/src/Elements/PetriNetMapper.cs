@@ -26,7 +26,7 @@ namespace StochasticAnalysisComponent.Elements
             foreach (var transition in petriNet.GetTransitions())
             {
                 // Only the copy is read here; the transition's own distribution is left untouched.
-                var distribution = transition.Distrib.Copy();
+                var distribution = transition.Distrib?.Copy();
 
                 if (distribution == null ||  distribution.Type != PetriNetBase.Distribution.DistributionType.Exponential)
                 {
