@@ -171,8 +171,8 @@ namespace StochasticAnalysisComponent.Windows
                     AlgorithmType = AlgorithmType.BiCgStab;
                     break;
             }
-            DialogResult = DialogResult.OK;
             apiClose = true;
+            DialogResult = DialogResult.OK;
             Close();
         }
 

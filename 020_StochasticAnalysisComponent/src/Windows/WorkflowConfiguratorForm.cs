@@ -1063,8 +1063,8 @@ namespace StochasticAnalysisComponent.Windows
             // The caller always receives the saved baseline, never unsaved list changes.
             Configurations = originalConfigurations;
             SelectedConfiguration = config;
-            DialogResult = DialogResult.OK;
             apiClose = true;
+            DialogResult = DialogResult.OK;
             Close();
         }
 
