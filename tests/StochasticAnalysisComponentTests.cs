@@ -28,7 +28,7 @@ namespace Tests
         // Failure/repair net: up --fail (0.5)--> down --repair (2)--> up.
         private static PetriNet Repair()
         {
-            return TestHost.Net("testdata", "stoch", "repair.pnml");
+            return TestHost.Net("nets", "repair.pnml");
         }
 
         /// <summary>Runs a workflow as RunnerForm does and reads the number logged after the label.</summary>
