@@ -21,6 +21,8 @@ using MDDAnalysisComponent.Garvevex.Events;
 using System.Diagnostics;
 using SaturationEntries = MDDAnalysisComponent.Tracer.Entries.Saturation;
 using LtlEntries = MDDAnalysisComponent.Tracer.Entries.Ltl;
+using Transition = LtlChecker.Automata.Transition;
+using Node = LtlChecker.Expressions.Node;
 
 
 

@@ -14,6 +14,8 @@ using LtlChecker.Automata;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation;
 using MDDAnalysisComponent.Garvevex.OperationData.Factory;
 using LtlChecker.Expressions;
+using Transition = LtlChecker.Automata.Transition;
+using Node = LtlChecker.Expressions.Node;
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 {

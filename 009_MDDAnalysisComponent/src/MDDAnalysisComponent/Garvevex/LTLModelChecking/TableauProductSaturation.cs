@@ -19,6 +19,8 @@ using MDDAnalysisComponent.Tracer.Entries.Ltl;
 using MDDAnalysisComponent.Tracer.Entries.Saturation;
 using MDDAnalysisComponent.Garvevex.OperationData.Factory;
 using PetriNetBase;
+using Transition = LtlChecker.Automata.Transition;
+using Node = LtlChecker.Expressions.Node;
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 {

@@ -294,7 +294,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                     {
                         continue;
                     }
-                    EDDContainer cNative = node.ContainerNative;
+                    EDDLevelNodeContainer cNative = node.ContainerNative;
                     // Checked-in nodes are shared through the unique table and must not be
                     // modified, so a local clone is saturated instead.
                     EDDNode safeNode = node.CloneLocal();

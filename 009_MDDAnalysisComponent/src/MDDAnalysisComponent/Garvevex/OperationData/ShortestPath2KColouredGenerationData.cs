@@ -4,7 +4,9 @@ using System.Linq;
 using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using System.Windows.Forms;
+using PetriNetBase.CPN;
 using MDDAnalysisComponent.Garvevex.Events;
+using MDDAnalysisComponent.Garvevex.Group;
 using PetriNetBase.CPN.Binding;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.OperationData.ShortestPath;
@@ -74,7 +76,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                     // distance, so every reachable state gets its shortest distance.
                     ssg.Bound = int.MaxValue;
                     ssg.LevelDecompositionMode = LevelDecompositionMode.Unknown;
-                    ssg.Run(stepByStep: false);
+                    ssg.Run(clearSSRoot: false);
                     this.stateSpaceEDD = ssg.StateSpaceEDD;
 
                     Console.WriteLine("A korlátos állapottérfelderítés megtörtént.");

@@ -6,6 +6,7 @@ using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using System.Windows.Forms;
 using MDDAnalysisComponent.Garvevex.Events;
+using MDDAnalysisComponent.Garvevex.Group;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.Garvevex.Groups;
