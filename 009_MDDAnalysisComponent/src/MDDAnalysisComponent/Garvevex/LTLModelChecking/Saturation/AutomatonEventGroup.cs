@@ -25,13 +25,13 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation
         private static MDD2KNode AutomatonToTransitionMDD(MDD2K mdd2K, LtlChecker.Automata.Automaton automaton)
         {
             MDD2KNode res = null;
-            // A single level-2 node is reused for every state. Each iteration adds that state's
-            // edge, and the node is checked in again afterwards.
-            MDD2KNode cutNodeI = mdd2K.GetContainerNative(2).NewNode(),
-                      mapNodeI;
+            // Each state gets its own level-2 node (a checked-in node takes no new edge), and the
+            // per-state nodes are unioned.
+            MDD2KNode cutNodeI, mapNodeI;
 
             foreach (LtlChecker.Automata.State s in automaton.States)
             {
+                cutNodeI = mdd2K.GetContainerNative(2).NewNode();
                 mapNodeI = mdd2K.GetContainerNative(1).NewNode();
 
                 foreach (LtlChecker.Automata.Transition t in s.Outgoing)

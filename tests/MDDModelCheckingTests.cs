@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using LtlChecker.Automata;
+using LtlChecker.Expressions;
+using MDDAnalysisComponent;
+using MDDAnalysisComponent.Garvevex.LTLModelChecking;
+using MDDAnalysisComponent.Garvevex.OperationData;
+using PetriNetBase;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 009's CTL model checkers on the state space of small nets (Kronecker saturation with
+    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking) and the LTL
+    /// product saturation.
+    /// </summary>
+    public class MDDModelCheckingTests
+    {
+        // cycle.pnml: one token going round p1 -> t1 -> p2 -> t2 -> p1, starting on p1.
+        private static readonly Tuple<string, bool>[] CycleFormulas =
+        {
+            Tuple.Create("EF(p2 = 1)", true),
+            Tuple.Create("EF(p1 = 1 & p2 = 1)", false),
+            Tuple.Create("AG(p1 = 1 | p2 = 1)", true),
+            Tuple.Create("AG(p1 = 1)", false),
+            Tuple.Create("EU(p1 = 1 u p2 = 1)", true),
+            Tuple.Create("EU(p2 = 1 u p1 = 0)", false),
+            Tuple.Create("!EF(p1 = 2)", true),
+        };
+
+        [Fact]
+        public void CtlFormulasGetTheirVerdictsOnTheKroneckerStateSpace()
+        {
+            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "adjacency", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.Run();
+            foreach (var f in CycleFormulas)
+                Assert.True(f.Item2 == ssg.RunModelChecking(f.Item1), f.Item1);
+        }
+
+        [Fact]
+        public void CtlFormulasGetTheirVerdictsByConstrainedSaturation()
+        {
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "adjacency", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.Run();
+            foreach (var f in CycleFormulas)
+                Assert.True(f.Item2 == ssg.RunConstrainedModelChecking(f.Item1), f.Item1);
+        }
+
+        [Fact]
+        public void ColouredPropositionsCountOneColourOrAllTokens()
+        {
+            // coloured.pnml: p1 holds [1] and [2]; t1 (guard x>1) moves only [2] to p2.
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("nets", "coloured.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.Run();
+            Assert.True(ssg.RunConstrainedModelChecking("EF(p2:[2] = 1)"));
+            Assert.False(ssg.RunConstrainedModelChecking("EF(p2:[1] = 1)"));
+            Assert.True(ssg.RunConstrainedModelChecking("AG(p1:[1] = 1)"));
+            Assert.True(ssg.RunConstrainedModelChecking("EF(p1 = 1)"));
+            Assert.False(ssg.RunConstrainedModelChecking("EF(p1 = 0)"));
+        }
+
+        [Fact]
+        public void LtlPropertyHoldsOnTheCycleAndFailsWhereTheTokenStops()
+        {
+            // Validity of "G F p1=1": the negation must have no accepting run in the product.
+            Assert.True(LtlValid("adjacency", "cycle.pnml", "G F \"p1=1\""));
+            Assert.False(LtlValid("mdd", "stop.pnml", "G F \"p1=1\""));
+        }
+
+        private static bool LtlValid(string folder, string net, string formula)
+        {
+            var e = new Expression("!(" + formula + ")");
+            var automaton = new Automaton(e.ToNegatedNormalForm()).ToOrdinaryAutomaton();
+            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", folder, net), automaton) { K = 1, LevelDecompositionMode = LevelDecompositionMode.Every1 };
+            productSat.Run();
+            return productSat.VerificationPassed;
+        }
+    }
+}
