@@ -206,8 +206,10 @@ namespace PDN.Analysis.Engine
                 double weight = Math.Exp(-lt + k * Math.Log(lt) - SpecialFunctions.GammaLn(k + 1));
                 cumulative += weight;
                 result += pi * weight;
-                integral += pi * ((1 - cumulative) / lambda);
-                if (k > lt && 1 - cumulative <= settings.Tolerance) break;
+                integral += pi * (Math.Max(1 - cumulative, 0) / lambda);
+                // Past the mode the weights only shrink; stop when the tail is within the
+                // tolerance or the terms no longer change the sum.
+                if (k > lt && (1 - cumulative <= settings.Tolerance || weight < 1e-17 * cumulative)) break;
                 pi = pi + q.TransposeThisAndMultiply(pi) / lambda;
             }
             probabilities = result.ToArray();
