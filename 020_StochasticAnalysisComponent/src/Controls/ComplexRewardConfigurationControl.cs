@@ -39,14 +39,14 @@ namespace StochasticAnalysisComponent.Controls
         public ComplexRewardConfigurationControl()
         {
             lbRewards = new ListBox { Location = new Point(8, 8), Size = new Size(200, 300), IntegralHeight = false };
-            var btnAdd = new Button { Text = "Add", Location = new Point(8, 315) };
-            btnRemove = new Button { Text = "Remove", Location = new Point(90, 315) };
-            tbName = new TextBox { Location = new Point(300, 8), Width = 260 };
-            btnSetName = new Button { Text = "Set Name", Location = new Point(570, 7) };
-            tbExpression = new TextBox { Location = new Point(300, 40), Width = 345 };
-            cbInsert = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(300, 72), Width = 260 };
-            btnInsert = new Button { Text = "Insert", Location = new Point(570, 71) };
-            btnApply = new Button { Text = "Apply", Location = new Point(570, 103) };
+            var btnAdd = new Button { Name = "btnAddComplexReward", Text = "Add", Location = new Point(8, 315) };
+            btnRemove = new Button { Name = "btnRemoveComplexReward", Text = "Remove", Location = new Point(90, 315) };
+            tbName = new TextBox { Name = "tbComplexRewardName", Location = new Point(300, 8), Width = 260 };
+            btnSetName = new Button { Name = "btnSetComplexRewardName", Text = "Set Name", Location = new Point(570, 7) };
+            tbExpression = new TextBox { Name = "tbComplexRewardExpression", Location = new Point(300, 40), Width = 345 };
+            cbInsert = new ComboBox { Name = "cbComplexRewardInsert", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(300, 72), Width = 260 };
+            btnInsert = new Button { Name = "btnInsertComplexReward", Text = "Insert", Location = new Point(570, 71) };
+            btnApply = new Button { Name = "btnApplyComplexReward", Text = "Apply", Location = new Point(570, 103) };
             lblError = new Label { ForeColor = Color.Red, Location = new Point(218, 140), Size = new Size(430, 40) };
 
             lbRewards.SelectedIndexChanged += (s, e) => ShowCurrent();

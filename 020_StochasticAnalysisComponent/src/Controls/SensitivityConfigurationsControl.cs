@@ -31,15 +31,15 @@ namespace StochasticAnalysisComponent.Controls
         public SensitivityConfigurationsControl()
         {
             lbConfigurations = new ListBox { Location = new Point(8, 8), Size = new Size(200, 300), IntegralHeight = false };
-            var btnAdd = new Button { Text = "Add", Location = new Point(8, 315) };
-            btnDelete = new Button { Text = "Delete", Location = new Point(90, 315) };
-            tbName = new TextBox { Location = new Point(270, 8), Width = 280 };
-            btnSetName = new Button { Text = "Set Name", Location = new Point(560, 7) };
-            gridValues = new DataGridView { Location = new Point(218, 40), Size = new Size(417, 200), AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
+            var btnAdd = new Button { Name = "btnAddConfiguration", Text = "Add", Location = new Point(8, 315) };
+            btnDelete = new Button { Name = "btnDeleteConfiguration", Text = "Delete", Location = new Point(90, 315) };
+            tbName = new TextBox { Name = "tbConfigurationName", Location = new Point(270, 8), Width = 280 };
+            btnSetName = new Button { Name = "btnSetConfigurationName", Text = "Set Name", Location = new Point(560, 7) };
+            gridValues = new DataGridView { Name = "gridValues", Location = new Point(218, 40), Size = new Size(417, 200), AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
             gridValues.Columns.Add("Parameter", "Parameter");
             gridValues.Columns.Add("Value", "Value");
             gridValues.Columns[0].ReadOnly = true;
-            btnUse = new Button { Text = "Use", Location = new Point(560, 250) };
+            btnUse = new Button { Name = "btnUseConfiguration", Text = "Use", Location = new Point(560, 250) };
             lblCurrent = new Label { Location = new Point(218, 255), Size = new Size(330, 20) };
             lblError = new Label { ForeColor = Color.Red, Location = new Point(218, 280), Size = new Size(417, 40) };
 

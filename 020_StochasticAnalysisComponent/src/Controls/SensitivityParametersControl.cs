@@ -30,12 +30,12 @@ namespace StochasticAnalysisComponent.Controls
         public SensitivityParametersControl()
         {
             lbParameters = new ListBox { Location = new Point(8, 8), Size = new Size(200, 300), IntegralHeight = false };
-            var btnAdd = new Button { Text = "Add", Location = new Point(8, 315) };
-            btnDelete = new Button { Text = "Delete", Location = new Point(90, 315) };
-            tbName = new TextBox { Location = new Point(310, 8), Width = 250 };
-            tbDescription = new TextBox { Location = new Point(310, 40), Width = 250 };
-            tbDefault = new TextBox { Location = new Point(310, 72), Width = 250 };
-            btnApply = new Button { Text = "Apply", Location = new Point(485, 104) };
+            var btnAdd = new Button { Name = "btnAddParameter", Text = "Add", Location = new Point(8, 315) };
+            btnDelete = new Button { Name = "btnDeleteParameter", Text = "Delete", Location = new Point(90, 315) };
+            tbName = new TextBox { Name = "tbParameterName", Location = new Point(310, 8), Width = 250 };
+            tbDescription = new TextBox { Name = "tbParameterDescription", Location = new Point(310, 40), Width = 250 };
+            tbDefault = new TextBox { Name = "tbParameterDefault", Location = new Point(310, 72), Width = 250 };
+            btnApply = new Button { Name = "btnApplyParameter", Text = "Apply", Location = new Point(485, 104) };
             lblError = new Label { ForeColor = Color.Red, Location = new Point(218, 140), Size = new Size(400, 40) };
 
             lbParameters.SelectedIndexChanged += (s, e) => ShowCurrent();
