@@ -22,7 +22,7 @@ namespace StochasticAnalysisComponent.MenuItem
         /// <summary>
         /// This is a relative path, so it is resolved against the process working directory.
         /// </summary>
-        private const string SettingsFile = @"add-in\AlgorithmConfigs.conf";
+        private const string SettingsFile = @"add-in/AlgorithmConfigs.conf";
         private readonly PDNAppDescriptor descriptor;
         private List<AnalysisConfiguration> configurations = new List<AnalysisConfiguration>();
 
