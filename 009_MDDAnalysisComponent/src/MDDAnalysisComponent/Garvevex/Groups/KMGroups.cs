@@ -16,7 +16,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
     /// terminal level), so real groups are numbered from 1 and GroupCount counts that slot too.
     /// The Kronecker matrices grow through Confirm as saturation reaches new local states.
     /// </summary>
-    public class KMGroups : IGroups
+    public class KMGroups : IGroups, IUncolouredGroups
     {
         private List<KMGroup> groups = new List<KMGroup>();
 
@@ -50,6 +50,11 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         }
 
         public IGroup GetAbstractGroup(int groupNumber)
+        {
+            return groups[groupNumber];
+        }
+
+        public IUncolouredGroup GetUncolouredGroup(int groupNumber)
         {
             return groups[groupNumber];
         }
