@@ -288,7 +288,7 @@ namespace AggregatedNetAnalysis
             this.btnCegarReachHybrid.TabIndex = 7;
             this.btnCegarReachHybrid.Text = "CEGAR-based Reachability (Hybrid strategy)";
             this.btnCegarReachHybrid.UseVisualStyleBackColor = false;
-            this.btnCegarReachHybrid.Click += new System.EventHandler(this.btnCegarReachHybrid_Click);
+            this.btnCegarReachHybrid.Enabled = false; // no Hybrid strategy (PDN_CEGAR_plugin.Hybrid.PluginForm) exists to open
             // 
             // btnCegarReachBfs
             // 
@@ -371,7 +371,7 @@ namespace AggregatedNetAnalysis
             this.ClientSize = new Size(411, 607);
             this.Controls.Add(this.tableLayoutPanel1);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.Icon = ((Icon)(resources.GetObject("$this.Icon")));
+            this.Icon = SystemIcons.Application;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "FormPNAnalysis";

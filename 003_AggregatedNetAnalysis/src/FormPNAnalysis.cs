@@ -76,22 +76,22 @@ namespace AggregatedNetAnalysis
 
         private void btnUnboundedSaturationCtlMDD2K_Click(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.SATURATION_CTL_MDD2K);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.MDDSSAnalysisWithMDD2K);
         }
 
         private void btnBoundedSaturationCtlMDD2K_Click(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BOUNDED_SATURATION_CTL_MDD2K);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.BoundedSSAnalysisWithMDD2K);
         }
 
         private void btnCompactingBoundedSaturationCtlMDD2K_Click(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.COMPACTING_BOUNDED_SATURATION_CTL_MDD2K_CONSSAT);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.CompactingBounded);
         }
 
         private void btnHybMcLTL_Click(object sender, EventArgs e)
         {
-            RunMDDAnalysis(MDDAnalysis.GUIFunctions.HYB_MC_LTL);
+            RunMDDAnalysis(MDDAnalysis.GUIFunctions.LTLSaturation);
         }
 
         private void btnInvariantAnalysis_Click(object sender, EventArgs e)
@@ -105,12 +105,6 @@ namespace AggregatedNetAnalysis
             // Opened with Show, so the handler returns at once and each click opens another
             // window.
             PDN_CEGAR_plugin.Bfs.PluginForm pform = new PDN_CEGAR_plugin.Bfs.PluginForm(appDescriptor);
-            pform.Show();
-        }
-
-        private void btnCegarReachHybrid_Click(object sender, EventArgs e)
-        {
-            PDN_CEGAR_plugin.Hybrid.PluginForm pform = new PDN_CEGAR_plugin.Hybrid.PluginForm(appDescriptor);
             pform.Show();
         }
 
