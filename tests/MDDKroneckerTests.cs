@@ -15,11 +15,11 @@ namespace Tests
     public class MDDKroneckerTests
     {
         // ring: 2 tokens over 3 places in a cycle, C(4,2) = 6 markings; one place per level.
-        // mutex: two processes idle -> wait -> cs -> idle, cs guarded by m: 3*3 - 1 (both in cs) = 8;
+        // waitmutex: two processes idle -> wait -> cs -> idle, cs guarded by m: 3*3 - 1 (both in cs) = 8;
         // two places per level, so enter1 (wait1, cs1 | m) skips level 3 as identity.
         [Theory]
         [InlineData("ring.pnml", LevelDecompositionMode.Every1, 6)]
-        [InlineData("mutex-wait.pnml", LevelDecompositionMode.Every2, 8)]
+        [InlineData("waitmutex.pnml", LevelDecompositionMode.Every2, 8)]
         public void KroneckerSaturationCountsTheReachableStates(string file, LevelDecompositionMode mode, long states)
         {
             PetriNet net = TestHost.Net("testdata", "mdd", file);
