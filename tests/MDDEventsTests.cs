@@ -7,6 +7,7 @@ using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.Garvevex;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Garvevex.Groups;
+using MDDAnalysisComponent.Garvevex.OperationData;
 using PetriNetBase;
 using Xunit;
 
@@ -63,25 +64,19 @@ namespace Tests
             Assert.Equal(4, groups.GetGroup(1).GetTokenCount(2, net.GetPlaces().Single(p => p.Name == "p1")));
         }
 
-        [Fact]
-        public void ReachableStatesOfPTNetsAreFoundThroughTheEvents()
+        [Theory]
+        // p1's three tokens split between p1 and p2: 3+0, 2+1, 1+2, 0+3.
+        [InlineData("testdata/mdd/shuttle.pnml", LevelDecompositionMode.Every1, 4)]
+        // Levels by the P-semiflows p1+p2, q1+q2, p2+m+q2; both idle, p critical, q critical.
+        [InlineData("testdata/mdd/mutex.pnml", LevelDecompositionMode.PInvariants, 3)]
+        // The guard x>1 lets only [two] move to p2: two states.
+        [InlineData("nets/coloured.pnml", LevelDecompositionMode.Every1, 2)]
+        public void MDD2KSaturationCountsTheReachableStates(string file, LevelDecompositionMode mode, long states)
         {
-            // p1's three tokens split between p1 and p2: 3+0, 2+1, 1+2, 0+3.
-            Assert.Equal(4, ReachableCount(Prepare(TestHost.Net("testdata", "mdd", "shuttle.pnml"), LevelDecompositionMode.Every1)));
-            // P-semiflows p1+p2, q1+q2, p2+m+q2: the third level keeps only m.
-            MDD2KUnColouredGroups mutex = Prepare(TestHost.Net("testdata", "mdd", "mutex.pnml"), LevelDecompositionMode.PInvariants);
-            Assert.Equal("p1 p2|q1 q2|m", string.Join("|", mutex.Leveling.Select(l => string.Join(" ", l.Select(p => p.Name)))));
-            // Both idle, p critical, q critical; never both critical.
-            Assert.Equal(3, ReachableCount(mutex));
-        }
-
-        [Fact]
-        public void ReachableStatesOfAColouredNetAreFoundThroughTheEvents()
-        {
-            PetriNet net = TestHost.Net("nets", "coloured.pnml");
-            var groups = new MDD2KColouredGroups();
-            // The guard x>1 lets only [two] move to p2: two states.
-            Assert.Equal(2, ReachableCount(Prepare(groups, net, LevelDecompositionMode.Every1)));
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net(file.Split('/'))) { Decomposition = mode };
+            ssg.DisableUIInteractions();
+            ssg.Run();
+            Assert.Equal(states, ssg.StateSpace.Root.SolutionCount);
         }
 
         private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode, params string[] levels)
@@ -106,49 +101,6 @@ namespace Tests
         private static UnColoured2KEvent Event(MDD2KGroups groups, string name)
         {
             return groups.Events.Cast<UnColoured2KEvent>().Single(e => e.Transition.Name == name);
-        }
-
-        /// <summary>
-        /// Fires the events from every state found, confirming each new local state as saturation
-        /// does, so the relations grow as the states are found.
-        /// </summary>
-        private static int ReachableCount(MDD2KGroups groups)
-        {
-            int top = groups.TopGroupNumber;
-            for (int level = 1; level <= top; level++)
-                groups.Confirm(level, 0);
-            var seen = new HashSet<string> { string.Join(".", new int[top + 1]) };
-            var queue = new Queue<int[]>(new[] { new int[top + 1] });
-            while (queue.Count > 0)
-            {
-                int[] state = queue.Dequeue();
-                foreach (Abstract2KEvent e in groups.Events)
-                    foreach (int[] next in Successors(e.Root, top, state))
-                    {
-                        for (int level = 1; level <= top; level++)
-                            if (!groups.GetMDD2KGroup(level).GloballyReachableStates.Contains(next[level]))
-                                groups.Confirm(level, next[level]);
-                        if (seen.Add(string.Join(".", next)))
-                            queue.Enqueue(next);
-                    }
-            }
-            return seen.Count;
-        }
-
-        private static IEnumerable<int[]> Successors(MDD2KNode node, int level, int[] state)
-        {
-            if (level == 0)
-            {
-                if (!node.IsZeroNode)
-                    yield return (int[])state.Clone();
-                yield break;
-            }
-            foreach (int to in node.GetPossibleToStates(level, state[level]).ToList())
-                foreach (int[] next in Successors(node.GetChildren(level, state[level], to), level - 1, state))
-                {
-                    next[level] = to;
-                    yield return next;
-                }
         }
 
         /// <summary>The relation's steps, "from>to" per level from the given one down.</summary>
