@@ -40,5 +40,16 @@ namespace Tests
         {
             Assert.Throws<ArgumentException>(() => Load("[[\"p1\",\"nosuch\"]]"));
         }
+
+        [Fact]
+        public void CtlEditorUpperCasesTemporalOperator()
+        {
+            // what the full CTL link of 005 hands to the model checker; a replaced operator raises TextChanged again
+            using (CTLExpressionEditor editor = new CTLExpressionEditor())
+            {
+                editor.Expression = "ef(p1=1 & AG(p2=0))";
+                Assert.Equal("EF(p1=1 & AG(p2=0))", editor.Expression);
+            }
+        }
     }
 }

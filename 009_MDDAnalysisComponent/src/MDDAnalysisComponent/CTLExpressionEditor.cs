@@ -208,7 +208,9 @@ namespace MDDAnalysisComponent
                             if (temporalOperatorsEnabled &&  temporaryOperators.Contains(this.rtbExpression.Text.Substring(i, 2), new CaseInsensitiveEqualityComparer()))
                             {
                                 this.rtbExpression.Select(i, 2);
-                                this.rtbExpression.SelectedText = this.rtbExpression.SelectedText.ToUpper();
+                                // Replacing raises TextChanged, which colours again: only a lower-case match is replaced.
+                                if (this.rtbExpression.SelectedText != this.rtbExpression.SelectedText.ToUpper())
+                                    this.rtbExpression.SelectedText = this.rtbExpression.SelectedText.ToUpper();
                                 // Setting SelectedText leaves the caret after the inserted text,
                                 // so the range is selected again before styling.
                                 this.rtbExpression.Select(i, 2);
