@@ -89,5 +89,18 @@ namespace Tests
                 Assert.False(result.ModelCheck("EF(p1=1 & p2=1)"));
             }
         }
+
+        [Fact]
+        public void AnalysisResult_TokenBounds()
+        {
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", "choice.pnml"));
+                MDDKMAnalysisResult result = (MDDKMAnalysisResult)typeof(FormalMethodsAnalysis)
+                    .GetProperty("AnalysisResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new FormalMethodsAnalysis(descriptor));
+                // what the bounds link lists: every place once, with its largest reachable token count
+                Assert.Equal(new[] { "p1: 2", "p2: 2", "p3: 2" }, result.GetAllBounds().Select(b => b.Key.Name + ": " + b.Value).OrderBy(s => s));
+            }
+        }
     }
 }
