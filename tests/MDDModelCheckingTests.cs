@@ -68,11 +68,25 @@ namespace Tests
             Assert.False(LtlValid("mdd", "stop.pnml", "G F \"p1=1\""));
         }
 
-        private static bool LtlValid(string folder, string net, string formula)
+        [Fact]
+        public void TraceNestsEverySaturationCallUnderItsCallerUpToItsReturn()
+        {
+            var tracer = new MDDAnalysisComponent.Tracer.Tracer("LTL model checking");
+            LtlValid("adjacency", "cycle.pnml", "G F \"p1=1\"", tracer);
+            Assert.Equal(new[] { "Predicate constraint", "Initial state", "Saturate", "Saturate", "Result", "Counterexample" },
+                tracer.Root.Children.Select(c => c.Name));
+            // The top-level call: its parameters, the call on the level below, ..., its return.
+            var outer = tracer.Root.Children.ElementAt(2).Children.ToList();
+            Assert.Equal("Parameters", outer.First().Name);
+            Assert.Equal("Saturate", outer[1].Name);
+            Assert.Equal("Return", outer.Last().Name);
+        }
+
+        private static bool LtlValid(string folder, string net, string formula, MDDAnalysisComponent.Tracer.Tracer tracer = null)
         {
             var e = new Expression("!(" + formula + ")");
             var automaton = new Automaton(e.ToNegatedNormalForm()).ToOrdinaryAutomaton();
-            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", folder, net), automaton) { K = 1, LevelDecompositionMode = LevelDecompositionMode.Every1 };
+            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", folder, net), automaton) { K = 1, LevelDecompositionMode = LevelDecompositionMode.Every1, Tracer = tracer };
             productSat.Run();
             return productSat.VerificationPassed;
         }
