@@ -5,7 +5,6 @@ using LtlChecker.Expressions;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking;
 using MDDAnalysisComponent.Garvevex.OperationData;
-using PetriNetBase;
 using Xunit;
 
 namespace Tests
@@ -58,6 +57,13 @@ namespace Tests
             Assert.True(ssg.RunConstrainedModelChecking("AG(p1:[1] = 1)"));
             Assert.True(ssg.RunConstrainedModelChecking("EF(p1 = 1)"));
             Assert.False(ssg.RunConstrainedModelChecking("EF(p1 = 0)"));
+        }
+
+        [Fact]
+        public void CtlDialogGivesTheExpressionBackTrimmedWithItsOperatorsInCapitals()
+        {
+            var form = new FormCTLExpression { PetriNet = TestHost.Net("nets", "coloured.pnml"), Expression = " ef(p1 = 1) & AG(p2 = 0)\n" };
+            Assert.Equal("EF(p1 = 1) & AG(p2 = 0)", form.Expression);
         }
 
         [Fact]

@@ -208,7 +208,10 @@ namespace MDDAnalysisComponent
                             if (temporalOperatorsEnabled &&  temporaryOperators.Contains(this.rtbExpression.Text.Substring(i, 2), new CaseInsensitiveEqualityComparer()))
                             {
                                 this.rtbExpression.Select(i, 2);
-                                this.rtbExpression.SelectedText = this.rtbExpression.SelectedText.ToUpper();
+                                // Rewritten only when it changes: under Mono every SelectedText set
+                                // raises TextChanged, which calls this method again.
+                                if (this.rtbExpression.SelectedText != this.rtbExpression.SelectedText.ToUpper())
+                                    this.rtbExpression.SelectedText = this.rtbExpression.SelectedText.ToUpper();
                                 // Setting SelectedText leaves the caret after the inserted text,
                                 // so the range is selected again before styling.
                                 this.rtbExpression.Select(i, 2);
