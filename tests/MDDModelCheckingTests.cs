@@ -2,9 +2,15 @@ using System;
 using System.Linq;
 using LtlChecker.Automata;
 using LtlChecker.Expressions;
+using Expression = LtlChecker.Expressions.Expression;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.LTLModelChecking;
+using MDDAnalysisComponent.CTLExpression;
+using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.OperationData;
+using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
+using MDDAnalysisComponent.Garvevex.OperationData.ShortestPath;
+using MDDAnalysisComponent.Garvevex.OperationData.ShortestPath.R3CopTestGeneration;
 using Xunit;
 
 namespace Tests
@@ -57,6 +63,23 @@ namespace Tests
             Assert.True(ssg.RunConstrainedModelChecking("AG(p1:[1] = 1)"));
             Assert.True(ssg.RunConstrainedModelChecking("EF(p1 = 1)"));
             Assert.False(ssg.RunConstrainedModelChecking("EF(p1 = 0)"));
+        }
+
+        [Fact]
+        public void TestInputGenerationFindsAPathMeetingEveryOperandOfAnOr()
+        {
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("nets", "coloured.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.Run();
+            var groups = (MDD2KColouredGroups)ssg.MDD2KGroups;
+            var mc = new ColouredConsSatModelChecking(groups, ssg.StateSpace, ssg.PetriNet);
+            // The Or is flattened into its operands; the nested And stays one requirement.
+            var mbo = MultiBoolOperator.ConvertFromBinaryBoolOperators((BoolOperator)mc.BuildCtlExpressionTree("p2:[2] = 1 | (p1:[1] = 1 & p1:[2] = 0)"));
+            Assert.Equal(2, mbo.Operands.Count);
+            var reqs = new UnorderedTestRequirements(mbo.Operands.Select(o => (TestRequirement)new SingleTestRequirement(o)).ToList());
+            var trace = MultistatePathGeneration.GenerateTestSequence(groups, reqs);
+            // One firing of t1 with x = 2 meets both.
+            Assert.Equal("x=two", Assert.Single(trace).Binding.ToString());
+            Assert.True(reqs.IsSatisfied);
         }
 
         [Fact]

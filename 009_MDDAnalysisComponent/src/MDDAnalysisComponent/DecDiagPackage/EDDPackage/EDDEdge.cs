@@ -56,7 +56,8 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
 
 		public static EDDEdge GetInstance(EDDNode node, int label)
 		{
-			return new EDDEdge(node, label);
+			// An edge to a zero node leads to no state, whatever weight it was given.
+			return new EDDEdge(node, node != null && node.IsZeroNode ? INFINITY : label);
 		}
 
 		/// <summary>
