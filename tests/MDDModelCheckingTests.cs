@@ -53,6 +53,18 @@ namespace Tests
         }
 
         [Fact]
+        public void CompactingBoundedSaturationStopsAtTheExpectedVerdictOrWhenNoStateIsLeft()
+        {
+            Func<string, bool?> run = expr => new CompactingBoundedSaturation(new IncrementalBoundadSaturationDescriptor
+            {
+                PetriNet = TestHost.Net("testdata", "adjacency", "cycle.pnml"), Increment = 1, Expression = expr, ExpectedResult = true,
+                LevelingMethod = LevelDecompositionMode.Every1
+            }).Run();
+            Assert.True(run("EF(p2 = 1)"));
+            Assert.False(run("EF(p1 = 2)"));
+        }
+
+        [Fact]
         public void ColouredPropositionsCountOneColourOrAllTokens()
         {
             // coloured.pnml: p1 holds [1] and [2]; t1 (guard x>1) moves only [2] to p2.
