@@ -17,8 +17,9 @@ namespace Tests
 {
     /// <summary>
     /// 009's CTL model checkers on the state space of small nets (Kronecker saturation with
-    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking) and the LTL
-    /// product saturation.
+    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking, compacting
+    /// bounded saturation), R3-COP test input generation, the CTL dialog, and the LTL product
+    /// saturation with its trace.
     /// </summary>
     public class MDDModelCheckingTests
     {
