@@ -25,6 +25,7 @@ namespace MDDAnalysisComponent
             lbExpression.Location = new Point(12, 12);
 
             tbExpression = new TextBox();
+            tbExpression.Name = "tbExpression";
             tbExpression.Multiline = true;
             tbExpression.ScrollBars = ScrollBars.Vertical;
             tbExpression.Font = new Font(FontFamily.GenericMonospace, 10f);

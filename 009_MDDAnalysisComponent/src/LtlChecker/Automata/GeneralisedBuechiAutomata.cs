@@ -229,7 +229,7 @@ namespace LtlChecker.Automata
             return this._input.Name + " -> " +
                    this._output.Name +
                    " [" +
-                   "label=\"" + EdgeExpressionsToString() +
+                   "label=\"" + EdgeExpressionsToString().Replace("\"", "\\\"") +
                    "\"];" + Environment.NewLine;
         }
 
