@@ -88,14 +88,10 @@ namespace MDDAnalysisComponent
         private Job CreateJob()
         {           
             SpecificationForm format = SpecificationForm.LTL;
-            // The format becomes BA whenever FileInfo accepts the text as a path. Only text that
-            // FileInfo rejects (empty, or containing characters invalid in a path) stays LTL.
-            try
-            {
-                FileInfo file = new FileInfo(expressionTB.Text);
+            // The format becomes BA when the text names an existing file (FileInfo accepts any
+            // text as a path under Mono); other text stays LTL.
+            if (File.Exists(expressionTB.Text))
                 format = SpecificationForm.BA;
-            }
-            catch(Exception) { }
 
             Job job = new Job()
             {
@@ -165,15 +161,9 @@ namespace MDDAnalysisComponent
             }
             catch (Exception ex)
             {
-                // A parse or compile failure is tolerated when the text is accepted as a path, so
-                // a file-based specification passes. The parse error is shown only when FileInfo
-                // also rejects the text.
-                FileInfo file;
-                try
-                {
-                    file = new FileInfo(expressionTB.Text);
-                }
-                catch (Exception)
+                // A parse or compile failure is tolerated when the text names an existing file, so
+                // a file-based specification passes.
+                if (!File.Exists(expressionTB.Text))
                 {
                     MessageBox.Show("Error parsing LTL expression: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;

@@ -163,6 +163,15 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation
  	        innerGroups.CreateLevelsHeuristic2(pn);
         }
 
+        /// <summary>
+        /// The product saturations give no path: the decomposition file then sits next to the
+        /// model with a ".dcd" extension.
+        /// </summary>
+        internal override void CreateLevelsFromFile(PetriNet pn, string decompositionFilePath)
+        {
+            innerGroups.CreateLevelsFromFile(pn, decompositionFilePath ?? pn.FileName + ".dcd");
+        }
+
         public override void Confirm(int levelNumber, int state)
         {
             // Level 1 is the automaton, which has nothing to confirm; higher levels are shifted
