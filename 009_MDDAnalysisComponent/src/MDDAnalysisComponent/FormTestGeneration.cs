@@ -38,6 +38,7 @@ namespace MDDAnalysisComponent
             lbRequirements.AutoSize = true;
             lbRequirements.Location = new Point(12, 9);
             tbRequirements = new TextBox();
+            tbRequirements.Name = "tbRequirements";
             tbRequirements.Multiline = true;
             tbRequirements.ScrollBars = ScrollBars.Vertical;
             tbRequirements.Location = new Point(12, 30);
