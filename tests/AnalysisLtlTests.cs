@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using LtlChecker.Automata;
 using LtlChecker.Expressions;
 using MDDAnalysisComponent;
@@ -127,7 +129,10 @@ namespace Tests
             var mc = new ColouredConsSatModelChecking(groups, ssg.StateSpace, net);
             var requirement = new OrderedTestRequirements(new[] { "p2:[1] = 1", "p3:[2] = 1" }
                 .Select(r => (TestRequirement)new SingleTestRequirement(mc.BuildCtlExpressionTree(r))).ToList());
-            var trace = MultistatePathGeneration.GenerateTestSequence(groups, requirement);
+            IList<ColouredEventBindingPair> trace = null;
+            var worker = new Thread(() => trace = MultistatePathGeneration.GenerateTestSequence(groups, requirement)) { IsBackground = true };
+            worker.Start();
+            Assert.True(worker.Join(30000), "no test path within 30 s");
             Assert.Equal(new[] { "t1 x=one", "t1 x=two", "t2 x=two" },
                 trace.Select(s => s.ColouredEvent.ColouredTransition.Name + " " + s.Binding.VariableValueString));
         }
