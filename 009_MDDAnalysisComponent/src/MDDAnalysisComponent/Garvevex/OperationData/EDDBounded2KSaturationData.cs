@@ -508,12 +508,9 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
             // Stored without the incoming edge label so the entry is reusable for any label
             // reaching the same node.
-            // An empty image reaches no state, so its edge is infinity-labelled rather than at the
-            // distance of the source (a finite edge to the zero node made up new local states).
-            EDDEdge image = retNode.IsZeroNode ? EDDEdge.GetInstance(retNode) : EDDEdge.GetInstance(retNode, normalization);
-            fireCache[selectedLevel].Add(DisposableTuple<int, int>.GetInstance(edge.Node.Id, f.Id), image);
+            fireCache[selectedLevel].Add(DisposableTuple<int, int>.GetInstance(edge.Node.Id, f.Id), EDDEdge.GetInstance(retNode, normalization));
 
-            EDDEdge res = EDDEdge.GetInstance(retNode, EDDEdge.AddLabels(image.Label, edge.Label));
+            EDDEdge res = EDDEdge.GetInstance(retNode, EDDEdge.AddLabels(normalization, edge.Label));
             return res;
         }
 
