@@ -368,7 +368,13 @@ namespace MDDAnalysisComponent
         private void rtbExpression_TextChanged(object sender, EventArgs e)
         {
             if (enabledColorizeBrackets)
-                ColorizeOperators();   
+            {
+                // The upper-casing inside raises TextChanged again (Mono's RichTextBox does, the
+                // Windows rich edit control does not while its change is being handled).
+                enabledColorizeBrackets = false;
+                ColorizeOperators();
+                enabledColorizeBrackets = true;
+            }
         }
 
         private void rtbExpression_SelectionChanged(object sender, EventArgs e)

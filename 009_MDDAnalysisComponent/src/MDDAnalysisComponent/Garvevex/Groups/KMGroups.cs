@@ -117,7 +117,14 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                         .Select(line => line.Split(',')).ToArray());
                     break;
                 default:
-                    throw new NotSupportedException("Level decomposition " + levelDecompositionMode + " is not supported by the Kronecker groups.");
+                    // The other decompositions are made as for the MDD2K groups of a P/T net.
+                    MDD2KUnColouredGroups leveled = new MDD2KUnColouredGroups();
+                    leveled.CreateGroups(pn, levelDecompositionMode, decompositionFilePath);
+                    foreach (List<PlaceNode> level in leveled.Leveling)
+                    {
+                        CreateGroup(level.Cast<Place>().ToList());
+                    }
+                    break;
             }
         }
 

@@ -334,11 +334,12 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         }
 
         /// <summary>
-        /// Splitting places by colour has no meaning on a P/T net.
+        /// The coloured heuristic gives every (place, colour) pair a level of its own; a P/T place
+        /// has one colour, so every place gets a level of its own.
         /// </summary>
         internal override void CreateLevelsHeuristic2(PetriNet pn)
         {
-            throw new NotSupportedException();
+            CustomEveryNLevels(pn, 1);
         }
 
         #endregion
