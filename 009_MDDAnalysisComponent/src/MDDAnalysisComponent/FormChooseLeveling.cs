@@ -43,6 +43,7 @@ namespace MDDAnalysisComponent
             cbMode.SelectedIndexChanged += (s, e) => RefreshState();
 
             tbPath = new TextBox();
+            tbPath.Name = "tbPath";
             tbPath.Location = new Point(12, 44);
             tbPath.Width = 268;
             tbPath.Text = lastPath;

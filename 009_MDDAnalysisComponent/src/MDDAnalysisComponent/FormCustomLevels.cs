@@ -30,6 +30,7 @@ namespace MDDAnalysisComponent
             lbPlacesCaption.AutoSize = true;
             lbPlacesCaption.Location = new Point(12, 9);
             lbPlaces = new ListBox();
+            lbPlaces.Name = "lbPlaces";
             lbPlaces.SelectionMode = SelectionMode.MultiExtended;
             lbPlaces.Location = new Point(12, 28);
             lbPlaces.Size = new Size(180, 260);

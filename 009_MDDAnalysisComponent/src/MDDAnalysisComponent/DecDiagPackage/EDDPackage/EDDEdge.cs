@@ -54,9 +54,10 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
 			return new EDDEdge(node, INFINITY);
 		}
 
+		/// <summary>An edge to a zero node leads nowhere, so its label is infinity whatever is given.</summary>
 		public static EDDEdge GetInstance(EDDNode node, int label)
 		{
-			return new EDDEdge(node, label);
+			return new EDDEdge(node, node != null && node.IsZeroNode ? INFINITY : label);
 		}
 
 		/// <summary>

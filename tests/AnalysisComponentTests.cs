@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AnalysisComponent;
+using MDDAnalysisComponent;
+using MDDAnalysisComponent.Garvevex.OperationData;
+using PetriTool;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The saturation jobs of the "Analysis component" (004) on drain.pnml: two tokens flow
+    /// p1 -> t1 -> p2 -> t2 -> p3, 6 reachable states, deadlock when both are on p3.
+    /// </summary>
+    public class AnalysisComponentTests
+    {
+        private static readonly string Drain = TestHost.FilePath("testdata", "mdd", "drain.pnml");
+
+        [Fact]
+        public void KroneckerSaturationWithTheDefaultLevelingCountsStatesAndChecksCtl()
+        {
+            // "Smart heuristic" is the leveling dialog's first choice.
+            MDDKMAnalysisResult result = new MDDAnalysis().MDDKMSSAnalyze(TestHost.Net("testdata", "mdd", "drain.pnml"), LevelDecompositionMode.Heuristic);
+            Assert.Equal(6, result.StateCount);
+            Assert.True(result.ModelCheck("EF(p3 = 2)"));
+            Assert.False(result.ModelCheck("AG(p3 = 0)"));
+        }
+
+        [Fact]
+        public void Mdd2KSaturationWithTheDefaultLevelingCountsStatesAndChecksCtl()
+        {
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "drain.pnml")) { Decomposition = LevelDecompositionMode.Heuristic };
+            ssg.Run();
+            Assert.Equal(6, ssg.StateSpace.Root.SolutionCount);
+            Assert.True(ssg.RunConstrainedModelChecking("EF(p3 = 2)"));
+            Assert.False(ssg.RunConstrainedModelChecking("AG(p3 = 0)"));
+        }
+
+        [Fact]
+        public void LazySaturationCountsTheColouredStates()
+        {
+            // coloured.pnml: p1 holds [1] and [2]; t1 moves only [2] to p2.
+            var ssg = new MDDLazySaturationWithMDD2KData(TestHost.Net("nets", "coloured.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.Run();
+            Assert.Equal(2, ssg.StateSpace.Root.SolutionCount);
+            Assert.Throws<ArgumentException>(() => new MDDLazySaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "drain.pnml")));
+        }
+
+        [Fact]
+        public void IncrementalBoundedSaturationGrowsTheBoundUntilTheVerdict()
+        {
+            // p3 = 2 lies 4 steps away: bounds 1..3 say False, bound 4 True; p3 = 3 never holds.
+            foreach (var storage in new[] { IncrementalBoundadSaturationDescriptor.NextStateStorage.MDD2K, IncrementalBoundadSaturationDescriptor.NextStateStorage.Kronecker, IncrementalBoundadSaturationDescriptor.NextStateStorage.MDD2KContinuing })
+            {
+                Assert.Equal("True", BoundedVerdict(storage, "EF(p3 = 2)"));
+                Assert.Equal("False", BoundedVerdict(storage, "EF(p3 = 3)"));
+            }
+        }
+
+        private static string BoundedVerdict(IncrementalBoundadSaturationDescriptor.NextStateStorage storage, string expr)
+        {
+            var desc = Descriptor(expr);
+            desc.NextStateStorageType = storage;
+            desc.TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact;
+            // The run prints "result;milliseconds" as its last line.
+            string output = Output(() => new IncrementalBoundedSaturation(desc).Run());
+            return output.Trim().Split('\n').Last().Split(';')[0];
+        }
+
+        [Fact]
+        public void CompactingBoundedSaturationFindsTheVerdict()
+        {
+            Assert.True(new CompactingBoundedSaturation(Descriptor("EF(p3 = 2)")).Run());
+            Assert.False(new CompactingBoundedSaturation(Descriptor("EF(p3 = 3)")).Run());
+        }
+
+        private static IncrementalBoundadSaturationDescriptor Descriptor(string expr)
+        {
+            return new IncrementalBoundadSaturationDescriptor
+            {
+                PetriNet = TestHost.Net("testdata", "mdd", "drain.pnml"), Expression = expr, ExpectedResult = true,
+                InitialBound = 1, Increment = 1, LevelingMethod = LevelDecompositionMode.Every1,
+                NextStateStorageType = IncrementalBoundadSaturationDescriptor.NextStateStorage.MDD2K,
+            };
+        }
+
+        [Fact]
+        public void AutomatedMeasurementPrintsItsLine()
+        {
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = Descriptor(main, Drain, new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
+                    { { "leveling", "Every1" }, { "measid", "m1" }, { "method", "restarting" }, { "initbound", "1" }, { "increment", "1" }, { "expr", "EF(p3 = 2)" }, { "expectedresult", "true" } });
+                // Analysis.Initialize would end the process after it; RemoteGUIRun is what it calls.
+                string output = Output(() => new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement));
+                Assert.Contains("True;", output);
+                Assert.StartsWith("AUTOMEAS;m1;drain;restarting;1;1;Every1;EF(p3 = 2);", output.Split('\n').Single(l => l.StartsWith("AUTOMEAS;")));
+            }
+        }
+
+        [Fact]
+        public void TransformLtlWritesTheFormulaOfEveryStoredAutomaton()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "transformltl" + Guid.NewGuid());
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.Copy(TestHost.FilePath("testdata", "mdd", "response.spn"), Path.Combine(dir, "sub", "resp.spn"));
+            string old = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                using (FormMain main = new FormMain())
+                {
+                    new Analysis().Initialize(Descriptor(main, Drain, new List<string> { "plugin:TRANSFORMLTL" }, new Dictionary<string, string> { { "out", "ltl.csv" } }));
+                }
+                Assert.Equal(new[] { "Expression,Id", "'G(\"p\"=>F\"q\")',resp" }, File.ReadAllLines(Path.Combine(dir, "ltl.csv")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static PDNAppDescriptor Descriptor(FormMain main, string net, List<string> args, Dictionary<string, string> parameters)
+        {
+            TestHost.Descriptor(main, net);
+            return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { main, args, parameters });
+        }
+
+        private static string Output(Action action)
+        {
+            TextWriter old = Console.Out;
+            var sw = new StringWriter();
+            Console.SetOut(sw);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(old);
+            }
+            return sw.ToString().Replace("\r", "");
+        }
+    }
+}
