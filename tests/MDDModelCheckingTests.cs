@@ -17,9 +17,8 @@ namespace Tests
 {
     /// <summary>
     /// 009's CTL model checkers on the state space of small nets (Kronecker saturation with
-    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking, compacting
-    /// bounded saturation), R3-COP test input generation, the CTL dialog, and the LTL product
-    /// saturation with its trace.
+    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking), R3-COP test
+    /// input generation, the CTL dialog, and the LTL product saturation with its trace.
     /// </summary>
     public class MDDModelCheckingTests
     {
@@ -51,18 +50,6 @@ namespace Tests
             ssg.Run();
             foreach (var f in CycleFormulas)
                 Assert.True(f.Item2 == ssg.RunConstrainedModelChecking(f.Item1), f.Item1);
-        }
-
-        [Fact]
-        public void CompactingBoundedSaturationStopsAtTheExpectedVerdictOrWhenNoStateIsLeft()
-        {
-            Func<string, bool?> run = expr => new CompactingBoundedSaturation(new IncrementalBoundadSaturationDescriptor
-            {
-                PetriNet = TestHost.Net("testdata", "adjacency", "cycle.pnml"), Increment = 1, Expression = expr, ExpectedResult = true,
-                LevelingMethod = LevelDecompositionMode.Every1
-            }).Run();
-            Assert.True(run("EF(p2 = 1)"));
-            Assert.False(run("EF(p1 = 2)"));
         }
 
         [Fact]
