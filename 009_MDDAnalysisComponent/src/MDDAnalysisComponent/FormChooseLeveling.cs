@@ -7,19 +7,20 @@ namespace MDDAnalysisComponent
     /// <summary>
     /// Dialog choosing how the places of the net are split into the levels of the decision
     /// diagram. "From file" also asks for a decomposition file (one level per line, place names
-    /// separated by commas). The last choice is remembered for the next dialog.
+    /// separated by commas). The last choice is remembered for the next dialog; the first one is
+    /// "Every 1", which both the Kronecker and the MDD2K groups support.
     /// </summary>
     public class FormChooseLeveling : Form
     {
         private static readonly LevelDecompositionMode[] modes =
         {
-            LevelDecompositionMode.Heuristic, LevelDecompositionMode.PInvariants, LevelDecompositionMode.Manual,
             LevelDecompositionMode.Every1, LevelDecompositionMode.Every2, LevelDecompositionMode.Every3,
-            LevelDecompositionMode.Every4, LevelDecompositionMode.FromFile
+            LevelDecompositionMode.Every4, LevelDecompositionMode.Heuristic, LevelDecompositionMode.PInvariants,
+            LevelDecompositionMode.Manual, LevelDecompositionMode.FromFile
         };
         private static readonly string[] modeNames =
         {
-            "Smart heuristic", "P-invariants", "Manual", "Every 1", "Every 2", "Every 3", "Every 4", "From file"
+            "Every 1", "Every 2", "Every 3", "Every 4", "Smart heuristic", "P-invariants", "Manual", "From file"
         };
         private static int lastIndex = 0;
         private static string lastPath = "";
