@@ -1,5 +1,3 @@
-using System;
-
 namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
 {
 	/// <summary>
