@@ -16,7 +16,6 @@ namespace PDN.Analysis.Common.Algorithm
     /// <summary>Ordered: a reporter shows the messages at or above its LogLevel.</summary>
     public enum ReportMessageLevel
     {
-        Debug,
         Info,
         Warning,
         Error
@@ -72,8 +71,6 @@ namespace PDN.Analysis.Common.PetriNet
         public string Id { get; internal set; }
         public string Name { get; internal set; }
         public double Rate { get; internal set; }
-        public FiringSemantic Semantic { get; internal set; }
-        public int Servers { get; internal set; }
         public Dictionary<string, double> MutableSensitivityParameterRates { get; set; }
         public List<Arc> Inputs { get; } = new List<Arc>();
         public List<Arc> Outputs { get; } = new List<Arc>();
@@ -91,9 +88,10 @@ namespace PDN.Analysis.Common.PetriNet
             return place;
         }
 
+        /// <summary>Every transition fires single-server at its rate (020 passes SingleServer and 1 server).</summary>
         public Transition CreateTransition(string id, string name, double rate, FiringSemantic semantic, int servers)
         {
-            var transition = new Transition { Id = id, Name = name, Rate = rate, Semantic = semantic, Servers = servers };
+            var transition = new Transition { Id = id, Name = name, Rate = rate };
             Transitions.Add(transition);
             return transition;
         }

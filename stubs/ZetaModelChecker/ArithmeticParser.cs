@@ -54,7 +54,6 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic
     /// <summary>Declares the variable names an expression may use.</summary>
     public interface IVariableBuilder
     {
-        string Category { get; }
         bool Declares(string name);
     }
 
@@ -64,11 +63,9 @@ namespace ZetaModelChecker.TemporalLogics.Arithmetic
 
         public SimpleVariableBuilder(string category, IEnumerable<string> names)
         {
-            Category = category;
             this.names = new HashSet<string>(names);
         }
 
-        public string Category { get; private set; }
         public bool Declares(string name) { return names.Contains(name); }
     }
 
