@@ -167,7 +167,7 @@ namespace StochasticAnalysisComponent.MenuItem
                         analysisConfiguration.Partitions = PDN.Analysis.PetriNet.NetUtils.AssembleCoarsePartition(descriptor.CurrentPetriNet);
                         break;
                     case PartitionType.K_PLACE:
-                        // KSize requires KPartitionSize to be set, and Value throws otherwise.
+                        // K_PLACE requires KPartitionSize to be set, and Value throws otherwise.
                         analysisConfiguration.Partitions = PDN.Analysis.PetriNet.NetUtils.AssembleKPartition(descriptor.CurrentPetriNet, analysisConfiguration.KPartitionSize.Value);
                         break;
                     default:

@@ -14,14 +14,12 @@ namespace StochasticAnalysisComponent.Windows
     /// </summary>
     public class RewardAndSensitivitySettingsForm : Form
     {
-        private readonly PetriNet net;
         private readonly TabControl tabs;
         private readonly TabPage ratesPage;
         private readonly SensitivityConfigurationsControl sensitivityConfigurationsControl;
 
         public RewardAndSensitivitySettingsForm(PetriNet net)
         {
-            this.net = net;
             var stateRewards = new RewardConfigurationsControl { Dock = DockStyle.Fill };
             var eventRewards = new EventRewardConfigurationControl { Dock = DockStyle.Fill };
             ComplexRewardConfigurationControl = new ComplexRewardConfigurationControl { Dock = DockStyle.Fill };
