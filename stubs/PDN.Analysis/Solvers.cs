@@ -16,10 +16,10 @@ namespace PDN.Analysis.Engine
 {
     internal class SolverSettings
     {
-        public AlgorithmType Algorithm = AlgorithmType.BICGSTAB;
-        public double Tolerance = 1e-10;
-        public long MaxIterations = 100000;
-        public Action<string> Log = s => { };
+        public AlgorithmType Algorithm;
+        public double Tolerance;
+        public long MaxIterations;
+        public Action<string> Log;
         public CancellationToken Token;
     }
 
