@@ -2,7 +2,6 @@
 // (& | -> ! ( ), true/false, "place relop int", AX EX AF EF AG EG, AU/EU/AW/EW/AR/ER(a u|w|r b)) and computes
 // the satisfying states of a state space by fixpoints; a dead state counts as its own successor.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using PDN.Analysis.Common.PetriNet;
 
