@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,14 +13,12 @@ namespace StochasticAnalysisComponent.Windows
     /// </summary>
     public class RewardAndSensitivitySettingsForm : Form
     {
-        private readonly PetriNet net;
         private readonly TabControl tabs;
         private readonly TabPage ratesPage;
         private readonly SensitivityConfigurationsControl sensitivityConfigurationsControl;
 
         public RewardAndSensitivitySettingsForm(PetriNet net)
         {
-            this.net = net;
             var stateRewards = new RewardConfigurationsControl { Dock = DockStyle.Fill };
             var eventRewards = new EventRewardConfigurationControl { Dock = DockStyle.Fill };
             ComplexRewardConfigurationControl = new ComplexRewardConfigurationControl { Dock = DockStyle.Fill };
