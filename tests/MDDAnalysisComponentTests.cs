@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using LtlChecker.Automata;
 using LtlChecker.Expressions;
@@ -58,8 +57,7 @@ namespace Tests
         [Fact]
         public void StoredAutomatonParsesToTheLanguageOfItsFormula()
         {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "mdd", "response.spn");
-            Automaton parsed = Automaton.Parse(path);
+            Automaton parsed = Automaton.Parse(TestHost.FilePath("testdata", "mdd", "response.spn"));
             Assert.Equal(new Expression("G(p -> F q)"), parsed.SourceExpression);
             Assert.Equal(new[] { "accept_init", "T0_S2" }, parsed.States.Select(s => s.Name));
             Assert.Equal(5, parsed.Transitions.Count);

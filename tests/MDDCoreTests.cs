@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.EDDPackage;
@@ -13,7 +12,6 @@ using MDDAnalysisComponent.Garvevex.StateDescriptor;
 using PetriNetBase;
 using PetriNetBase.CPN;
 using PetriNetBase.CPN.Binding;
-using PetriTool;
 using Xunit;
 
 namespace Tests
@@ -70,7 +68,7 @@ namespace Tests
         [Fact]
         public void ColouredStatesAreCapturedAndRestoredByMarking()
         {
-            PetriNet net = PnmlReader.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nets", "coloured.pnml"));
+            PetriNet net = TestHost.Net("nets", "coloured.pnml");
             ColouredPlace p1 = net.GetColouredPlaces().Single(p => p.Name == "p1");
             ColouredTransition t1 = net.GetColouredTransitions().Single();
             var descriptor = new ColouredStatesDescriptor(net.GetColouredPlaces());

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using PDN_CEGAR_plugin;
 using PDN_CEGAR_plugin.New;
 using PetriNetBase;
-using PetriTool;
 using Xunit;
 
 namespace Tests
@@ -30,7 +28,7 @@ namespace Tests
 
         internal static PetriNetMatrix Matrix(string net)
         {
-            return new PetriNetMatrix(PnmlReader.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "cegar", net)));
+            return new PetriNetMatrix(TestHost.Net("testdata", "cegar", net));
         }
 
         /// <summary>The target marking from "place=tokens" pairs; places not named get 0.</summary>
