@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AnalysisComponent;
 using MDDAnalysisComponent;
@@ -67,7 +66,7 @@ namespace Tests
             desc.NextStateStorageType = storage;
             desc.TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact;
             // The run prints "result;milliseconds" as its last line.
-            string output = Output(() => new IncrementalBoundedSaturation(desc).Run());
+            string output = TestHost.Output(() => new IncrementalBoundedSaturation(desc).Run());
             return output.Trim().Split('\n').Last().Split(';')[0];
         }
 
@@ -93,10 +92,10 @@ namespace Tests
         {
             using (FormMain main = new FormMain())
             {
-                PDNAppDescriptor descriptor = Descriptor(main, Drain, new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, Drain, new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
                     { { "leveling", "Every1" }, { "measid", "m1" }, { "method", "restarting" }, { "initbound", "1" }, { "increment", "1" }, { "expr", "EF(p3 = 2)" }, { "expectedresult", "true" } });
                 // Analysis.Initialize would end the process after it; RemoteGUIRun is what it calls.
-                string output = Output(() => new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement));
+                string output = TestHost.Output(() => new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement));
                 Assert.Contains("True;", output);
                 Assert.StartsWith("AUTOMEAS;m1;drain;restarting;1;1;Every1;EF(p3 = 2);", output.Split('\n').Single(l => l.StartsWith("AUTOMEAS;")));
             }
@@ -114,7 +113,7 @@ namespace Tests
                 Environment.CurrentDirectory = dir;
                 using (FormMain main = new FormMain())
                 {
-                    new Analysis().Initialize(Descriptor(main, Drain, new List<string> { "plugin:TRANSFORMLTL" }, new Dictionary<string, string> { { "out", "ltl.csv" } }));
+                    new Analysis().Initialize(TestHost.Descriptor(main, Drain, new List<string> { "plugin:TRANSFORMLTL" }, new Dictionary<string, string> { { "out", "ltl.csv" } }));
                 }
                 Assert.Equal(new[] { "Expression,Id", "'G(\"p\"=>F\"q\")',resp" }, File.ReadAllLines(Path.Combine(dir, "ltl.csv")));
             }
@@ -123,29 +122,6 @@ namespace Tests
                 Environment.CurrentDirectory = old;
                 Directory.Delete(dir, true);
             }
-        }
-
-        private static PDNAppDescriptor Descriptor(FormMain main, string net, List<string> args, Dictionary<string, string> parameters)
-        {
-            TestHost.Descriptor(main, net);
-            return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
-                .Invoke(new object[] { main, args, parameters });
-        }
-
-        private static string Output(Action action)
-        {
-            TextWriter old = Console.Out;
-            var sw = new StringWriter();
-            Console.SetOut(sw);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            return sw.ToString().Replace("\r", "");
         }
     }
 }

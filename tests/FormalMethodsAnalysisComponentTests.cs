@@ -76,14 +76,20 @@ namespace Tests
             File.Delete(file);
         }
 
+        /// <summary>The plug-in's state space of a net of testdata/formal, which its links query.</summary>
+        private static MDDKMAnalysisResult AnalysisResult(FormMain main, string file)
+        {
+            PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", file));
+            return (MDDKMAnalysisResult)typeof(FormalMethodsAnalysis)
+                .GetProperty("AnalysisResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new FormalMethodsAnalysis(descriptor));
+        }
+
         [Fact]
         public void AnalysisResult_ReachableAndUnreachableState()
         {
             using (FormMain main = new FormMain())
             {
-                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", "cycle.pnml"));
-                MDDKMAnalysisResult result = (MDDKMAnalysisResult)typeof(FormalMethodsAnalysis)
-                    .GetProperty("AnalysisResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new FormalMethodsAnalysis(descriptor));
+                MDDKMAnalysisResult result = AnalysisResult(main, "cycle.pnml");
                 // what the state link asks for the entered state
                 Assert.True(result.ModelCheck("EF(p1=0 & p2=1)"));
                 Assert.False(result.ModelCheck("EF(p1=1 & p2=1)"));
@@ -95,9 +101,7 @@ namespace Tests
         {
             using (FormMain main = new FormMain())
             {
-                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "formal", "choice.pnml"));
-                MDDKMAnalysisResult result = (MDDKMAnalysisResult)typeof(FormalMethodsAnalysis)
-                    .GetProperty("AnalysisResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new FormalMethodsAnalysis(descriptor));
+                MDDKMAnalysisResult result = AnalysisResult(main, "choice.pnml");
                 // what the bounds link lists: every place once, with its largest reachable token count
                 Assert.Equal(new[] { "p1: 2", "p2: 2", "p3: 2" }, result.GetAllBounds().Select(b => b.Key.Name + ": " + b.Value).OrderBy(s => s));
             }

@@ -13,18 +13,7 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "lpn_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             pn.FileName = Path.Combine(dir, "net.pnml");
-            StringWriter output = new StringWriter();
-            TextWriter old = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                TestHost.WithDialogsClosed(() => new LivePetriNetExporter.LivePetriNetExporter().Export(pn, false));
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            console = output.ToString();
+            console = TestHost.Output(() => TestHost.WithDialogsClosed(() => new LivePetriNetExporter.LivePetriNetExporter().Export(pn, false)));
             string file = Path.Combine(dir, "net.lpn");
             string text = File.Exists(file) ? File.ReadAllText(file) : null;
             Directory.Delete(dir, true);

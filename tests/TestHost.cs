@@ -24,13 +24,33 @@ namespace Tests
             return PnmlReader.Read(FilePath(parts));
         }
 
-        /// <summary>The descriptor the host hands to plug-ins, with the net opened in the main window first (none when null).</summary>
-        public static PDNAppDescriptor Descriptor(FormMain main, string netPath)
+        /// <summary>
+        /// The descriptor the host hands to plug-ins, with the net opened in the main window first (none when null),
+        /// and the command line's arguments and p: parameters (none when null).
+        /// </summary>
+        public static PDNAppDescriptor Descriptor(FormMain main, string netPath, List<string> args = null, Dictionary<string, string> parameters = null)
         {
             if (netPath != null)
                 typeof(FormMain).GetMethod("OpenFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { netPath });
             return (PDNAppDescriptor)typeof(PDNAppDescriptor).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0]
-                .Invoke(new object[] { main, new List<string>(), new Dictionary<string, string>() });
+                .Invoke(new object[] { main, args ?? new List<string>(), parameters ?? new Dictionary<string, string>() });
+        }
+
+        /// <summary>What the action writes to the console, without carriage returns.</summary>
+        public static string Output(Action action)
+        {
+            TextWriter old = Console.Out;
+            var sw = new StringWriter();
+            Console.SetOut(sw);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(old);
+            }
+            return sw.ToString().Replace("\r", "");
         }
 
         /// <summary>Runs the action while a timer closes every dialog and message box it opens (as Cancel).</summary>
