@@ -33,7 +33,7 @@ namespace Tests
         [Fact]
         public void MartinezSilvaP_CycleGivesOneWeightedInvariantAndHighlightsIt()
         {
-            PetriNet pn = TestHost.Net("testdata", "adjacency", "cycle.pnml");
+            PetriNet pn = TestHost.Net("testdata", "formal", "cycle.pnml");
             AdjacencyAnalysis aa = Analysis(pn);
             using (Form owner = new Form())
             {
@@ -52,7 +52,7 @@ namespace Tests
         [Fact]
         public void MartinezSilvaT_CycleGivesBothTransitions()
         {
-            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "formal", "cycle.pnml"));
             using (Form owner = new Form())
             {
                 IntPtr handle = owner.Handle; // Invoke needs the handle
@@ -66,7 +66,7 @@ namespace Tests
         [Fact]
         public void SaveMMLAdjacencyMatrix_CycleRowsPerTransition()
         {
-            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "formal", "cycle.pnml"));
             string file = Path.GetTempFileName();
             try
             {
@@ -107,7 +107,7 @@ namespace Tests
         [Fact]
         public void MakeUpperTriangularForm_RankAndBasis()
         {
-            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "adjacency", "cycle.pnml"));
+            AdjacencyAnalysis aa = Analysis(TestHost.Net("testdata", "formal", "cycle.pnml"));
             string text = Run(info => aa.CayirUcerTInvariantMethod(info, null));
             Assert.Contains("A mátrix rangja: 1", text);
             Assert.EndsWith("{t1, t2}" + Environment.NewLine, text);

@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void CtlFormulasGetTheirVerdictsOnTheKroneckerStateSpace()
         {
-            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "adjacency", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "formal", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
             ssg.Run();
             foreach (var f in CycleFormulas)
                 Assert.True(f.Item2 == ssg.RunModelChecking(f.Item1), f.Item1);
@@ -46,7 +46,7 @@ namespace Tests
         [Fact]
         public void CtlFormulasGetTheirVerdictsByConstrainedSaturation()
         {
-            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "adjacency", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "formal", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
             ssg.Run();
             foreach (var f in CycleFormulas)
                 Assert.True(f.Item2 == ssg.RunConstrainedModelChecking(f.Item1), f.Item1);
@@ -93,7 +93,7 @@ namespace Tests
         public void LtlPropertyHoldsOnTheCycleAndFailsWhereTheTokenStops()
         {
             // Validity of "G F p1=1": the negation must have no accepting run in the product.
-            Assert.True(LtlValid("adjacency", "cycle.pnml", "G F \"p1=1\""));
+            Assert.True(LtlValid("formal", "cycle.pnml", "G F \"p1=1\""));
             Assert.False(LtlValid("mdd", "stop.pnml", "G F \"p1=1\""));
         }
 
@@ -101,7 +101,7 @@ namespace Tests
         public void TraceNestsEverySaturationCallUnderItsCallerUpToItsReturn()
         {
             var tracer = new MDDAnalysisComponent.Tracer.Tracer("LTL model checking");
-            LtlValid("adjacency", "cycle.pnml", "G F \"p1=1\"", tracer);
+            LtlValid("formal", "cycle.pnml", "G F \"p1=1\"", tracer);
             Assert.Equal(new[] { "Predicate constraint", "Initial state", "Saturate", "Saturate", "Result", "Counterexample" },
                 tracer.Root.Children.Select(c => c.Name));
             // The top-level call: its parameters, the call on the level below, ..., its return.
