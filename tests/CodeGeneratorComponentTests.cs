@@ -15,7 +15,7 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "codegen_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             // the template shipped beside the program; the generator works in the current directory
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
+            File.Copy(TestHost.FilePath("C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = dir;
             try

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using DebugComponent;
 using PetriNetBase;
-using PetriTool;
 using Xunit;
 
 namespace Tests
@@ -27,7 +26,7 @@ namespace Tests
         {
             string path = TestHost.FilePath("nets", "sample.pnml");
             IPetriNetAnalyzer analyzer = new Diagnostics();
-            analyzer.Analyze(PnmlReader.Read(path), null);
+            analyzer.Analyze(TestHost.Net("nets", "sample.pnml"), null);
             DiagnosticsForm form = Form((Diagnostics)analyzer);
             try
             {
