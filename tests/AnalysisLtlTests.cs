@@ -36,9 +36,9 @@ namespace Tests
             return automaton;
         }
 
-        private static BoostedProductSaturation Checked(string formula, int k = 1, LevelDecompositionMode mode = LevelDecompositionMode.Every1)
+        private static BoostedProductSaturation Checked(string formula, int k = 1)
         {
-            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", "mdd", "mutex.pnml"), Negated(formula)) { K = k, LevelDecompositionMode = mode };
+            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", "mdd", "mutex.pnml"), Negated(formula)) { K = k, LevelDecompositionMode = LevelDecompositionMode.Every1 };
             productSat.Run();
             return productSat;
         }

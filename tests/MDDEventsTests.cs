@@ -79,16 +79,11 @@ namespace Tests
             Assert.Equal(states, ssg.StateSpace.Root.SolutionCount);
         }
 
+        /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>
         private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode, params string[] levels)
         {
             var groups = new MDD2KUnColouredGroups();
             groups.Leveling = levels.Select(l => l.Split(',').Select(n => (PlaceNode)net.GetPlaces().Single(p => p.Name == n)).ToList()).ToList();
-            return Prepare(groups, net, mode);
-        }
-
-        /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>
-        private static T Prepare<T>(T groups, PetriNet net, LevelDecompositionMode mode) where T : MDD2KGroups
-        {
             net.ResetNet();
             groups.CreateGroups(net, mode);
             var levelDescriptor = new LevelsDescriptor<MDDNode, MDDFactory>(groups.GroupCount);
