@@ -2,7 +2,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using PetriNetBase.PNException;
 
 namespace PetriTool.InfoMessage
 {
@@ -13,12 +12,8 @@ namespace PetriTool.InfoMessage
         {
             Text = "Error";
             Size = new Size(600, 400);
-            string message = exception.Message;
-            PetriNetException pnException = exception as PetriNetException;
-            if (pnException != null)
-                message = pnException.ErrorMessage ?? pnException.InternalErrorMessage ?? message;
             TextBox box = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Both };
-            box.Text = message + Environment.NewLine + Environment.NewLine + exception.StackTrace;
+            box.Text = exception.Message + Environment.NewLine + Environment.NewLine + exception.StackTrace;
             Controls.Add(box);
         }
     }
