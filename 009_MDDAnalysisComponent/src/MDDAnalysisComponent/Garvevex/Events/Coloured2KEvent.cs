@@ -26,11 +26,6 @@ namespace MDDAnalysisComponent.Garvevex.Events
         /// </summary>
         public ColouredEventGroup GuardEventGroup { get; set; }
 
-        public void AddEventGroup(ColouredEventGroup eventGroup)
-        {
-            base.AddEventGroup(eventGroup);
-        }
-
         public override void Build(MDD2K mdd2K)
         {
             base.Build(mdd2K);

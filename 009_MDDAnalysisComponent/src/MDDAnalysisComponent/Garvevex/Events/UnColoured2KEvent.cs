@@ -18,10 +18,5 @@ namespace MDDAnalysisComponent.Garvevex.Events
         {
             get { return transition; }
         }
-
-        public void AddEventGroup(UnColouredEventGroup eventGroup)
-        {
-            base.AddEventGroup(eventGroup);
-        }
     }
 }

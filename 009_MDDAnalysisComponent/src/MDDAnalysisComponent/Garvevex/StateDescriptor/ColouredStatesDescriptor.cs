@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PetriNetBase;
 using PetriNetBase.CPN;
 using PetriNetBase.CPN.Binding;
+using MDDAnalysisComponent.Garvevex.Groups;
 
 namespace MDDAnalysisComponent.Garvevex.StateDescriptor
 {
@@ -116,49 +117,13 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
                 if (pbg.IsFullyDefined)
                 {
                     pbg.SetBindendTokensToVariables();
-                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied && TryToLockCurrentBinding(ctrans))
+                    if (constraint.Eval() == Constraint.ConstraintSatisfaction.Satisfied && MDD2KColouredGroups.TryToLockCurrentBinding(ctrans, this.Places))
                     {
                         return true;
                     }
                 }
             }
             return false;
-        }
-
-        /// <summary>
-        /// Locks, on the places of this set, every token the current binding takes; two arcs
-        /// needing the same single token fail. All locks are cleared before returning. (The same
-        /// check as MDD2KColouredGroups.TryToLockCurrentBinding, on this set's places.)
-        /// </summary>
-        private bool TryToLockCurrentBinding(ColouredTransition ctransition)
-        {
-            bool success = true;
-            ICollection<ColouredPlace> lockedPlaces = new HashSet<ColouredPlace>();
-            foreach (Edge edge in ctransition.InputEdges)
-            {
-                ColouredEdge cedge = edge as ColouredEdge;
-                if (cedge == null)
-                    continue;
-
-                ColouredPlace cplace = cedge.RealSource as ColouredPlace;
-                if (cplace != null && placeMap.ContainsKey(cplace))
-                {
-                    foreach (MultiValue mv in cedge.ArcExpressionValues)
-                    {
-                        success = cplace.LockToken(mv.Token);
-                        lockedPlaces.Add(cplace);
-                        if (!success)
-                            break;
-                    }
-                }
-                if (!success)
-                    break;
-            }
-            foreach (ColouredPlace cp in lockedPlaces)
-            {
-                cp.ClearTokenLocks();
-            }
-            return success;
         }
 
         protected override void ClearStates()
