@@ -95,23 +95,8 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         /// </summary>
         public void CreateGroups(PetriNet pn, LevelDecompositionMode levelDecompositionMode, string decompositionFilePath)
         {
-            List<Place> places = pn.GetPlaces();
-            places.RemoveAll(x => x.HasParentReference());
-
             switch (levelDecompositionMode)
             {
-                case LevelDecompositionMode.Every1:
-                    CreateEveryNLevels(places, 1);
-                    break;
-                case LevelDecompositionMode.Every2:
-                    CreateEveryNLevels(places, 2);
-                    break;
-                case LevelDecompositionMode.Every3:
-                    CreateEveryNLevels(places, 3);
-                    break;
-                case LevelDecompositionMode.Every4:
-                    CreateEveryNLevels(places, 4);
-                    break;
                 case LevelDecompositionMode.FromFile:
                     CreateLevelsFromArray(pn, System.IO.File.ReadAllLines(decompositionFilePath)
                         .Select(line => line.Split(',')).ToArray());
@@ -151,17 +136,6 @@ namespace MDDAnalysisComponent.Garvevex.Groups
                     level.Add(matches[0]);
                 }
                 CreateGroup(level);
-            }
-        }
-
-        /// <summary>
-        /// Takes places in list order, n per level; the last level holds the rest.
-        /// </summary>
-        private void CreateEveryNLevels(List<Place> places, int n)
-        {
-            for (int i = 0; i < places.Count; i += n)
-            {
-                CreateGroup(places.GetRange(i, Math.Min(n, places.Count - i)));
             }
         }
 
