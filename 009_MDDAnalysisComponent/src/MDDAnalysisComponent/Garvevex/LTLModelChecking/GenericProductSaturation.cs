@@ -13,6 +13,8 @@ using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.OperationData.Factory;
 using MDDAnalysisComponent.Garvevex.OperationData.ModelChecking;
+using Transition = LtlChecker.Automata.Transition;
+using Node = LtlChecker.Expressions.Node;
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 {

@@ -20,6 +20,8 @@ using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.Garvevex.Events;
+using Transition = LtlChecker.Automata.Transition;
+using Node = LtlChecker.Expressions.Node;
 
 
 namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
