@@ -135,10 +135,7 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         /// </summary>
         internal abstract void FromCode(PetriNet pn);
 
-        internal virtual void CreateLevelsFromFile(PetriNet pn, string decompositionFilePath)
-        {
-            throw new NotSupportedException();
-        }
+        internal abstract void CreateLevelsFromFile(PetriNet pn, string decompositionFilePath);
 
         #endregion
 
