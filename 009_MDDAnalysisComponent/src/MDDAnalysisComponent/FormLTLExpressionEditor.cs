@@ -16,6 +16,7 @@ namespace MDDAnalysisComponent
         private RadioButton rbSatisfiability;
         private CheckBox cbOptimizeFormula;
         private CheckBox cbOptimizeAutomaton;
+        private Button btnOK;
 
         public FormLTLExpressionEditor()
         {
@@ -84,8 +85,6 @@ namespace MDDAnalysisComponent
             this.CancelButton = btnCancel;
             this.Controls.AddRange(new Control[] { lbExpression, tbExpression, gbGoal, cbOptimizeFormula, cbOptimizeAutomaton, btnOK, btnCancel });
         }
-
-        private Button btnOK;
 
         /// <summary>
         /// The formula as typed.
