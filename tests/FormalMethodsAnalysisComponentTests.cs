@@ -58,6 +58,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Properties_WeightedArcsMakeAGeneralNet()
+        {
+            using (FormMain main = new FormMain())
+                Assert.Equal(new[] { "tiszta", "általános Petri-háló", "2-korlátos", "holtpontmentes", "megfordítható", "perzisztens", "B-fair", "2" },
+                    Properties(main, "weighted.pnml"));
+        }
+
+        [Fact]
+        public void TokenBoundsLink_KeepsTheMarking()
+        {
+            using (FormMain main = new FormMain())
+            {
+                FormNetProperties form = Form(main, "choice.pnml");
+                Call(form, "CalculateDynamicProperties");
+                LinkLabel link = (LinkLabel)form.Controls["llbWriteBounds"];
+                // a click on the link, its message box closed
+                TestHost.WithDialogsClosed(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                Assert.Equal(new[] { "p1: 2", "p2: 0", "p3: 0" }, TestHost.Descriptor(main, null).CurrentPetriNet.GetPlaces().Select(p => p.Name + ": " + p.TokenCount).OrderBy(s => s));
+            }
+        }
+
+        [Fact]
         public void SaveGraphs_ReachabilityAndCoverability()
         {
             string file = Path.GetTempFileName();

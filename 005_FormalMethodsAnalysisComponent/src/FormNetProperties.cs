@@ -146,9 +146,11 @@ namespace FormalMethodsAnalysisComponent
         private LinkLabel AddLink(string name, string text, LinkLabelLinkClickedEventHandler handler)
         {
             LinkLabel link = new LinkLabel { Name = name, Text = text, AutoSize = true, Location = new Point(20, rowTop) };
-            // An error of the analysis behind a link is shown, not left to end the program.
+            // An error of the analysis behind a link is shown, not left to end the program; the
+            // marking the analysis leaves in the net is put back.
             link.LinkClicked += (s, e) =>
             {
+                Dictionary<Place, int> marking = SaveMarking();
                 try
                 {
                     handler(s, e);
@@ -156,6 +158,10 @@ namespace FormalMethodsAnalysisComponent
                 catch (Exception ex)
                 {
                     MessageBox.Show(string.Format(Resources.stringErrorOccurred, ex.Message));
+                }
+                finally
+                {
+                    RestoreMarking(marking);
                 }
             };
             Controls.Add(link);
@@ -192,12 +198,15 @@ namespace FormalMethodsAnalysisComponent
             }
 
             bool pure = true;
+            bool ordinary = true;
             bool stateMachine = true;
             foreach (Transition t in pn.GetTransitions())
             {
                 HashSet<Place> tIn = new HashSet<Place>(t.InputEdges.Where(e => !e.Inhibitor).Select(e => (Place)e.RealSource));
                 HashSet<Place> tOut = new HashSet<Place>(t.OutputEdges.Select(e => (Place)e.RealTarget));
                 inputs.Add(t, tIn);
+                if (t.InputEdges.Where(e => !e.Inhibitor).Concat(t.OutputEdges).Any(e => e.Weight > 1))
+                    ordinary = false;
                 if (tIn.Overlaps(tOut))
                     pure = false;
                 if (tIn.Count != 1 || tOut.Count != 1)
@@ -224,7 +233,10 @@ namespace FormalMethodsAnalysisComponent
                         asymmetricChoice = false;
                 }
 
-            if (stateMachine && markedGraph)
+            // the subclasses are defined for ordinary nets (every arc of weight 1)
+            if (!ordinary)
+                lblSubclassValue.Text = Resources.stringPN;
+            else if (stateMachine && markedGraph)
                 lblSubclassValue.Text = Resources.stringMGSM;
             else if (stateMachine)
                 lblSubclassValue.Text = Resources.stringSM;
