@@ -53,6 +53,12 @@ namespace PDN_CEGAR_plugin.New
                 btnRun.Enabled = false;
                 return;
             }
+            if (pn.GetNetType().HasColouredNode)
+            {
+                lblNet.Text = "This add-in only works with uncoloured Petri Nets.";
+                btnRun.Enabled = false;
+                return;
+            }
             netMatrix = new PetriNetMatrix(pn);
             lblNet.Text = string.Format("Net: {0} ({1} places, {2} transitions)", pn.Name, netMatrix.PlaceCount, netMatrix.TransitionCount);
             for (int p = 0; p < netMatrix.PlaceCount; p++)
