@@ -81,10 +81,10 @@ namespace StochasticAnalysisComponent.Controls
             // The index is taken before the data source is cleared, because clearing it changes
             // the selection.
             int index = current == null ? -1 : collection.IndexOf(current);
-            // Setting null first makes the list reload from the same collection, so added, removed
-            // or renamed items show.
+            // Binding a fresh copy makes the list reload, so added, removed or renamed items show;
+            // under Mono the same collection keeps its old position, out of range once it shrank.
             lbRewardConfigurations.DataSource = null;
-            lbRewardConfigurations.DataSource = collection;
+            lbRewardConfigurations.DataSource = collection.ToList();
             lbRewardConfigurations.DisplayMember = "ConfigurationName";
             lbRewardConfigurations.SelectedIndex = index;
             btnRemoveReward.Enabled = index >= 0;

@@ -232,10 +232,10 @@ namespace StochasticAnalysisComponent.Controls {
 			binding = true;
 			int index = current == null ? -1 : collection.IndexOf(current);
 			bool enabled = index >= 0;
-			// Clearing DataSource first makes the list box re-read the collection. Assigning the
-			// same collection again on its own would not refresh the list.
+			// A fresh copy makes the list box re-read the collection. Under Mono the same collection
+			// keeps its old position, out of range once an item was removed.
 			lbRewardConfigurations.DataSource = null;
-			lbRewardConfigurations.DataSource = collection;
+			lbRewardConfigurations.DataSource = collection.ToList();
 			lbRewardConfigurations.DisplayMember = "ConfigurationName";
 			lbRewardConfigurations.SelectedIndex = index;
 			btnRemoveReward.Enabled = enabled;

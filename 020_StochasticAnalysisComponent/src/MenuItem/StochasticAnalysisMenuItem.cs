@@ -134,8 +134,8 @@ namespace StochasticAnalysisComponent.MenuItem
             var complexReward = new List<PDN.Analysis.PetriNet.Rewards.RewardBasedRewardConfiguration>();
             var parameters = new Dictionary<string, HashSet<string>>();
 
-            // Reward selection only applies to runs that need a steady state. Otherwise every
-            // reward list and the parameter map stay empty.
+            // Reward selection only applies to runs of the whole workflow (WorkflowTermination.ALL).
+            // Otherwise every reward list and the parameter map stay empty.
             if (rewardsAvailable && analysisConfiguration.WorkflowTermination == WorkflowTermination.ALL)
             {
                 var selectRewards = new RewardsToCalculateForm(net, analysisConfiguration.StateSpaceType == StateSpaceType.EXPLICIT, analysisConfiguration.AnalysisType == AnalysisType.STEADY_STATE);

@@ -214,10 +214,10 @@ namespace StochasticAnalysisComponent.Windows
             // that handler from replacing current in the middle of the rebind.
             binding = true;
             var selectedIndex = current == null ? -1 : collection.IndexOf(current);
-            // Clearing first makes the list re-read the collection, so added, removed or renamed
-            // entries show up.
+            // A fresh copy makes the list re-read the collection, so added, removed or renamed
+            // entries show up; under Mono the same collection keeps its old, out-of-range position.
             lbConfigurations.DataSource = null;
-            lbConfigurations.DataSource = collection;
+            lbConfigurations.DataSource = collection.ToList();
             lbConfigurations.DisplayMember = "ConfigurationName";
             lbConfigurations.SelectedIndex = selectedIndex;
             binding = false;

@@ -207,10 +207,10 @@ namespace StochasticAnalysisComponent.Windows
 
         private void RebindAvailableList(int index)
         {
-            // Clearing DataSource first forces a rebind, because assigning the same list instance
-            // again would not refresh the items.
+            // A fresh copy forces a rebind: under Mono the same list instance keeps its old
+            // position, out of range once the list shrank.
             lbAvailableRewards.DataSource = null;
-            lbAvailableRewards.DataSource = availableRewards;
+            lbAvailableRewards.DataSource = availableRewards.ToList();
             lbAvailableRewards.DisplayMember = "ConfigurationName";
             lbAvailableRewards.SelectedIndex = index;
             btnSelectReward.Enabled = index >= 0;
@@ -223,7 +223,7 @@ namespace StochasticAnalysisComponent.Windows
             var index = (current == null) ? -1 : selectedRewards.IndexOf(current);
 
             lbSelectedRewards.DataSource = null;
-            lbSelectedRewards.DataSource = selectedRewards;
+            lbSelectedRewards.DataSource = selectedRewards.ToList();
             lbSelectedRewards.DisplayMember = "ConfigurationName";
             lbSelectedRewards.SelectedIndex = index;
             btnUnselectReward.Enabled = index >= 0;

@@ -162,14 +162,14 @@ namespace StochasticAnalysisComponent.Windows
 
         private void SetConfigList(int index = -1)
         {
-            // A plain List raises no change events, so clearing DataSource and assigning it again
-            // forces the ListBox to show added or removed entries. updating keeps the selection
-            // changes caused by rebinding out of existingConfigsListBox_SelectedIndexChanged. The
-            // final SelectedIndex assignment runs with updating cleared, so the handler loads the
+            // A plain List raises no change events, so a fresh copy is bound each time (Mono keeps
+            // the old position for the same list, out of range once it shrank). updating keeps the
+            // selection changes caused by rebinding out of existingConfigsListBox_SelectedIndexChanged.
+            // The final SelectedIndex assignment runs with updating cleared, so the handler loads the
             // chosen entry.
             updating = true;
             existingConfigsListBox.DataSource = null;
-            existingConfigsListBox.DataSource = Configurations;
+            existingConfigsListBox.DataSource = Configurations.ToList();
             existingConfigsListBox.DisplayMember = "SettingsName";
             updating = false;
             existingConfigsListBox.SelectedIndex = index;
