@@ -134,5 +134,54 @@ namespace Tests
             control.RemoveRewardConfigFromExpressions("R");
             Assert.Equal("0 * 2 + acc(E)", net.ComplexRewardConfigurationCollection[0].RewardExpression);
         }
+
+        [Fact]
+        public void Mtff_FollowsParameterDefaultChangedWithApply()
+        {
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("nets", "repair.pnml"));
+                PetriNet net = descriptor.CurrentPetriNet;
+                net.SensitivityNetParameterCollection.Add(new SensitivityNetParameter { Name = "lambda", DefaultValue = 0.5 });
+                net.GetTransitions().Single(t => t.Id == "fail").Distrib.RateLinearCombination = "lambda";
+                var failure = new PetriNetBase.Mtff.MtffFaultConfiguration("F");
+                failure.FaultModes.Add(new PetriNetBase.Mtff.MtffFault { CtlExpression = "down > 0" });
+                net.MtffFailureConfigurationCollection.Add(failure);
+
+                var parameters = Find<SensitivityParametersControl>(new RewardAndSensitivitySettingsForm(net));
+                parameters.Controls.Find("tbParameterDefault", false)[0].Text = "2";
+                Click(parameters, "btnApply_Click");
+
+                // The MTFF menu item as the user runs it: Run in the configuration form, then Start.
+                string log = null;
+                using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                        {
+                            if (f is MtffConfigurationForm) Click(f, "runButton_Click");
+                            var runner = f as RunnerForm;
+                            var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
+                            if (runner != null && text == "") runner.Start();
+                            if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
+                        }
+                    };
+                    timer.Start();
+                    new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow();
+                }
+                // 1 / lambda with the applied lambda = 2
+                Assert.Contains("Mean time to first failure: 0.5", log);
+            }
+        }
+
+        [Fact]
+        public void ComplexReward_NewRewardParsesForAnalysis()
+        {
+            PetriNet net = Repair();
+            Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
+            // The reward selection of Stochastic Analysis parses every complex reward.
+            Assert.Null(Record.Exception(() => new RewardsToCalculateForm(net, true, true)));
+        }
     }
 }

@@ -156,7 +156,7 @@ namespace StochasticAnalysisComponent.Controls
             {
                 name = "ComplexReward" + i;
             }
-            collection.Add(new ComplexRewardConfiguration(name) { RewardExpression = "" });
+            collection.Add(new ComplexRewardConfiguration(name) { RewardExpression = "0" });
             RebindList(collection.Count - 1);
         }
 

@@ -142,6 +142,7 @@ namespace StochasticAnalysisComponent.Controls
                 }
                 mainForm.TransitionRatesControl.RenameVariablesInRateFunctions(oldName, name);
             }
+            mainForm.TransitionRatesControl.CurrentVariableConfigurationChanged(net.CurrentSensitivityConfiguration);
             RebindList(lbParameters.SelectedIndex);
             mainForm.RefreshControl(ControlToUpdate.SensitivityVariables);
             mainForm.RefreshControl(ControlToUpdate.SensitivityConfigurations);
