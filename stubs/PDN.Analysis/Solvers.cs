@@ -60,6 +60,7 @@ namespace PDN.Analysis.Engine
             {
                 return Power(q, settings);
             }
+            if (n == 1) return new[] { 1.0 }; // one state (with nothing enabled the sweeps below would divide 0 by 0)
             if (algorithm == AlgorithmType.GAUSS_SEIDEL || algorithm == AlgorithmType.JACOBI)
             {
                 return Relaxation(q.Transpose(), new double[n], Enumerable.Repeat(1.0 / n, n).ToArray(), algorithm == AlgorithmType.GAUSS_SEIDEL, true, settings);
