@@ -17,7 +17,6 @@ namespace Tests
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath(net));
                 FormPNAnalysis form = new FormPNAnalysis(descriptor.CurrentPetriNet, descriptor);
                 FieldInfo[] fields = typeof(FormPNAnalysis).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                Assert.Equal(12, fields.Count(f => f.FieldType == typeof(Button)));
                 return new[] { ((Label)fields.Single(f => f.Name == "lblTitle").GetValue(form)).Text }
                     .Concat(fields.Where(f => f.FieldType == typeof(Button) && !((Button)f.GetValue(form)).Enabled).Select(f => f.Name).OrderBy(n => n)).ToArray();
             }

@@ -18,6 +18,7 @@ namespace Tests
     public class AnalysisComponentTests
     {
         private static readonly string Drain = TestHost.FilePath("testdata", "mdd", "drain.pnml");
+        private static readonly string[] Holds = { "EF(p3 = 2)", "EU(p3 = 0 u p2 = 2)", "!EF(p3 = 3)" }, Fails = { "AG(p3 = 0)", "EF(p1 = 2 & p3 = 2)" };
 
         [Fact]
         public void KroneckerSaturationWithTheDefaultLevelingCountsStatesAndChecksCtl()
@@ -25,8 +26,8 @@ namespace Tests
             // "Smart heuristic" is the leveling dialog's first choice.
             MDDKMAnalysisResult result = new MDDAnalysis().MDDKMSSAnalyze(TestHost.Net("testdata", "mdd", "drain.pnml"), LevelDecompositionMode.Heuristic);
             Assert.Equal(6, result.StateCount);
-            Assert.True(result.ModelCheck("EF(p3 = 2)"));
-            Assert.False(result.ModelCheck("AG(p3 = 0)"));
+            Assert.All(Holds, f => Assert.True(result.ModelCheck(f), f));
+            Assert.All(Fails, f => Assert.False(result.ModelCheck(f), f));
         }
 
         [Fact]
@@ -35,8 +36,8 @@ namespace Tests
             var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "drain.pnml")) { Decomposition = LevelDecompositionMode.Heuristic };
             ssg.Run();
             Assert.Equal(6, ssg.StateSpace.Root.SolutionCount);
-            Assert.True(ssg.RunConstrainedModelChecking("EF(p3 = 2)"));
-            Assert.False(ssg.RunConstrainedModelChecking("AG(p3 = 0)"));
+            Assert.All(Holds, f => Assert.True(ssg.RunConstrainedModelChecking(f), f));
+            Assert.All(Fails, f => Assert.False(ssg.RunConstrainedModelChecking(f), f));
         }
 
         [Fact]

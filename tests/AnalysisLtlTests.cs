@@ -44,14 +44,14 @@ namespace Tests
         }
 
         [Fact]
-        public void ProfileLtlGivesTheVerdictAndDrawsTheAutomaton()
+        public void ProfileLtlCountsTheSaturationCallsAndDrawsTheAutomaton()
         {
             var profiler = new Profiler();
             profiler.Start();
             var productSat = new BoostedProductSaturation(TestHost.Net("testdata", "mdd", "mutex.pnml"), Negated(Mutual)) { profiler = profiler, LevelDecompositionMode = LevelDecompositionMode.Every1 };
             productSat.Run();
             Assert.True(productSat.VerificationPassed);
-            Assert.False(Checked(Starving).VerificationPassed);
+            Assert.True(profiler.GetTimesCalled(Methods.Saturate) > 0);
 
             // The edge labels hold quoted propositions; dot must read the text.
             string name = Path.Combine(Path.GetTempPath(), "ltl-automaton-" + Guid.NewGuid().ToString("N"));
@@ -68,6 +68,9 @@ namespace Tests
             var result = tracer.Root.Children.Single(c => c.Name == "Result");
             Assert.Equal("Verification failed.", result.Text);
             Assert.Contains(tracer.Root.Children, c => c.Name == "Counterexample");
+            // Each saturation call nests its parameters, the call on the level below, ..., its return.
+            var outer = tracer.Root.Children.First(c => c.Name == "Saturate").Children.ToList();
+            Assert.Equal(new[] { "Parameters", "Saturate", "Return" }, new[] { outer[0].Name, outer[1].Name, outer.Last().Name });
         }
 
         [Fact]

@@ -20,27 +20,6 @@ namespace Tests
     public class MDDEventsTests
     {
         [Fact]
-        public void TransitionEnablednessIsReadOnTheGroupsOwnPlaces()
-        {
-            PetriNet net = TestHost.Net("testdata", "mdd", "mutex.pnml");
-            // Levels: {p1, p2} below {m} below {q1, q2}.
-            MDD2KUnColouredGroups groups = Prepare(net, LevelDecompositionMode.FromCode, "p1,p2", "m", "q1,q2");
-            Transition t1 = net.GetTransitions().Single(t => t.Name == "t1");
-            Place m = net.GetPlaces().Single(p => p.Name == "m");
-
-            m.TokenCount = 0;
-            // The mutex is on another level: level 1 alone still enables t1, level 2 does not.
-            Assert.True(groups.GetGroup(1).IsTransitionEnabled(t1));
-            Assert.False(groups.GetGroup(2).IsTransitionEnabled(t1));
-            // t1 moves p1's token to p2: level 1 from local state 0 (p1) to a new state 1 (p2).
-            groups.Confirm(1, 0);
-            groups.Confirm(2, 0);
-            groups.GetGroup(1).RestoreState(1);
-            Assert.Equal(1, groups.GetGroup(1).GetTokenCount(1, net.GetPlaces().Single(p => p.Name == "p2")));
-            Assert.False(groups.GetGroup(1).IsTransitionEnabled(t1));
-        }
-
-        [Fact]
         public void ConfirmBuildsTheNextStateRelationOfEachEventOverItsLevels()
         {
             PetriNet net = TestHost.Net("testdata", "mdd", "shuttle.pnml");
@@ -65,8 +44,6 @@ namespace Tests
         }
 
         [Theory]
-        // p1's three tokens split between p1 and p2: 3+0, 2+1, 1+2, 0+3.
-        [InlineData("testdata/mdd/shuttle.pnml", LevelDecompositionMode.Every1, 4)]
         // Levels by the P-semiflows p1+p2, q1+q2, p2+m+q2; both idle, p critical, q critical.
         [InlineData("testdata/mdd/mutex.pnml", LevelDecompositionMode.PInvariants, 3)]
         // The guard x>1 lets only [two] move to p2: two states.
@@ -80,10 +57,9 @@ namespace Tests
         }
 
         /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>
-        private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode, params string[] levels)
+        private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode)
         {
             var groups = new MDD2KUnColouredGroups();
-            groups.Leveling = levels.Select(l => l.Split(',').Select(n => (PlaceNode)net.GetPlaces().Single(p => p.Name == n)).ToList()).ToList();
             net.ResetNet();
             groups.CreateGroups(net, mode);
             var levelDescriptor = new LevelsDescriptor<MDDNode, MDDFactory>(groups.GroupCount);

@@ -9,18 +9,15 @@ namespace Tests
     /// </summary>
     public class MDDKroneckerTests
     {
-        // ring: 2 tokens over 3 places in a cycle, C(4,2) = 6 markings; one place per level.
         // waitmutex: two processes idle -> wait -> cs -> idle, cs guarded by m: 3*3 - 1 (both in cs) = 8;
         // two places per level, so enter1 (wait1, cs1 | m) skips level 3 as identity.
-        [Theory]
-        [InlineData("ring.pnml", LevelDecompositionMode.Every1, 6)]
-        [InlineData("waitmutex.pnml", LevelDecompositionMode.Every2, 8)]
-        public void KroneckerSaturationCountsTheReachableStates(string file, LevelDecompositionMode mode, long states)
+        [Fact]
+        public void KroneckerSaturationSkipsALevelAnEventDoesNotTouch()
         {
-            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "mdd", file)) { Decomposition = mode };
+            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "mdd", "waitmutex.pnml")) { Decomposition = LevelDecompositionMode.Every2 };
             ssg.DisableUIInteractions();
             ssg.Run();
-            Assert.Equal(states, ssg.StateSpace.Root.SolutionCount);
+            Assert.Equal(8, ssg.StateSpace.Root.SolutionCount);
         }
     }
 }

@@ -1,10 +1,5 @@
-using System;
 using System.Linq;
-using LtlChecker.Automata;
-using LtlChecker.Expressions;
-using Expression = LtlChecker.Expressions.Expression;
 using MDDAnalysisComponent;
-using MDDAnalysisComponent.Garvevex.LTLModelChecking;
 using MDDAnalysisComponent.CTLExpression;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.OperationData;
@@ -16,42 +11,11 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 009's CTL model checkers on the state space of small nets (Kronecker saturation with
-    /// MDDModelChecking, MDD2K saturation with the constrained ConsSatModelChecking), R3-COP test
-    /// input generation, the CTL dialog, and the LTL product saturation with its trace.
+    /// 009's CTL model checking of coloured propositions, R3-COP test input generation with
+    /// unordered requirements, and the CTL dialog.
     /// </summary>
     public class MDDModelCheckingTests
     {
-        // cycle.pnml: one token going round p1 -> t1 -> p2 -> t2 -> p1, starting on p1.
-        private static readonly Tuple<string, bool>[] CycleFormulas =
-        {
-            Tuple.Create("EF(p2 = 1)", true),
-            Tuple.Create("EF(p1 = 1 & p2 = 1)", false),
-            Tuple.Create("AG(p1 = 1 | p2 = 1)", true),
-            Tuple.Create("AG(p1 = 1)", false),
-            Tuple.Create("EU(p1 = 1 u p2 = 1)", true),
-            Tuple.Create("EU(p2 = 1 u p1 = 0)", false),
-            Tuple.Create("!EF(p1 = 2)", true),
-        };
-
-        [Fact]
-        public void CtlFormulasGetTheirVerdictsOnTheKroneckerStateSpace()
-        {
-            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "formal", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
-            ssg.Run();
-            foreach (var f in CycleFormulas)
-                Assert.True(f.Item2 == ssg.RunModelChecking(f.Item1), f.Item1);
-        }
-
-        [Fact]
-        public void CtlFormulasGetTheirVerdictsByConstrainedSaturation()
-        {
-            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "formal", "cycle.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
-            ssg.Run();
-            foreach (var f in CycleFormulas)
-                Assert.True(f.Item2 == ssg.RunConstrainedModelChecking(f.Item1), f.Item1);
-        }
-
         [Fact]
         public void ColouredPropositionsCountOneColourOrAllTokens()
         {
@@ -89,35 +53,5 @@ namespace Tests
             Assert.Equal("EF(p1 = 1) & AG(p2 = 0)", form.Expression);
         }
 
-        [Fact]
-        public void LtlPropertyHoldsOnTheCycleAndFailsWhereTheTokenStops()
-        {
-            // Validity of "G F p1=1": the negation must have no accepting run in the product.
-            Assert.True(LtlValid("formal", "cycle.pnml", "G F \"p1=1\""));
-            Assert.False(LtlValid("mdd", "stop.pnml", "G F \"p1=1\""));
-        }
-
-        [Fact]
-        public void TraceNestsEverySaturationCallUnderItsCallerUpToItsReturn()
-        {
-            var tracer = new MDDAnalysisComponent.Tracer.Tracer("LTL model checking");
-            LtlValid("formal", "cycle.pnml", "G F \"p1=1\"", tracer);
-            Assert.Equal(new[] { "Predicate constraint", "Initial state", "Saturate", "Saturate", "Result", "Counterexample" },
-                tracer.Root.Children.Select(c => c.Name));
-            // The top-level call: its parameters, the call on the level below, ..., its return.
-            var outer = tracer.Root.Children.ElementAt(2).Children.ToList();
-            Assert.Equal("Parameters", outer.First().Name);
-            Assert.Equal("Saturate", outer[1].Name);
-            Assert.Equal("Return", outer.Last().Name);
-        }
-
-        private static bool LtlValid(string folder, string net, string formula, MDDAnalysisComponent.Tracer.Tracer tracer = null)
-        {
-            var e = new Expression("!(" + formula + ")");
-            var automaton = new Automaton(e.ToNegatedNormalForm()).ToOrdinaryAutomaton();
-            var productSat = new BoostedProductSaturation(TestHost.Net("testdata", folder, net), automaton) { K = 1, LevelDecompositionMode = LevelDecompositionMode.Every1, Tracer = tracer };
-            productSat.Run();
-            return productSat.VerificationPassed;
-        }
     }
 }

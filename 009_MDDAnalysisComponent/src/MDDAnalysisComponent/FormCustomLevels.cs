@@ -11,8 +11,7 @@ namespace MDDAnalysisComponent
 {
     /// <summary>
     /// Dialog grouping the places into levels by hand: the selected places become the next level.
-    /// A leveling exported as JSON ([["p1","p2"],["p3"]], see "Export JSON leveling") can be
-    /// loaded back. OK is allowed once every place is on a level.
+    /// OK is allowed once every place is on a level.
     /// </summary>
     public class FormCustomLevels : Form
     {
@@ -55,11 +54,6 @@ namespace MDDAnalysisComponent
             lbLevels.Location = new Point(298, 28);
             lbLevels.Size = new Size(260, 260);
 
-            Button btnLoad = new Button();
-            btnLoad.Text = "Load JSON...";
-            btnLoad.Location = new Point(12, 300);
-            btnLoad.Width = 100;
-            btnLoad.Click += btnLoad_Click;
             btnOK = new Button();
             btnOK.Text = "OK";
             btnOK.DialogResult = DialogResult.OK;
@@ -76,7 +70,7 @@ namespace MDDAnalysisComponent
             this.StartPosition = FormStartPosition.CenterParent;
             this.ClientSize = new Size(570, 335);
             this.CancelButton = btnCancel;
-            this.Controls.AddRange(new Control[] { lbPlacesCaption, lbPlaces, btnAdd, btnRemove, lbLevelsCaption, lbLevels, btnLoad, btnOK, btnCancel });
+            this.Controls.AddRange(new Control[] { lbPlacesCaption, lbPlaces, btnAdd, btnRemove, lbLevelsCaption, lbLevels, btnOK, btnCancel });
             RefreshLists();
         }
 
@@ -103,7 +97,7 @@ namespace MDDAnalysisComponent
         }
 
         /// <summary>
-        /// Reads a JSON leveling: an array of levels, each an array of place names. Every name
+        /// Reads a JSON leveling ([["p1","p2"],["p3"]], see "Export JSON leveling"): an array of levels, each an array of place names. Every name
         /// must match a place of the list by its name, otherwise the file is rejected.
         /// </summary>
         public static List<List<PlaceNode>> LoadLeveling(List<PlaceNode> places, string path)
@@ -164,27 +158,6 @@ namespace MDDAnalysisComponent
             }
             levels.RemoveAt(lbLevels.SelectedIndex);
             RefreshLists();
-        }
-
-        private void btnLoad_Click(object sender, EventArgs e)
-        {
-            using (OpenFileDialog ofd = new OpenFileDialog())
-            {
-                ofd.Filter = "JSON leveling (*.json)|*.json|All files (*.*)|*.*";
-                if (ofd.ShowDialog(this) != DialogResult.OK)
-                {
-                    return;
-                }
-                try
-                {
-                    levels = LoadLeveling(places, ofd.FileName);
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show(this, "Could not load leveling: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                }
-                RefreshLists();
-            }
         }
     }
 }

@@ -95,47 +95,28 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         /// </summary>
         public void CreateGroups(PetriNet pn, LevelDecompositionMode levelDecompositionMode, string decompositionFilePath)
         {
-            switch (levelDecompositionMode)
-            {
-                case LevelDecompositionMode.FromFile:
-                    CreateLevelsFromArray(pn, System.IO.File.ReadAllLines(decompositionFilePath)
-                        .Select(line => line.Split(',')).ToArray());
-                    break;
-                default:
-                    // The other decompositions are made as for the MDD2K groups of a P/T net.
-                    MDD2KUnColouredGroups leveled = new MDD2KUnColouredGroups();
-                    leveled.CreateGroups(pn, levelDecompositionMode, decompositionFilePath);
-                    foreach (List<PlaceNode> level in leveled.Leveling)
-                    {
-                        CreateGroup(level.Cast<Place>().ToList());
-                    }
-                    break;
-            }
+            // The decompositions are made as for the MDD2K groups of a P/T net.
+            MDD2KUnColouredGroups leveled = new MDD2KUnColouredGroups();
+            leveled.CreateGroups(pn, levelDecompositionMode, decompositionFilePath);
+            CreateGroups(leveled);
         }
 
         /// <summary>
-        /// One level per partition, the first partition is the lowest level. Each name must match
-        /// exactly one place (names are trimmed).
+        /// One level per partition, the first partition is the lowest level (read as by the
+        /// MDD2K groups of a P/T net).
         /// </summary>
         public void CreateLevelsFromArray(PetriNet pn, string[][] partitions)
         {
-            List<Place> places = pn.GetPlaces();
-            places.RemoveAll(x => x.HasParentReference());
+            MDD2KUnColouredGroups leveled = new MDD2KUnColouredGroups();
+            leveled.CreateLevelsFromArray(pn, partitions);
+            CreateGroups(leveled);
+        }
 
-            foreach (string[] partition in partitions)
+        private void CreateGroups(MDD2KUnColouredGroups leveled)
+        {
+            foreach (List<PlaceNode> level in leveled.Leveling)
             {
-                List<Place> level = new List<Place>();
-                foreach (string name in partition)
-                {
-                    List<Place> matches = places.FindAll(p => p.Name == name.Trim());
-                    if (matches.Count != 1)
-                    {
-                        throw new ArgumentOutOfRangeException(
-                            "Error at the following level: " + string.Join(",", partition));
-                    }
-                    level.Add(matches[0]);
-                }
-                CreateGroup(level);
+                CreateGroup(level.Cast<Place>().ToList());
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AdjacencyAnalysisModule;
 using PetriNetBase;
 using PetriNetBase.CPN;
 using MDDAnalysisComponent.Common;
@@ -215,18 +216,28 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         /// </summary>
         internal override void CreateLevelsFromFile(PetriNet pn, string decompositionFilePath)
         {
+            CreateLevelsFromArray(pn, System.IO.File.ReadAllLines(decompositionFilePath)
+                .Select(line => line.Split(',')).ToArray());
+        }
+
+        /// <summary>
+        /// One level per partition, the first partition is the lowest level. Each name must match
+        /// exactly one place (names are trimmed).
+        /// </summary>
+        internal void CreateLevelsFromArray(PetriNet pn, string[][] partitions)
+        {
             List<Place> places = PlacesOf(pn);
             leveling = new List<List<PlaceNode>>();
-            foreach (string line in System.IO.File.ReadAllLines(decompositionFilePath))
+            foreach (string[] partition in partitions)
             {
                 List<PlaceNode> thelevel = new List<PlaceNode>();
-                foreach (string token in line.Split(','))
+                foreach (string token in partition)
                 {
                     string placeName = token.Trim();
                     List<Place> matches = places.FindAll(p => p.Name == placeName);
                     if (matches.Count != 1)
                     {
-                        throw new ArgumentOutOfRangeException("Error at the following line: " + line);
+                        throw new ArgumentOutOfRangeException("Error at the following line: " + string.Join(",", partition));
                     }
                     thelevel.Add(matches[0]);
                 }
@@ -251,86 +262,31 @@ namespace MDDAnalysisComponent.Garvevex.Groups
 
         /// <summary>
         /// P-invariant leveling: the places of each P-semiflow not yet placed form a level, in the
-        /// order the semiflows are found; each place outside every semiflow gets a level of its own.
+        /// order the adjacency analysis finds them; each place outside every semiflow gets a level
+        /// of its own.
         /// </summary>
         internal override void CreateLevels(PetriNet pn)
         {
-            List<Place> places = PlacesOf(pn);
+            AdjacencyAnalysis adjacencyAnalysis = new AdjacencyAnalysis();
+            adjacencyAnalysis.Analyze(pn, null, false);
+            List<HashSet<int>> invariants;
+            adjacencyAnalysis.CalculateMartinezSilvaP(null, out invariants);
             HashSet<Place> placed = new HashSet<Place>();
             leveling = new List<List<PlaceNode>>();
-            foreach (int[] semiflow in PSemiflows(pn, places))
+            foreach (HashSet<int> invariant in invariants)
             {
-                List<PlaceNode> thelevel = new List<PlaceNode>();
-                for (int i = 0; i < places.Count; i++)
-                {
-                    if (semiflow[i] != 0 && placed.Add(places[i]))
-                    {
-                        thelevel.Add(places[i]);
-                    }
-                }
+                List<PlaceNode> thelevel = invariant.OrderBy(i => i).Select(i => adjacencyAnalysis.PlaceIDdict[i])
+                    .Where(p => placed.Add(p)).Cast<PlaceNode>().ToList();
                 if (thelevel.Count > 0)
                 {
                     leveling.Add(thelevel);
                 }
             }
-            foreach (Place p in places.Where(p => !placed.Contains(p)))
+            foreach (Place p in PlacesOf(pn).Where(p => !placed.Contains(p)))
             {
                 leveling.Add(new List<PlaceNode>() { p });
             }
             FromCode(pn);
-        }
-
-        /// <summary>
-        /// The P-semiflows (y >= 0, y.C = 0) by Farkas' algorithm on [C | I]: for every transition,
-        /// rows of opposite sign are combined, then the rows not yet zero on it are dropped.
-        /// </summary>
-        private static List<int[]> PSemiflows(PetriNet pn, List<Place> places)
-        {
-            List<Transition> transitions = pn.GetTransitions();
-            int n = places.Count, m = transitions.Count;
-            List<int[]> rows = new List<int[]>();
-            for (int i = 0; i < n; i++)
-            {
-                int[] row = new int[m + n];
-                row[m + i] = 1;
-                rows.Add(row);
-            }
-            for (int j = 0; j < m; j++)
-            {
-                foreach (Edge e in transitions[j].InputEdges.Concat(transitions[j].OutputEdges))
-                {
-                    Place p = (e.Source is Transition ? e.Target : e.Source) as Place;
-                    if (e is VisualEdge || e.Inhibitor || p == null)
-                    { continue; }
-                    if (p.HasParentReference())
-                    { p = p.ReferenceParent as Place; }
-                    int i = places.IndexOf(p);
-                    if (i >= 0)
-                    { rows[i][j] += e.Source is Transition ? e.Weight : -e.Weight; }
-                }
-            }
-            for (int j = 0; j < m; j++)
-            {
-                List<int[]> next = rows.Where(r => r[j] == 0).ToList();
-                foreach (int[] r1 in rows.Where(r => r[j] > 0))
-                {
-                    foreach (int[] r2 in rows.Where(r => r[j] < 0))
-                    {
-                        int a = -r2[j], b = r1[j];
-                        int[] row = r1.Select((x, k) => a * x + b * r2[k]).ToArray();
-                        // Divided by the common divisor, so the entries stay small.
-                        int gcd = row.Aggregate(0, (g, x) => Gcd(g, Math.Abs(x)));
-                        next.Add(row.Select(x => x / gcd).ToArray());
-                    }
-                }
-                rows = next;
-            }
-            return rows.Select(r => r.Skip(m).ToArray()).ToList();
-        }
-
-        private static int Gcd(int a, int b)
-        {
-            return b == 0 ? a : Gcd(b, a % b);
         }
 
         /// <summary>
