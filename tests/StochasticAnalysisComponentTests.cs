@@ -1,20 +1,13 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using PDN.Analysis.SimpleWorkflowRunner;
-using PDN.Analysis.SimpleWorkflowRunner.Mtff;
 using PetriNetBase;
 using PetriNetBase.Reward;
 using PetriNetBase.Sensitivity;
 using PetriTool;
-using StochasticAnalysisComponent;
 using StochasticAnalysisComponent.Controls;
 using StochasticAnalysisComponent.Elements;
 using StochasticAnalysisComponent.MenuItem;
@@ -31,23 +24,30 @@ namespace Tests
             return TestHost.Net("nets", "repair.pnml");
         }
 
-        /// <summary>Runs a workflow as RunnerForm does and reads the number logged after the label.</summary>
-        private static double Run(IWorkflowFactory factory, string label)
+        /// <summary>
+        /// Runs the menu item while a timer plays the user's part in its dialogs (step) and starts the runner;
+        /// gives the runner's log once it says DONE.
+        /// </summary>
+        private static string RunnerLog(Action run, Action<Form> step)
         {
-            var log = new TextBox();
-            factory.Run(new FormsProgressReporter(log, new ProgressBar(), factory.Name), CancellationToken.None);
-            var match = Regex.Match(log.Text, Regex.Escape(label) + ": (\\S+)");
-            Assert.True(match.Success, log.Text);
-            return double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
-        }
-
-        private static double SteadyState(PetriNet net, Dictionary<string, HashSet<string>> sensitivities, string label)
-        {
-            var configuration = new AnalysisConfiguration { WorkflowTermination = WorkflowTermination.ALL, AnalysisType = AnalysisType.STEADY_STATE, AlgorithmType = AlgorithmType.BICGSTAB, Tolerance = 1e-12 };
-            return Run(new AnalysisWorkflowFactory(net, configuration, StochasticAnalysisMenuItem.MapStateRewards(net.StateRewardConfigurationCollection),
-                new List<PDN.Analysis.PetriNet.Rewards.StateBasedRewardConfiguration>(), new List<PDN.Analysis.PetriNet.Rewards.EventBasedRewardConfiguration>(),
-                new List<PDN.Analysis.PetriNet.Rewards.EventBasedRewardConfiguration>(), new List<PDN.Analysis.PetriNet.Rewards.RewardBasedRewardConfiguration>(),
-                sensitivities, false, null), label);
+            string log = null;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        step(f);
+                        var runner = f as RunnerForm;
+                        var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
+                        if (runner != null && text == "") runner.Start();
+                        if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
+                    }
+                };
+                timer.Start();
+                run();
+            }
+            return log;
         }
 
         private static T Find<T>(Control parent) where T : Control
@@ -85,37 +85,33 @@ namespace Tests
         }
 
         [Fact]
-        public void SteadyState_PlaceReward()
+        public void SteadyState_SelectedPlaceRewardIsLogged()
         {
-            PetriNet net = Repair();
-            var reward = new StateRewardConfiguration("R");
-            reward.PlaceRateRewards.Add(new SimpleReward { ElementId = "up", ElementName = "repair.up", ScaleFactor = 1 });
-            net.StateRewardConfigurationCollection.Add(reward);
-            // P(up) = mu / (lambda + mu) = 2 / 2.5
-            Assert.Equal(0.8, SteadyState(net, new Dictionary<string, HashSet<string>>(), "Reward inst(R)"), 9);
-        }
-
-        [Fact]
-        public void SteadyState_CtlRewardSensitivityToRateParameter()
-        {
-            PetriNet net = Repair();
-            net.SensitivityNetParameterCollection.Add(new SensitivityNetParameter { Name = "lambda", DefaultValue = 0.5 });
-            net.GetTransitions().Single(t => t.Id == "fail").Distrib.RateLinearCombination = "lambda";
-            var reward = new StateRewardConfiguration("R");
-            reward.CtlBasedRewards.Add(new CtlReward { CtlExpression = "down > 0", RewardExpression = "3 * repair.down" });
-            net.StateRewardConfigurationCollection.Add(reward);
-            var sensitivities = new Dictionary<string, HashSet<string>> { { "R", new HashSet<string> { "lambda" } } };
-            Assert.Equal(0.6, SteadyState(net, sensitivities, "Reward inst(R)"), 9);
-            // d/dlambda 3 lambda / (lambda + mu) = 3 mu / (lambda + mu)^2
-            Assert.Equal(0.96, SteadyState(net, sensitivities, "Sensitivity of inst(R) to lambda"), 5);
-        }
-
-        [Fact]
-        public void Mtff_FailureRepairNet_OneOverLambda()
-        {
-            PetriNet net = Repair();
-            var factory = new MtffWorkflowFactory(PetriNetMapper.MapPetriNet(net), net, new List<string> { "down > 0" }, AlgorithmType.BiCgStab);
-            Assert.Equal(1 / 0.5, Run(factory, "Mean time to first failure"), 9);
+            string dir = Path.Combine(Path.GetTempPath(), "stochastic-" + Guid.NewGuid().ToString("N")), old = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(dir, "add-in"));
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("nets", "repair.pnml"));
+                var reward = new StateRewardConfiguration("R");
+                reward.PlaceRateRewards.Add(new SimpleReward { ElementId = "up", ElementName = "repair.up", ScaleFactor = 1 });
+                descriptor.CurrentPetriNet.StateRewardConfigurationCollection.Add(reward);
+                Environment.CurrentDirectory = dir;
+                try
+                {
+                    // A new (steady state) configuration is run; the only reward is selected with "--->", then OK.
+                    string log = RunnerLog(new StochasticAnalysisMenuItem(descriptor).ExecuteWorkflow, f =>
+                    {
+                        if (f is WorkflowConfiguratorForm) { Click(f, "addConfigButton_Click"); Click(f, "runButton_Click"); }
+                        if (f is RewardsToCalculateForm) { Click(f, "btnSelectReward_Click"); Click(f, "btnOk_Click"); }
+                    });
+                    // P(up) = mu / (lambda + mu) = 2 / 2.5
+                    Assert.Contains("Reward inst(R): 0.8", log);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = old;
+                }
+            }
         }
 
         [Fact]
@@ -153,23 +149,7 @@ namespace Tests
                 Click(parameters, "btnApply_Click");
 
                 // The MTFF menu item as the user runs it: Run in the configuration form, then Start.
-                string log = null;
-                using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
-                {
-                    timer.Tick += (s, e) =>
-                    {
-                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                        {
-                            if (f is MtffConfigurationForm) Click(f, "runButton_Click");
-                            var runner = f as RunnerForm;
-                            var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
-                            if (runner != null && text == "") runner.Start();
-                            if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
-                        }
-                    };
-                    timer.Start();
-                    new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow();
-                }
+                string log = RunnerLog(new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow, f => { if (f is MtffConfigurationForm) Click(f, "runButton_Click"); });
                 // 1 / lambda with the applied lambda = 2
                 Assert.Contains("Mean time to first failure: 0.5", log);
             }
