@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows.Forms;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.OperationData;
 using Xunit;
@@ -21,6 +23,34 @@ namespace Tests
             ssg.DisableUIInteractions();
             ssg.Run();
             Assert.Equal(states, ssg.StateSpace.Root.SolutionCount);
+        }
+
+        [Fact]
+        public void KroneckerSaturationLevelsTheNetFromTheChosenFile()
+        {
+            // The leveling dialog is answered "From file" with mutex.pnml.dcd (p1,p2 / m / q1,q2).
+            var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "mdd", "mutex.pnml"));
+            using (Form owner = new Form())
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.OfType<FormChooseLeveling>().SingleOrDefault();
+                    if (form == null) return;
+                    timer.Stop();
+                    form.Controls.OfType<ComboBox>().Single().SelectedItem = "From file";
+                    form.Controls.OfType<TextBox>().Single().Text = TestHost.FilePath("testdata", "mdd", "mutex.pnml.dcd");
+                    ((Button)form.AcceptButton).PerformClick();
+                };
+                timer.Start();
+                ssg.EnableUIInteractions(owner);
+                Assert.True(ssg.LoadSettingsFromGUI());
+            }
+            ssg.DisableUIInteractions();
+            ssg.Run();
+            // three levels over the terminal one; the markings p1 m q1, p2 q1 and p1 q2
+            Assert.Equal(4, ssg.StateSpace.LevelsDescriptor.LevelCount);
+            Assert.Equal(3, ssg.StateSpace.Root.SolutionCount);
         }
     }
 }

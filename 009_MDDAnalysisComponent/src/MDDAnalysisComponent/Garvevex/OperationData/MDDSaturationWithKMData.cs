@@ -48,6 +48,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 return false;
 
             levelDecompositionMode = form.Result;
+            levelDecompositionFilePath = form.LevelDecompositionFilePath;
 
             return true;
         }
@@ -61,7 +62,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             petriNet.ResetNet();
 
             kmGroups = new KMGroups();
-            kmGroups.CreateGroups(petriNet, levelDecompositionMode, null);
+            kmGroups.CreateGroups(petriNet, levelDecompositionMode, levelDecompositionFilePath);
 
             // There is one level per group. The loop in GenerateStateSpace starts at level 1, so
             // level 0 is taken to be the terminal level.
