@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using AnalysisComponent;
 using MDDAnalysisComponent;
@@ -99,6 +100,33 @@ namespace Tests
                 Assert.Contains("True;", output);
                 Assert.StartsWith("AUTOMEAS;m1;drain;restarting;1;1;Every1;EF(p3 = 2);", output.Split('\n').Single(l => l.StartsWith("AUTOMEAS;")));
             }
+        }
+
+        [Fact]
+        public void CompactingAutomatedMeasurementFindsTheVerdictOrExploresTheWholeNet()
+        {
+            // ring: p3 = 2 lies 4 steps away; waitmutex: cs1 = 2 never holds, the frontier ends after 3 steps.
+            Assert.Contains("Iter: 4 finished (bound: 4..5), result: True", Measure("ring.pnml", "compacting", "EF(p3 = 2)"));
+            Assert.Contains("Iter: 3 finished (bound: 3..4), result: False\nThe cutEqResult is infinity labelled node. HALT.",
+                Measure("waitmutex.pnml", "compactingsubtract", "EF(cs1 = 2)"));
+        }
+
+        private static string Measure(string net, string method, string expr)
+        {
+            string output = null;
+            using (FormMain main = new FormMain())
+            {
+                PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "mdd", net), new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
+                    { { "leveling", "Every1" }, { "measid", "m1" }, { "method", method }, { "initbound", "1" }, { "increment", "1" }, { "expr", expr }, { "expectedresult", "true" } });
+                var worker = new Thread(() => output = TestHost.Output(() =>
+                {
+                    try { new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement); }
+                    catch (Exception ex) { Console.WriteLine(ex.Message); }
+                })) { IsBackground = true };
+                worker.Start();
+                Assert.True(worker.Join(30000), "no verdict within 30 s");
+            }
+            return output;
         }
 
         [Fact]

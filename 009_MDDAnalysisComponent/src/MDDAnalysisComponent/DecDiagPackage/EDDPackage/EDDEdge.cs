@@ -75,11 +75,11 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
 
 		/// <summary>
 		/// Node id in the high 32 bits and the label in the low 32 bits, used as a cache key.
-		/// Infinity labels are all written as the same value.
+		/// An infinity-labelled edge is written as the same value whatever its node.
 		/// </summary>
 		public long GetRepresentingLong()
 		{
-			int nodeId = node == null ? 0 : node.Id;
+			int nodeId = node == null || IsInfinityLabelled ? 0 : node.Id;
 			int lab = IsInfinityLabelled ? INFINITY : label;
 			return ((long)nodeId << 32) | (uint)lab;
 		}
@@ -92,11 +92,9 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
 			if (!(obj is EDDEdge))
 				return false;
 			EDDEdge other = (EDDEdge)obj;
-			if (node != other.node)
-				return false;
 			if (IsInfinityLabelled || other.IsInfinityLabelled)
 				return IsInfinityLabelled && other.IsInfinityLabelled;
-			return label == other.label;
+			return node == other.node && label == other.label;
 		}
 
 		public override int GetHashCode()

@@ -259,11 +259,8 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             loc_node = loc_node.ContainerNative.CheckInKill(loc_node);
 
             // put it in the cache table
-            using (var key = DisposableTuple<long, int>.GetInstance(edge.GetRepresentingLong(), MDDHelper.NodeIdIfNotZero(negConstraint)))
-            {
-                this.consSatCacheTest.Add(key, EDDEdge.GetInstance(loc_node, EDDEdge.AddLabels(constantValue, edge.Label)));
-                this.IncrStatCounter("ConsSaturatate cache items");
-            }
+            this.consSatCacheTest.Add(DisposableTuple<long, int>.GetInstance(edge.GetRepresentingLong(), MDDHelper.NodeIdIfNotZero(negConstraint)), EDDEdge.GetInstance(loc_node, EDDEdge.AddLabels(constantValue, edge.Label)));
+            this.IncrStatCounter("ConsSaturatate cache items");
 
             // return
             return EDDEdge.GetInstance(loc_node, EDDEdge.AddLabels(constantValue, edge.Label));
