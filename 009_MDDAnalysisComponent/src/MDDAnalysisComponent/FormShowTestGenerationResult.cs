@@ -26,6 +26,7 @@ namespace MDDAnalysisComponent
 
             Label lbRequirement = new Label();
             lbRequirement.Text = "Requirement: " + requirement + "    Steps: " + trace.Count;
+            lbRequirement.UseMnemonic = false;
             lbRequirement.AutoSize = true;
             lbRequirement.Location = new Point(12, 9);
             lvTrace = new ListView();

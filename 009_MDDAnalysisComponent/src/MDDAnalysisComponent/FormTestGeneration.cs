@@ -43,6 +43,7 @@ namespace MDDAnalysisComponent
             tbRequirements.ScrollBars = ScrollBars.Vertical;
             tbRequirements.Location = new Point(12, 30);
             tbRequirements.Size = new Size(416, 150);
+            tbRequirements.TextChanged += (s, e) => nudLimit.Maximum = tbRequirements.Lines.Count(l => !String.IsNullOrWhiteSpace(l));
 
             rbOrdered = new RadioButton();
             rbOrdered.Text = "In the given order";
@@ -55,7 +56,7 @@ namespace MDDAnalysisComponent
             rbUnordered.Location = new Point(12, 214);
             nudLimit = new NumericUpDown();
             nudLimit.Minimum = 0;
-            nudLimit.Maximum = 1000;
+            nudLimit.Maximum = 0;
             nudLimit.Location = new Point(230, 212);
             nudLimit.Width = 60;
 
