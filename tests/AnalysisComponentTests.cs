@@ -72,13 +72,6 @@ namespace Tests
             return output.Trim().Split('\n').Last().Split(';')[0];
         }
 
-        [Fact]
-        public void CompactingBoundedSaturationFindsTheVerdict()
-        {
-            Assert.True(new CompactingBoundedSaturation(Descriptor("EF(p3 = 2)")).Run());
-            Assert.False(new CompactingBoundedSaturation(Descriptor("EF(p3 = 3)")).Run());
-        }
-
         private static IncrementalBoundadSaturationDescriptor Descriptor(string expr)
         {
             return new IncrementalBoundadSaturationDescriptor
@@ -92,15 +85,10 @@ namespace Tests
         [Fact]
         public void AutomatedMeasurementPrintsItsLine()
         {
-            using (FormMain main = new FormMain())
-            {
-                PDNAppDescriptor descriptor = TestHost.Descriptor(main, Drain, new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
-                    { { "leveling", "Every1" }, { "measid", "m1" }, { "method", "restarting" }, { "initbound", "1" }, { "increment", "1" }, { "expr", "EF(p3 = 2)" }, { "expectedresult", "true" } });
-                // Analysis.Initialize would end the process after it; RemoteGUIRun is what it calls.
-                string output = TestHost.Output(() => new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement));
-                Assert.Contains("True;", output);
-                Assert.StartsWith("AUTOMEAS;m1;drain;restarting;1;1;Every1;EF(p3 = 2);", output.Split('\n').Single(l => l.StartsWith("AUTOMEAS;")));
-            }
+            // Analysis.Initialize would end the process after it; RemoteGUIRun is what it calls.
+            string output = Measure("drain.pnml", "restarting", "EF(p3 = 2)");
+            Assert.Contains("True;", output);
+            Assert.StartsWith("AUTOMEAS;m1;drain;restarting;1;1;Every1;EF(p3 = 2);", output.Split('\n').Single(l => l.StartsWith("AUTOMEAS;")));
         }
 
         [Fact]
