@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
+using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
+using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
+using MDDAnalysisComponent.Garvevex.Events;
+using MDDAnalysisComponent.Garvevex.OperationData;
 
 namespace MDDAnalysisComponent.Garvevex
 {
@@ -102,6 +106,39 @@ namespace MDDAnalysisComponent.Garvevex
                 newRoot = newRoot == null ? eventGroup.Root : mdd2K.IntersectNodeLocal(newRoot, eventGroup.Root);
             }
             SetRoot(newRoot ?? root);
+        }
+
+        /// <summary>
+        /// Timed reachability: builds the event and then keeps only the firings from markings
+        /// outside prevdiagram (where an event of priority is enabled).
+        /// </summary>
+        public void BuildWithPriority(MDDNode prevdiagram, MDD2K mdd2K)
+        {
+            Build(mdd2K);
+            if (root != null)
+            {
+                MDDNode allowed = TimedReachabilityData.tmdd.Inverse(prevdiagram);
+                SetRoot(mdd2K.IntersectNodeLocal(root, mdd2K.ConvertFromMDD(allowed, new Dictionary<MDDNode, MDD2KNode>())));
+            }
+        }
+
+        /// <summary>
+        /// Timed reachability: the markings where every one of the timed event groups is enabled.
+        /// A group that has found no enabling state yet leaves the event disabled everywhere.
+        /// </summary>
+        protected static MDDNode EnableRootOf(IEnumerable<AbstractEventGroup> eventGroups)
+        {
+            TMDD tmdd = TimedReachabilityData.tmdd;
+            MDDNode enabled = tmdd.LevelsDescriptor.TerminalONE;
+            foreach (ITimedEventGroup eventGroup in eventGroups)
+            {
+                if (eventGroup.EnableRoot == null)
+                {
+                    return tmdd.LevelsDescriptor.TerminalZERO;
+                }
+                enabled = tmdd.IntersectNodeLocal(enabled, eventGroup.EnableRoot);
+            }
+            return enabled;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using PetriNetBase;
 using PetriNetBase.CPN;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
 using MDDAnalysisComponent.Garvevex.OperationData;
 
 namespace MDDAnalysisComponent.Garvevex.Events
@@ -62,44 +61,18 @@ namespace MDDAnalysisComponent.Garvevex.Events
         }
 
         /// <summary>
-        /// Rebuilds the relation and the enable diagram. A group that has found no enabling state
-        /// yet leaves the event disabled everywhere.
+        /// Rebuilds the relation and the enable diagram.
         /// </summary>
         public override void Build(MDD2K mdd2K)
         {
             base.Build(mdd2K);
 
-            TMDD tmdd = TimedReachabilityData.tmdd;
-            MDDNode enabled = tmdd.LevelsDescriptor.TerminalONE;
             List<AbstractEventGroup> eventGroups = new List<AbstractEventGroup>(EventGroups);
             if (GuardEventGroup != null)
             {
                 eventGroups.Add(GuardEventGroup);
             }
-            foreach (ColouredTimedEventGroup eventGroup in eventGroups)
-            {
-                if (eventGroup.EnableRoot == null)
-                {
-                    enabled = tmdd.LevelsDescriptor.TerminalZERO;
-                    break;
-                }
-                enabled = tmdd.IntersectNodeLocal(enabled, eventGroup.EnableRoot);
-            }
-            enableRoot = enabled;
-        }
-
-        /// <summary>
-        /// Builds the event and then keeps only the firings from markings outside prevdiagram (where
-        /// an event of priority is enabled).
-        /// </summary>
-        public void BuildWithPriority(MDDNode prevdiagram, MDD2K mdd2K)
-        {
-            Build(mdd2K);
-            if (root != null)
-            {
-                MDDNode allowed = TimedReachabilityData.tmdd.Inverse(prevdiagram);
-                SetRoot(mdd2K.IntersectNodeLocal(root, mdd2K.ConvertFromMDD(allowed, new Dictionary<MDDNode, MDD2KNode>())));
-            }
+            enableRoot = EnableRootOf(eventGroups);
         }
     }
 }

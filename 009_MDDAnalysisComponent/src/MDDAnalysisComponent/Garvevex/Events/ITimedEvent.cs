@@ -23,5 +23,6 @@ namespace MDDAnalysisComponent.Garvevex.Events
     public interface ITimedEventGroup
     {
         ITimedEvent TimedEvent { get; }
+        MDDNode EnableRoot { get; }
     }
 }

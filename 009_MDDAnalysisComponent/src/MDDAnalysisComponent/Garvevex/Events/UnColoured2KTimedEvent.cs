@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using PetriNetBase;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
-using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
 using MDDAnalysisComponent.Garvevex.OperationData;
 
 namespace MDDAnalysisComponent.Garvevex.Events
@@ -51,39 +49,12 @@ namespace MDDAnalysisComponent.Garvevex.Events
         }
 
         /// <summary>
-        /// Rebuilds the relation and the enable diagram. A group that has found no enabling state
-        /// yet leaves the event disabled everywhere.
+        /// Rebuilds the relation and the enable diagram.
         /// </summary>
         public override void Build(MDD2K mdd2K)
         {
             base.Build(mdd2K);
-
-            TMDD tmdd = TimedReachabilityData.tmdd;
-            MDDNode enabled = tmdd.LevelsDescriptor.TerminalONE;
-            foreach (UnColouredTimedEventGroup eventGroup in EventGroups)
-            {
-                if (eventGroup.EnableRoot == null)
-                {
-                    enabled = tmdd.LevelsDescriptor.TerminalZERO;
-                    break;
-                }
-                enabled = tmdd.IntersectNodeLocal(enabled, eventGroup.EnableRoot);
-            }
-            enableRoot = enabled;
-        }
-
-        /// <summary>
-        /// Builds the event and then keeps only the firings from markings outside prevdiagram (where
-        /// an event of priority is enabled).
-        /// </summary>
-        public void BuildWithPriority(MDDNode prevdiagram, MDD2K mdd2K)
-        {
-            Build(mdd2K);
-            if (root != null)
-            {
-                MDDNode allowed = TimedReachabilityData.tmdd.Inverse(prevdiagram);
-                SetRoot(mdd2K.IntersectNodeLocal(root, mdd2K.ConvertFromMDD(allowed, new Dictionary<MDDNode, MDD2KNode>())));
-            }
+            enableRoot = EnableRootOf(EventGroups);
         }
     }
 }
