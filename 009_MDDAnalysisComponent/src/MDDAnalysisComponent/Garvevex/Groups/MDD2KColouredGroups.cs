@@ -527,19 +527,8 @@ namespace MDDAnalysisComponent.Garvevex.Groups
         /// </summary>
         protected virtual void AddANewStateTo2KMDD(ColouredEventGroup eventGroup, IList<LevelStateIDPair> oldState, ValueTokenPair[] vTPA)
         {
-            MDD2KNode addedOutIn = this.mdd2K.LevelsDescriptor.TerminalONE;
-            foreach (LevelStateIDPair levelStatePair in oldState)
-            {
-                MDD2KNode nodeStates = this.mdd2K.NewNode((levelStatePair.Level * 2) - 1);
-                // Read after the firing and before RestoreState, so it yields the new local state.
-                nodeStates[GetAbstractGroup(levelStatePair.Level).GetCurrentStateId()] = addedOutIn;
-                addedOutIn = nodeStates.ContainerNative.CheckIn(nodeStates);
-
-                MDD2KNode nodeStateChange = this.mdd2K.NewNode(levelStatePair.Level * 2);
-                nodeStateChange[levelStatePair.LocalStateID] = addedOutIn;
-                addedOutIn = nodeStateChange.ContainerNative.CheckIn(nodeStateChange);
-            }
-            eventGroup.Root = mdd2K.UnionNodeLocal(eventGroup.Root, addedOutIn);
+            // Read after the firing and before RestoreState, so the current state is the new one.
+            base.AddANewStateTo2KMDD(eventGroup, oldState);
         }
 
         private void debug_OutTryingToFire(ColouredEventGroup eventGroup, LevelStateIDPair[] stateTransitions)
