@@ -232,21 +232,10 @@ namespace PDN.Analysis.Engine
             }
             var position = new Dictionary<int, int>();
             foreach (var s in transient) position[s] = position.Count;
-            var entries = new Dictionary<Tuple<int, int>, double>();
-            foreach (var f in space.Firings.Where(f => f.From != f.To && position.ContainsKey(f.From)))
-            {
-                Action<int, double> add = (j, v) =>
-                {
-                    var key = Tuple.Create(position[f.From], j);
-                    double old;
-                    entries.TryGetValue(key, out old);
-                    entries[key] = old + v;
-                };
-                add(position[f.From], f.Rate);
-                if (position.ContainsKey(f.To)) add(position[f.To], -f.Rate);
-            }
+            // -Q restricted to the transient states
+            var entries = space.GeneratorEntries().Where(e => position.ContainsKey(e.Key.Item1) && position.ContainsKey(e.Key.Item2));
             int m = transient.Count;
-            var a = Matrix<double>.Build.SparseOfIndexed(m, m, entries.Select(e => Tuple.Create(e.Key.Item1, e.Key.Item2, e.Value)));
+            var a = Matrix<double>.Build.SparseOfIndexed(m, m, entries.Select(e => Tuple.Create(position[e.Key.Item1], position[e.Key.Item2], -e.Value)));
             var b = Vector<double>.Build.Dense(m, 1.0);
             return Linear(a, b, Implemented(settings.Algorithm, settings.Log), settings)[position[0]];
         }
