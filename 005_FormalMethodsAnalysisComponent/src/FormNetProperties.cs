@@ -437,22 +437,18 @@ namespace FormalMethodsAnalysisComponent
 
         private void SaveReachabilityGraph(string filename)
         {
-            Dictionary<Place, int> marking = SaveMarking();
             List<ReachabilityGraphNode> nodes;
             Dictionary<Place, int> placeIDs;
             Reachability.CreateReachabilityGraph(pn, null, out nodes, out placeIDs);
             Reachability.SaveReachabilityGraph(filename, nodes, placeIDs);
-            RestoreMarking(marking);
         }
 
         private void SaveCoverabilityGraph(string filename)
         {
-            Dictionary<Place, int> marking = SaveMarking();
             List<ReachabilityGraphNode> nodes;
             Dictionary<Place, int> placeIDs;
             Reachability.CreateCoverabilityGraph(pn, out nodes, out placeIDs);
             Reachability.SaveReachabilityGraph(filename, nodes, placeIDs);
-            RestoreMarking(marking);
         }
 
         private void llbWriteBounds_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
