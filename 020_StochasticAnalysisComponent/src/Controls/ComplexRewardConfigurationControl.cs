@@ -109,12 +109,11 @@ namespace StochasticAnalysisComponent.Controls
         /// </summary>
         private void RewriteExpressions(Func<Expression, Expression> rewrite)
         {
-            var builders = ArithmeticParser.DefaultFunctionBuilders.Concat(new IFunctionBuilder[] { RewardFunctions() }).ToArray();
             foreach (var reward in collection.Where(r => !String.IsNullOrWhiteSpace(r.RewardExpression)))
             {
                 try
                 {
-                    reward.RewardExpression = rewrite(ArithmeticParser.Parse(reward.RewardExpression, builders, new IVariableBuilder[0], true)).ToString();
+                    reward.RewardExpression = rewrite(ArithmeticParser.Parse(reward.RewardExpression, FunctionBuilders(), new IVariableBuilder[0], true)).ToString();
                 }
                 catch (FormatException)
                 {
@@ -123,10 +122,10 @@ namespace StochasticAnalysisComponent.Controls
             ShowCurrent();
         }
 
-        private PDN.Analysis.PetriNet.Rewards.RewardExpressionArithmeticExtensions RewardFunctions()
+        private IFunctionBuilder[] FunctionBuilders()
         {
             var zeros = rewardNames.Distinct().ToDictionary(n => n, n => 0.0);
-            return new PDN.Analysis.PetriNet.Rewards.RewardExpressionArithmeticExtensions(zeros, zeros, false);
+            return ArithmeticParser.DefaultFunctionBuilders.Concat(new IFunctionBuilder[] { new PDN.Analysis.PetriNet.Rewards.RewardExpressionArithmeticExtensions(zeros, zeros, false) }).ToArray();
         }
 
         private void RebindList(int index)
@@ -186,9 +185,8 @@ namespace StochasticAnalysisComponent.Controls
         {
             try
             {
-                var builders = ArithmeticParser.DefaultFunctionBuilders.Concat(new IFunctionBuilder[] { RewardFunctions() }).ToArray();
                 var places = new SimpleVariableBuilder("Places", net.GetNonVisualPlaces().Select(p => p.HierarchicalName));
-                Current.RewardExpression = ArithmeticParser.Parse(tbExpression.Text, builders, new IVariableBuilder[] { places }, false).ToString();
+                Current.RewardExpression = ArithmeticParser.Parse(tbExpression.Text, FunctionBuilders(), new IVariableBuilder[] { places }, false).ToString();
                 ShowCurrent();
             }
             catch (Exception ex)
