@@ -156,7 +156,7 @@ namespace PDN.Analysis.Engine
             return x;
         }
 
-        /// <summary>Solves A x = b with the given algorithm (BiCGSTAB, LU, Gauss-Seidel, Jacobi).</summary>
+        /// <summary>Solves A x = b with the given algorithm (BiCGSTAB, LU, Gauss-Seidel).</summary>
         private static double[] Linear(Matrix<double> a, Vector<double> b, AlgorithmType algorithm, SolverSettings settings)
         {
             switch (algorithm)
@@ -164,8 +164,7 @@ namespace PDN.Analysis.Engine
                 case AlgorithmType.LU_DECOMPOSITION:
                     return Matrix<double>.Build.DenseOfMatrix(a).LU().Solve(b).ToArray();
                 case AlgorithmType.GAUSS_SEIDEL:
-                case AlgorithmType.JACOBI:
-                    return Relaxation(a, b.ToArray(), new double[b.Count], algorithm == AlgorithmType.GAUSS_SEIDEL, false, settings);
+                    return Relaxation(a, b.ToArray(), new double[b.Count], true, false, settings);
                 default:
                     var iterator = new Iterator<double>(
                         new IterationCountStopCriterion<double>((int)Math.Min(settings.MaxIterations, int.MaxValue)),
