@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 using AnalysisComponent;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.OperationData;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using PDN_CEGAR_plugin;
 using PDN_CEGAR_plugin.New;
-using PetriNetBase;
 using Xunit;
 
 namespace Tests
