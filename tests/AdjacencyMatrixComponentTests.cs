@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AdjacencyMatrixComponent;
 using PetriNetBase;
@@ -24,11 +23,10 @@ namespace Tests
             {
                 f.PetriNetToAnalyze = pn;
                 f.Show();
-                BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-                DataGridView grid = (DataGridView)typeof(FormAdjacencyMatrix).GetField("dgAdjacencyMatrix", flags).GetValue(f);
+                DataGridView grid = TestHost.Field<DataGridView>(f, "dgAdjacencyMatrix");
                 Assert.Equal(new[] { new[] { " ", "t1" }, new[] { "p1", "-1" }, new[] { "p2", "1" } }, Cells(grid));
 
-                ((Button)typeof(FormAdjacencyMatrix).GetField("btnTranspose", flags).GetValue(f)).PerformClick();
+                TestHost.Field<Button>(f, "btnTranspose").PerformClick();
                 Assert.Equal(new[] { new[] { " ", "p1", "p2" }, new[] { "t1", "-1", "1" } }, Cells(grid));
                 f.Close();
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using LtlChecker.Automata;
 using LtlChecker.Expressions;
@@ -97,7 +96,6 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "ltl-campaign-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var configType = typeof(MDDAnalysis).Assembly.GetType("MDDAnalysisComponent.Garvevex.LTLModelChecking.LtlSaturationConfiguration");
-            var run = typeof(MDDAnalysis).GetMethod("RunLtlSaturationWithConfiguration", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (var job in new[] { Tuple.Create(Mutual, VerificationResult.ResultEnum.Valid), Tuple.Create(Starving, VerificationResult.ResultEnum.Invalid) })
             {
                 object config = Activator.CreateInstance(configType, true);
@@ -113,7 +111,7 @@ namespace Tests
                 set("AddToCsv", true);
                 set("DataDirectory", dir);
                 set("CsvPath", Path.Combine(dir, "Summary.csv"));
-                var result = (VerificationResult)run.Invoke(new MDDAnalysis(), new object[] { config, null, "job" });
+                var result = (VerificationResult)TestHost.Call(new MDDAnalysis(), "RunLtlSaturationWithConfiguration", config, null, "job");
                 Assert.Equal(job.Item2, result.Result);
                 // mutex.pnml.dcd: p1,p2 / m / q1,q2
                 Assert.Equal(new[] { 2, 1, 2 }, result.Leveling.Select(l => l.Count));

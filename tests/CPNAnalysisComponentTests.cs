@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CPNAnalysisComponent;
@@ -18,7 +17,7 @@ namespace Tests
             Type type = typeof(CPNAnalysis).Assembly.GetType("CPNAnalysisComponent.CReachabilityGraph");
             object rg = Activator.CreateInstance(type, pn);
             // A state that is not recognised again never ends the search.
-            Assert.True(Task.Run(() => type.GetMethod("CreateReachabilityGraph").Invoke(rg, null)).Wait(30000));
+            Assert.True(Task.Run(() => TestHost.Call(rg, "CreateReachabilityGraph")).Wait(30000));
             return rg;
         }
 
@@ -34,20 +33,11 @@ namespace Tests
             Assert.Equal(2, Get<int>(rg, "NodeCount"));
             Assert.True(Get<bool>(rg, "HasDeadlock"));
 
-            string file = Path.GetTempFileName();
-            try
-            {
-                rg.GetType().GetMethod("SaveReachabilityGraph").Invoke(rg, new object[] { file });
-                string[] lines = File.ReadAllLines(file);
-                Assert.Contains("label=\"Format: (p1, p2)\"", lines);
-                Assert.Single(lines, l => l.EndsWith("[ label = \"t1 with x=two\" ];"));
-                Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one]++1`[two],)\"];"));
-                Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one],1`[two])\"];"));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+            string[] lines = TestHost.Written(rg, "SaveReachabilityGraph").Split('\n');
+            Assert.Contains("label=\"Format: (p1, p2)\"", lines);
+            Assert.Single(lines, l => l.EndsWith("[ label = \"t1 with x=two\" ];"));
+            Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one]++1`[two],)\"];"));
+            Assert.Single(lines, l => l.EndsWith("[ label = \"(1`[one],1`[two])\"];"));
         }
 
         [Fact]
@@ -63,10 +53,7 @@ namespace Tests
         {
             object rg = ReachabilityGraph(TestHost.Net("testdata", "tools", "colouredreturn.pnml"));
             Assert.Equal(7, Get<int>(rg, "NodeCount"));
-            string file = Path.GetTempFileName();
-            rg.GetType().GetMethod("SaveReachabilityGraph").Invoke(rg, new object[] { file });
-            Assert.Equal(8, File.ReadAllLines(file).Count(l => l.Contains(" -> ")));
-            File.Delete(file);
+            Assert.Equal(8, TestHost.Written(rg, "SaveReachabilityGraph").Split('\n').Count(l => l.Contains(" -> ")));
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using CodeGeneratorComponent;
 using Xunit;
 
@@ -23,8 +22,7 @@ namespace Tests
                 using (FormCodeGenerator form = new FormCodeGenerator())
                 {
                     form.PNet = TestHost.Net("nets", "sample.pnml");
-                    MethodInfo ok = typeof(FormCodeGenerator).GetMethod("bOK_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-                    TestHost.WithDialogsClosed(() => ok.Invoke(form, new object[] { null, EventArgs.Empty }));
+                    TestHost.WithDialogsClosed(() => TestHost.Click(form, "bOK_Click"));
                 }
                 Assert.Contains("#define TRANSITIONS 1\n#define PLACES 2\nint M[] = {1,0};\nint Wminus[] = {1,0};\nint Wplus[] = {0,1};",
                     File.ReadAllText(Path.Combine(dir, "net.c")).Replace("\r\n", "\n"));

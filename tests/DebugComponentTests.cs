@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DebugComponent;
 using PetriNetBase;
@@ -10,12 +9,6 @@ namespace Tests
 {
     public class DebugComponentTests
     {
-        /// <summary>The form the plug-in shares between its menu item and Analyze.</summary>
-        private static DiagnosticsForm Form(Diagnostics diagnostics)
-        {
-            return (DiagnosticsForm)typeof(Diagnostics).GetField("dForm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(diagnostics);
-        }
-
         private static string Text(DiagnosticsForm form)
         {
             return form.Controls.OfType<TextBox>().Single().Text;
@@ -27,7 +20,7 @@ namespace Tests
             string path = TestHost.FilePath("nets", "sample.pnml");
             IPetriNetAnalyzer analyzer = new Diagnostics();
             analyzer.Analyze(TestHost.Net("nets", "sample.pnml"), null);
-            DiagnosticsForm form = Form((Diagnostics)analyzer);
+            DiagnosticsForm form = TestHost.Field<DiagnosticsForm>(analyzer, "dForm");
             try
             {
                 Assert.True(form.Visible);
@@ -69,7 +62,7 @@ namespace Tests
         {
             Diagnostics diagnostics = new Diagnostics();
             diagnostics.Analyze(TestHost.Net("testdata", "export", "rules.pnml"), null);
-            DiagnosticsForm form = Form(diagnostics);
+            DiagnosticsForm form = TestHost.Field<DiagnosticsForm>(diagnostics, "dForm");
             try
             {
                 Assert.Contains("-> CoarseTransition sub [ct1]", Text(form));
@@ -86,7 +79,7 @@ namespace Tests
         {
             Diagnostics diagnostics = new Diagnostics();
             diagnostics.Analyze(TestHost.Net("nets", "sample.pnml"), null);
-            DiagnosticsForm form = Form(diagnostics);
+            DiagnosticsForm form = TestHost.Field<DiagnosticsForm>(diagnostics, "dForm");
             try
             {
                 form.Close();

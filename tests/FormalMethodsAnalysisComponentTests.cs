@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -18,19 +17,14 @@ namespace Tests
             return new FormNetProperties(descriptor.CurrentPetriNet, descriptor, new FormalMethodsAnalysis(descriptor));
         }
 
-        private static object Call(FormNetProperties form, string method, params object[] args)
-        {
-            return typeof(FormNetProperties).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
-        }
-
         /// <summary>The shown values: pureness, subclass, boundedness, deadlock freedom, reversibility, persistency, B-fairness, states.</summary>
         private static string[] Properties(FormMain main, string file)
         {
             FormNetProperties form = Form(main, file);
             // what the window does when it is shown
-            Call(form, "CalculateDynamicProperties");
+            TestHost.Call(form, "CalculateDynamicProperties");
             return new[] { "tflPure", "lblSubclassValue", "tflBounded", "tflDeadlockFree", "tflReversible", "tflPersistent", "tflBFair", "lblNumberOfStatesValue" }
-                .Select(name => ((Label)typeof(FormNetProperties).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text).ToArray();
+                .Select(name => TestHost.Field<Label>(form, name).Text).ToArray();
         }
 
         [Fact]
@@ -71,11 +65,10 @@ namespace Tests
             using (FormMain main = new FormMain())
             {
                 FormNetProperties form = Form(main, "choice.pnml");
-                Call(form, "CalculateDynamicProperties");
+                TestHost.Call(form, "CalculateDynamicProperties");
                 LinkLabel link = (LinkLabel)form.Controls["llbWriteBounds"];
                 // a click on the link, its message box closed
-                TestHost.WithDialogsClosed(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                TestHost.WithDialogsClosed(() => TestHost.Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0])));
                 Assert.Equal(new[] { "p1: 2", "p2: 0", "p3: 0" }, TestHost.Descriptor(main, null).CurrentPetriNet.GetPlaces().Select(p => p.Name + ": " + p.TokenCount).OrderBy(s => s));
             }
         }
@@ -83,20 +76,16 @@ namespace Tests
         [Fact]
         public void SaveGraphs_ReachabilityAndCoverability()
         {
-            string file = Path.GetTempFileName();
             using (FormMain main = new FormMain())
             {
-                Call(Form(main, "cycle.pnml"), "SaveReachabilityGraph", file);
-                string[] lines = File.ReadAllLines(file);
+                string[] lines = TestHost.Written(Form(main, "cycle.pnml"), "SaveReachabilityGraph").Split('\n');
                 Assert.Contains("label=\"Format: (p1, p2)\"", lines);
                 Assert.Single(lines, l => l.EndsWith("[ label = \"(1,0)\"];"));
                 Assert.Single(lines, l => l.EndsWith("[ label = \"(0,1)\"];"));
                 Assert.Equal(2, lines.Count(l => l.Contains(" -> ")));
 
-                Call(Form(main, "generator.pnml"), "SaveCoverabilityGraph", file);
-                Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("[ label = \"(1,ω,0)\"];"));
+                Assert.Contains(TestHost.Written(Form(main, "generator.pnml"), "SaveCoverabilityGraph").Split('\n'), l => l.EndsWith("[ label = \"(1,ω,0)\"];"));
             }
-            File.Delete(file);
         }
 
         /// <summary>The plug-in's state space of a net of testdata/formal, which its links query.</summary>

@@ -15,7 +15,7 @@ namespace Tests
             // what the folder dialog's OK branch runs: new Export(pn).CreateFiles(folder)
             object export = Activator.CreateInstance(typeof(NuSMVExporter).Assembly.GetType("GPenSimExporterComponent.Export"),
                 TestHost.Net("nets", "sample.pnml"));
-            export.GetType().GetMethod("CreateFiles").Invoke(export, new object[] { dir });
+            TestHost.Call(export, "CreateFiles", dir);
 
             string def = File.ReadAllText(Path.Combine(dir, "pn_def.m"));
             Assert.Contains("PN_name = 'net';", def);

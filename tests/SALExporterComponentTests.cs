@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using SALExporterComponent;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace Tests
         public void SaveToSAL_SampleNet()
         {
             string file = Path.Combine(Path.GetTempPath(), "net.sal");
-            typeof(SALExporter).GetMethod("SaveToSAL", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(new SALExporter(), new object[] { file, TestHost.Net("nets", "sample.pnml") });
+            TestHost.Call(new SALExporter(), "SaveToSAL", file, TestHost.Net("nets", "sample.pnml"));
             Assert.Equal("net: CONTEXT = \nBEGIN\nmain: MODULE =\nBEGIN\nLOCAL p1: [0..*]\nLOCAL p2: [0..*]\nINITIALIZATION\n    p1 = 1;\n    p2 = 0;\nTRANSITION\n[\n    %t1\n"
                 + "    p1>=1 --> p1' = p1 - 1; p2' = p2 + 1; \n]\nEND;\n\n% kifejez?sek helye\n%teszt: THEOREM main |- EF(P1s = 25);\nEND\n",
                 File.ReadAllText(file).Replace("\r\n", "\n"));
@@ -22,11 +20,7 @@ namespace Tests
         [Fact]
         public void SaveToSAL_InhibitorGuardBlocksAtWeight()
         {
-            string file = Path.Combine(Path.GetTempPath(), "rules.sal");
-            typeof(SALExporter).GetMethod("SaveToSAL", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(new SALExporter(), new object[] { file, TestHost.Net("testdata", "export", "rules.pnml") });
-            Assert.Contains("p3<1", File.ReadAllText(file));
-            File.Delete(file);
+            Assert.Contains("p3<1", TestHost.Written(new SALExporter(), "SaveToSAL", TestHost.Net("testdata", "export", "rules.pnml")));
         }
     }
 }

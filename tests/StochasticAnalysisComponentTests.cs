@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using PetriNetBase;
@@ -55,18 +54,13 @@ namespace Tests
             return parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
         }
 
-        private static void Click(object control, string handler)
-        {
-            control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
-        }
-
         [Fact]
         public void Settings_RewardAndParameterKeptByPnmlWriter()
         {
             PetriNet net = Repair();
             var form = new RewardAndSensitivitySettingsForm(net);
-            Click(Find<RewardConfigurationsControl>(form), "btnAddReward_Click");
-            Click(Find<SensitivityParametersControl>(form), "btnAdd_Click");
+            TestHost.Click(Find<RewardConfigurationsControl>(form), "btnAddReward_Click");
+            TestHost.Click(Find<SensitivityParametersControl>(form), "btnAdd_Click");
 
             string file = Path.GetTempFileName();
             using (XmlWriter writer = XmlWriter.Create(file))
@@ -101,8 +95,8 @@ namespace Tests
                     // A new (steady state) configuration is run; the only reward is selected with "--->", then OK.
                     string log = RunnerLog(new StochasticAnalysisMenuItem(descriptor).ExecuteWorkflow, f =>
                     {
-                        if (f is WorkflowConfiguratorForm) { Click(f, "addConfigButton_Click"); Click(f, "runButton_Click"); }
-                        if (f is RewardsToCalculateForm) { Click(f, "btnSelectReward_Click"); Click(f, "btnOk_Click"); }
+                        if (f is WorkflowConfiguratorForm) { TestHost.Click(f, "addConfigButton_Click"); TestHost.Click(f, "runButton_Click"); }
+                        if (f is RewardsToCalculateForm) { TestHost.Click(f, "btnSelectReward_Click"); TestHost.Click(f, "btnOk_Click"); }
                     });
                     // P(up) = mu / (lambda + mu) = 2 / 2.5
                     Assert.Contains("Reward inst(R): 0.8", log);
@@ -146,10 +140,10 @@ namespace Tests
 
                 var parameters = Find<SensitivityParametersControl>(new RewardAndSensitivitySettingsForm(net));
                 parameters.Controls.Find("tbParameterDefault", false)[0].Text = "2";
-                Click(parameters, "btnApply_Click");
+                TestHost.Click(parameters, "btnApply_Click");
 
                 // The MTFF menu item as the user runs it: Run in the configuration form, then Start.
-                string log = RunnerLog(new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow, f => { if (f is MtffConfigurationForm) Click(f, "runButton_Click"); });
+                string log = RunnerLog(new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow, f => { if (f is MtffConfigurationForm) TestHost.Click(f, "runButton_Click"); });
                 // 1 / lambda with the applied lambda = 2
                 Assert.Contains("Mean time to first failure: 0.5", log);
             }
@@ -159,7 +153,7 @@ namespace Tests
         public void ComplexReward_NewRewardParsesForAnalysis()
         {
             PetriNet net = Repair();
-            Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
+            TestHost.Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
             // The reward selection of Stochastic Analysis parses every complex reward.
             Assert.Null(Record.Exception(() => new RewardsToCalculateForm(net, true, true)));
         }

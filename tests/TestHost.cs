@@ -36,6 +36,39 @@ namespace Tests
                 .Invoke(new object[] { main, args ?? new List<string>(), parameters ?? new Dictionary<string, string>() });
         }
 
+        /// <summary>Calls a method of the target by name, also a non-public one.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+        }
+
+        /// <summary>Runs a click handler of the control, as a click on it does.</summary>
+        public static void Click(object control, string handler)
+        {
+            Call(control, handler, null, EventArgs.Empty);
+        }
+
+        /// <summary>A non-public field of the target, e.g. a control of a form.</summary>
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        /// <summary>The text a method of the target writes to the file given as its first argument.</summary>
+        public static string Written(object target, string method, params object[] args)
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                Call(target, method, new object[] { file }.Concat(args).ToArray());
+                return File.ReadAllText(file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         /// <summary>What the action writes to the console, without carriage returns.</summary>
         public static string Output(Action action)
         {
