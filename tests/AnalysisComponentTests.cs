@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using AnalysisComponent;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.OperationData;
@@ -106,13 +106,11 @@ namespace Tests
             {
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "mdd", net), new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
                     { { "leveling", "Every1" }, { "measid", "m1" }, { "method", method }, { "initbound", "1" }, { "increment", "1" }, { "expr", expr }, { "expectedresult", "true" } });
-                var worker = new Thread(() => output = TestHost.Output(() =>
+                Assert.True(Task.Run(() => output = TestHost.Output(() =>
                 {
                     try { new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement); }
                     catch (Exception ex) { Console.WriteLine(ex.Message); }
-                })) { IsBackground = true };
-                worker.Start();
-                Assert.True(worker.Join(30000), "no verdict within 30 s");
+                })).Wait(30000), "no verdict within 30 s");
             }
             return output;
         }

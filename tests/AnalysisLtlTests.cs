@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using LtlChecker.Automata;
 using LtlChecker.Expressions;
 using MDDAnalysisComponent;
@@ -131,9 +131,7 @@ namespace Tests
             var requirement = new OrderedTestRequirements(new[] { "p2:[1] = 1", "p3:[2] = 1" }
                 .Select(r => (TestRequirement)new SingleTestRequirement(mc.BuildCtlExpressionTree(r))).ToList());
             IList<ColouredEventBindingPair> trace = null;
-            var worker = new Thread(() => trace = MultistatePathGeneration.GenerateTestSequence(groups, requirement)) { IsBackground = true };
-            worker.Start();
-            Assert.True(worker.Join(30000), "no test path within 30 s");
+            Assert.True(Task.Run(() => trace = MultistatePathGeneration.GenerateTestSequence(groups, requirement)).Wait(30000), "no test path within 30 s");
             Assert.Equal(new[] { "t1 x=one", "t1 x=two", "t2 x=two" },
                 trace.Select(s => s.ColouredEvent.ColouredTransition.Name + " " + s.Binding.VariableValueString));
         }

@@ -28,20 +28,14 @@ namespace Tests
             // The leveling dialog is answered "From file" with mutex.pnml.dcd (p1,p2 / m / q1,q2).
             var ssg = new MDDSaturationWithKMData(TestHost.Net("testdata", "mdd", "mutex.pnml"));
             using (Form owner = new Form())
-            using (Timer timer = new Timer { Interval = 200 })
             {
-                timer.Tick += (s, e) =>
+                ssg.EnableUIInteractions(owner);
+                TestHost.WithDialogsClosed(() => Assert.True(ssg.LoadSettingsFromGUI()), form =>
                 {
-                    var form = Application.OpenForms.OfType<FormChooseLeveling>().SingleOrDefault();
-                    if (form == null) return;
-                    timer.Stop();
                     form.Controls.OfType<ComboBox>().Single().SelectedItem = "From file";
                     form.Controls.OfType<TextBox>().Single().Text = TestHost.FilePath("testdata", "mdd", "mutex.pnml.dcd");
                     ((Button)form.AcceptButton).PerformClick();
-                };
-                timer.Start();
-                ssg.EnableUIInteractions(owner);
-                Assert.True(ssg.LoadSettingsFromGUI());
+                });
             }
             ssg.DisableUIInteractions();
             ssg.Run();

@@ -30,22 +30,14 @@ namespace Tests
         private static string RunnerLog(Action run, Action<Form> step)
         {
             string log = null;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            TestHost.WithDialogsClosed(run, f =>
             {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        step(f);
-                        var runner = f as RunnerForm;
-                        var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
-                        if (runner != null && text == "") runner.Start();
-                        if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
-                    }
-                };
-                timer.Start();
-                run();
-            }
+                step(f);
+                var runner = f as RunnerForm;
+                var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
+                if (runner != null && text == "") runner.Start();
+                if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
+            });
             return log;
         }
 

@@ -86,12 +86,12 @@ namespace Tests
             return sw.ToString().Replace("\r", "");
         }
 
-        /// <summary>Runs the action while a timer closes every dialog and message box it opens (as Cancel).</summary>
-        public static void WithDialogsClosed(Action action)
+        /// <summary>Runs the action while a timer closes every dialog and message box it opens (as Cancel), or hands each open window to answer.</summary>
+        public static void WithDialogsClosed(Action action, Action<Form> answer = null)
         {
             using (Timer timer = new Timer { Interval = 200 })
             {
-                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) (answer ?? (g => g.Close()))(f); };
                 timer.Start();
                 action();
             }
