@@ -32,6 +32,7 @@ namespace Tests
                 ssg.EnableUIInteractions(owner);
                 TestHost.WithDialogsClosed(() => Assert.True(ssg.LoadSettingsFromGUI()), form =>
                 {
+                    if (!(form is FormChooseLeveling)) return;
                     form.Controls.OfType<ComboBox>().Single().SelectedItem = "From file";
                     form.Controls.OfType<TextBox>().Single().Text = TestHost.FilePath("testdata", "mdd", "mutex.pnml.dcd");
                     ((Button)form.AcceptButton).PerformClick();
