@@ -63,22 +63,15 @@ namespace Tests
 
         private static string BoundedVerdict(IncrementalBoundadSaturationDescriptor.NextStateStorage storage, string expr)
         {
-            var desc = Descriptor(expr);
-            desc.NextStateStorageType = storage;
-            desc.TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact;
-            // The run prints "result;milliseconds" as its last line.
-            string output = TestHost.Output(() => new IncrementalBoundedSaturation(desc).Run());
-            return output.Trim().Split('\n').Last().Split(';')[0];
-        }
-
-        private static IncrementalBoundadSaturationDescriptor Descriptor(string expr)
-        {
-            return new IncrementalBoundadSaturationDescriptor
+            var desc = new IncrementalBoundadSaturationDescriptor
             {
                 PetriNet = TestHost.Net("testdata", "mdd", "drain.pnml"), Expression = expr, ExpectedResult = true,
                 InitialBound = 1, Increment = 1, LevelingMethod = LevelDecompositionMode.Every1,
-                NextStateStorageType = IncrementalBoundadSaturationDescriptor.NextStateStorage.MDD2K,
+                NextStateStorageType = storage, TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact,
             };
+            // The run prints "result;milliseconds" as its last line.
+            string output = TestHost.Output(() => new IncrementalBoundedSaturation(desc).Run());
+            return output.Trim().Split('\n').Last().Split(';')[0];
         }
 
         [Fact]

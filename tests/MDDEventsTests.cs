@@ -41,17 +41,14 @@ namespace Tests
             Assert.Equal(4, groups.GetGroup(1).GetTokenCount(2, net.GetPlaces().Single(p => p.Name == "p1")));
         }
 
-        [Theory]
-        // Levels by the P-semiflows p1+p2, q1+q2, p2+m+q2; both idle, p critical, q critical.
-        [InlineData("testdata/mdd/mutex.pnml", LevelDecompositionMode.PInvariants, 3)]
-        // The guard x>1 lets only [two] move to p2: two states.
-        [InlineData("nets/coloured.pnml", LevelDecompositionMode.Every1, 2)]
-        public void MDD2KSaturationCountsTheReachableStates(string file, LevelDecompositionMode mode, long states)
+        [Fact]
+        public void MDD2KSaturationCountsTheReachableStates()
         {
-            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net(file.Split('/'))) { Decomposition = mode };
+            // Levels by the P-semiflows p1+p2, q1+q2, p2+m+q2; both idle, p critical, q critical.
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "mutex.pnml")) { Decomposition = LevelDecompositionMode.PInvariants };
             ssg.DisableUIInteractions();
             ssg.Run();
-            Assert.Equal(states, ssg.StateSpace.Root.SolutionCount);
+            Assert.Equal(3, ssg.StateSpace.Root.SolutionCount);
         }
 
         /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>

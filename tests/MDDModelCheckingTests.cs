@@ -22,6 +22,7 @@ namespace Tests
             // coloured.pnml: p1 holds [1] and [2]; t1 (guard x>1) moves only [2] to p2.
             var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("nets", "coloured.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
             ssg.Run();
+            Assert.Equal(2, ssg.StateSpace.Root.SolutionCount);
             Assert.True(ssg.RunConstrainedModelChecking("EF(p2:[2] = 1)"));
             Assert.False(ssg.RunConstrainedModelChecking("EF(p2:[1] = 1)"));
             Assert.True(ssg.RunConstrainedModelChecking("AG(p1:[1] = 1)"));
@@ -52,6 +53,5 @@ namespace Tests
             var form = new FormCTLExpression { PetriNet = TestHost.Net("nets", "coloured.pnml"), Expression = " ef(p1 = 1) & AG(p2 = 0)\n" };
             Assert.Equal("EF(p1 = 1) & AG(p2 = 0)", form.Expression);
         }
-
     }
 }

@@ -15,14 +15,9 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>On the failure/repair net repair.pnml: up --fail (0.5)--> down --repair (2)--> up.</summary>
     public class StochasticAnalysisComponentTests
     {
-        // Failure/repair net: up --fail (0.5)--> down --repair (2)--> up.
-        private static PetriNet Repair()
-        {
-            return TestHost.Net("nets", "repair.pnml");
-        }
-
         /// <summary>
         /// Runs the menu item while a timer plays the user's part in its dialogs (step) and starts the runner;
         /// gives the runner's log once it says DONE.
@@ -49,7 +44,7 @@ namespace Tests
         [Fact]
         public void Settings_RewardAndParameterKeptByPnmlWriter()
         {
-            PetriNet net = Repair();
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
             var form = new RewardAndSensitivitySettingsForm(net);
             TestHost.Click(Find<RewardConfigurationsControl>(form), "btnAddReward_Click");
             TestHost.Click(Find<SensitivityParametersControl>(form), "btnAdd_Click");
@@ -110,7 +105,7 @@ namespace Tests
         [Fact]
         public void ComplexReward_RemovedRewardBecomesZero()
         {
-            PetriNet net = Repair();
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
             net.ComplexRewardConfigurationCollection.Add(new ComplexRewardConfiguration("C") { RewardExpression = "inst(R) * 2 + acc(E)" });
             var control = new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl;
             control.RemoveRewardConfigFromExpressions("R");
@@ -144,7 +139,7 @@ namespace Tests
         [Fact]
         public void ComplexReward_NewRewardParsesForAnalysis()
         {
-            PetriNet net = Repair();
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
             TestHost.Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
             // The reward selection of Stochastic Analysis parses every complex reward.
             Assert.Null(Record.Exception(() => new RewardsToCalculateForm(net, true, true)));
