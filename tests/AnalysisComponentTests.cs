@@ -111,24 +111,16 @@ namespace Tests
         [Fact]
         public void TransformLtlWritesTheFormulaOfEveryStoredAutomaton()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "transformltl" + Guid.NewGuid());
-            Directory.CreateDirectory(Path.Combine(dir, "sub"));
-            File.Copy(TestHost.FilePath("testdata", "mdd", "response.spn"), Path.Combine(dir, "sub", "resp.spn"));
-            string old = Environment.CurrentDirectory;
-            try
+            TestHost.InTempDirectory(dir =>
             {
-                Environment.CurrentDirectory = dir;
+                Directory.CreateDirectory("sub");
+                File.Copy(TestHost.FilePath("testdata", "mdd", "response.spn"), Path.Combine("sub", "resp.spn"));
                 using (FormMain main = new FormMain())
                 {
                     new Analysis().Initialize(TestHost.Descriptor(main, Drain, new List<string> { "plugin:TRANSFORMLTL" }, new Dictionary<string, string> { { "out", "ltl.csv" } }));
                 }
                 Assert.Equal(new[] { "Expression,Id", "'G(\"p\"=>F\"q\")',resp" }, File.ReadAllLines(Path.Combine(dir, "ltl.csv")));
-            }
-            finally
-            {
-                Environment.CurrentDirectory = old;
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }

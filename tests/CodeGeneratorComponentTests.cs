@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using CodeGeneratorComponent;
@@ -11,14 +10,10 @@ namespace Tests
         [Fact]
         public void OK_SampleNet_CWritten_CompilesAndRuns()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "codegen_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            // the template shipped beside the program; the generator works in the current directory
-            File.Copy(TestHost.FilePath("C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
-            string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = dir;
-            try
+            TestHost.InTempDirectory(dir =>
             {
+                // the template shipped beside the program; the generator works in the current directory
+                File.Copy(TestHost.FilePath("C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
                 using (FormCodeGenerator form = new FormCodeGenerator())
                 {
                     form.PNet = TestHost.Net("nets", "sample.pnml");
@@ -33,12 +28,7 @@ namespace Tests
                 Process run = Process.Start(new ProcessStartInfo(Path.Combine(dir, "net")) { UseShellExecute = false, RedirectStandardOutput = true });
                 Assert.Equal("0 1", run.StandardOutput.ReadToEnd().Trim());
                 run.WaitForExit();
-            }
-            finally
-            {
-                Environment.CurrentDirectory = cwd;
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }

@@ -68,17 +68,15 @@ namespace Tests
         [Fact]
         public void SteadyState_SelectedPlaceRewardIsLogged()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "stochastic-" + Guid.NewGuid().ToString("N")), old = Environment.CurrentDirectory;
-            Directory.CreateDirectory(Path.Combine(dir, "add-in"));
             using (FormMain main = new FormMain())
             {
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("nets", "repair.pnml"));
                 var reward = new StateRewardConfiguration("R");
                 reward.PlaceRateRewards.Add(new SimpleReward { ElementId = "up", ElementName = "repair.up", ScaleFactor = 1 });
                 descriptor.CurrentPetriNet.StateRewardConfigurationCollection.Add(reward);
-                Environment.CurrentDirectory = dir;
-                try
+                TestHost.InTempDirectory(dir =>
                 {
+                    Directory.CreateDirectory("add-in");
                     // A new (steady state) configuration is run; the only reward is selected with "--->", then OK.
                     string log = RunnerLog(new StochasticAnalysisMenuItem(descriptor).ExecuteWorkflow, f =>
                     {
@@ -87,11 +85,7 @@ namespace Tests
                     });
                     // P(up) = mu / (lambda + mu) = 2 / 2.5
                     Assert.Contains("Reward inst(R): 0.8", log);
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = old;
-                }
+                });
             }
         }
 

@@ -69,6 +69,23 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs the action in a new temporary directory made the current one; then goes back and deletes it.</summary>
+        public static void InTempDirectory(Action<string> action)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N")), old = Environment.CurrentDirectory;
+            Directory.CreateDirectory(dir);
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                action(dir);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+                Directory.Delete(dir, true);
+            }
+        }
+
         /// <summary>What the action writes to the console, without carriage returns.</summary>
         public static string Output(Action action)
         {
