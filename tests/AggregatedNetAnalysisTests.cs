@@ -17,7 +17,7 @@ namespace Tests
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath(net));
                 FormPNAnalysis form = new FormPNAnalysis(descriptor.CurrentPetriNet, descriptor);
                 FieldInfo[] fields = typeof(FormPNAnalysis).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                return new[] { ((Label)fields.Single(f => f.Name == "lblTitle").GetValue(form)).Text }
+                return new[] { TestHost.Field<Label>(form, "lblTitle").Text }
                     .Concat(fields.Where(f => f.FieldType == typeof(Button) && !((Button)f.GetValue(form)).Enabled).Select(f => f.Name).OrderBy(n => n)).ToArray();
             }
         }
