@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Windows.Forms;
+using System.Threading.Tasks;
 using AnalysisComponent;
 using MDDAnalysisComponent;
 using MDDAnalysisComponent.Garvevex.OperationData;
@@ -64,22 +63,15 @@ namespace Tests
 
         private static string BoundedVerdict(IncrementalBoundadSaturationDescriptor.NextStateStorage storage, string expr)
         {
-            var desc = Descriptor(expr);
-            desc.NextStateStorageType = storage;
-            desc.TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact;
-            // The run prints "result;milliseconds" as its last line.
-            string output = TestHost.Output(() => new IncrementalBoundedSaturation(desc).Run());
-            return output.Trim().Split('\n').Last().Split(';')[0];
-        }
-
-        private static IncrementalBoundadSaturationDescriptor Descriptor(string expr)
-        {
-            return new IncrementalBoundadSaturationDescriptor
+            var desc = new IncrementalBoundadSaturationDescriptor
             {
                 PetriNet = TestHost.Net("testdata", "mdd", "drain.pnml"), Expression = expr, ExpectedResult = true,
                 InitialBound = 1, Increment = 1, LevelingMethod = LevelDecompositionMode.Every1,
-                NextStateStorageType = IncrementalBoundadSaturationDescriptor.NextStateStorage.MDD2K,
+                NextStateStorageType = storage, TruncateMethod = EDDBoundedSaturationData.TruncateMethod.TruncateExact,
             };
+            // The run prints "result;milliseconds" as its last line.
+            string output = TestHost.Output(() => new IncrementalBoundedSaturation(desc).Run());
+            return output.Trim().Split('\n').Last().Split(';')[0];
         }
 
         [Fact]
@@ -107,13 +99,11 @@ namespace Tests
             {
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("testdata", "mdd", net), new List<string> { "plugin:AUTOMEAS" }, new Dictionary<string, string>
                     { { "leveling", "Every1" }, { "measid", "m1" }, { "method", method }, { "initbound", "1" }, { "increment", "1" }, { "expr", expr }, { "expectedresult", "true" } });
-                var worker = new Thread(() => output = TestHost.Output(() =>
+                Assert.True(Task.Run(() => output = TestHost.Output(() =>
                 {
                     try { new MDDAnalysis().RemoteGUIRun(descriptor, MDDAnalysis.GUIFunctions.AutomatedMeasurement); }
                     catch (Exception ex) { Console.WriteLine(ex.Message); }
-                })) { IsBackground = true };
-                worker.Start();
-                Assert.True(worker.Join(30000), "no verdict within 30 s");
+                })).Wait(30000), "no verdict within 30 s");
             }
             return output;
         }
@@ -121,24 +111,16 @@ namespace Tests
         [Fact]
         public void TransformLtlWritesTheFormulaOfEveryStoredAutomaton()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "transformltl" + Guid.NewGuid());
-            Directory.CreateDirectory(Path.Combine(dir, "sub"));
-            File.Copy(TestHost.FilePath("testdata", "mdd", "response.spn"), Path.Combine(dir, "sub", "resp.spn"));
-            string old = Environment.CurrentDirectory;
-            try
+            TestHost.InTempDirectory(dir =>
             {
-                Environment.CurrentDirectory = dir;
+                Directory.CreateDirectory("sub");
+                File.Copy(TestHost.FilePath("testdata", "mdd", "response.spn"), Path.Combine("sub", "resp.spn"));
                 using (FormMain main = new FormMain())
                 {
                     new Analysis().Initialize(TestHost.Descriptor(main, Drain, new List<string> { "plugin:TRANSFORMLTL" }, new Dictionary<string, string> { { "out", "ltl.csv" } }));
                 }
                 Assert.Equal(new[] { "Expression,Id", "'G(\"p\"=>F\"q\")',resp" }, File.ReadAllLines(Path.Combine(dir, "ltl.csv")));
-            }
-            finally
-            {
-                Environment.CurrentDirectory = old;
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }

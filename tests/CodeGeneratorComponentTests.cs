@@ -1,7 +1,5 @@
-using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using CodeGeneratorComponent;
 using Xunit;
 
@@ -12,19 +10,14 @@ namespace Tests
         [Fact]
         public void OK_SampleNet_CWritten_CompilesAndRuns()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "codegen_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            // the template shipped beside the program; the generator works in the current directory
-            File.Copy(TestHost.FilePath("C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
-            string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = dir;
-            try
+            TestHost.InTempDirectory(dir =>
             {
+                // the template shipped beside the program; the generator works in the current directory
+                File.Copy(TestHost.FilePath("C_V2.c.sch"), Path.Combine(dir, "C_V2.c.sch"));
                 using (FormCodeGenerator form = new FormCodeGenerator())
                 {
                     form.PNet = TestHost.Net("nets", "sample.pnml");
-                    MethodInfo ok = typeof(FormCodeGenerator).GetMethod("bOK_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-                    TestHost.WithDialogsClosed(() => ok.Invoke(form, new object[] { null, EventArgs.Empty }));
+                    TestHost.WithDialogsClosed(() => TestHost.Click(form, "bOK_Click"));
                 }
                 Assert.Contains("#define TRANSITIONS 1\n#define PLACES 2\nint M[] = {1,0};\nint Wminus[] = {1,0};\nint Wplus[] = {0,1};",
                     File.ReadAllText(Path.Combine(dir, "net.c")).Replace("\r\n", "\n"));
@@ -35,12 +28,7 @@ namespace Tests
                 Process run = Process.Start(new ProcessStartInfo(Path.Combine(dir, "net")) { UseShellExecute = false, RedirectStandardOutput = true });
                 Assert.Equal("0 1", run.StandardOutput.ReadToEnd().Trim());
                 run.WaitForExit();
-            }
-            finally
-            {
-                Environment.CurrentDirectory = cwd;
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }

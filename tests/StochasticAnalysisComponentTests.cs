@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using PetriNetBase;
@@ -16,14 +15,9 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>On the failure/repair net repair.pnml: up --fail (0.5)--> down --repair (2)--> up.</summary>
     public class StochasticAnalysisComponentTests
     {
-        // Failure/repair net: up --fail (0.5)--> down --repair (2)--> up.
-        private static PetriNet Repair()
-        {
-            return TestHost.Net("nets", "repair.pnml");
-        }
-
         /// <summary>
         /// Runs the menu item while a timer plays the user's part in its dialogs (step) and starts the runner;
         /// gives the runner's log once it says DONE.
@@ -31,22 +25,14 @@ namespace Tests
         private static string RunnerLog(Action run, Action<Form> step)
         {
             string log = null;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            TestHost.WithDialogsClosed(run, f =>
             {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        step(f);
-                        var runner = f as RunnerForm;
-                        var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
-                        if (runner != null && text == "") runner.Start();
-                        if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
-                    }
-                };
-                timer.Start();
-                run();
-            }
+                step(f);
+                var runner = f as RunnerForm;
+                var text = runner == null ? null : runner.Controls.OfType<TextBox>().Single().Text;
+                if (runner != null && text == "") runner.Start();
+                if (text != null && text.Contains("DONE")) { log = text; runner.Close(); }
+            });
             return log;
         }
 
@@ -55,18 +41,13 @@ namespace Tests
             return parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
         }
 
-        private static void Click(object control, string handler)
-        {
-            control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
-        }
-
         [Fact]
         public void Settings_RewardAndParameterKeptByPnmlWriter()
         {
-            PetriNet net = Repair();
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
             var form = new RewardAndSensitivitySettingsForm(net);
-            Click(Find<RewardConfigurationsControl>(form), "btnAddReward_Click");
-            Click(Find<SensitivityParametersControl>(form), "btnAdd_Click");
+            TestHost.Click(Find<RewardConfigurationsControl>(form), "btnAddReward_Click");
+            TestHost.Click(Find<SensitivityParametersControl>(form), "btnAdd_Click");
 
             string file = Path.GetTempFileName();
             using (XmlWriter writer = XmlWriter.Create(file))
@@ -87,30 +68,24 @@ namespace Tests
         [Fact]
         public void SteadyState_SelectedPlaceRewardIsLogged()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "stochastic-" + Guid.NewGuid().ToString("N")), old = Environment.CurrentDirectory;
-            Directory.CreateDirectory(Path.Combine(dir, "add-in"));
             using (FormMain main = new FormMain())
             {
                 PDNAppDescriptor descriptor = TestHost.Descriptor(main, TestHost.FilePath("nets", "repair.pnml"));
                 var reward = new StateRewardConfiguration("R");
                 reward.PlaceRateRewards.Add(new SimpleReward { ElementId = "up", ElementName = "repair.up", ScaleFactor = 1 });
                 descriptor.CurrentPetriNet.StateRewardConfigurationCollection.Add(reward);
-                Environment.CurrentDirectory = dir;
-                try
+                TestHost.InTempDirectory(dir =>
                 {
+                    Directory.CreateDirectory("add-in");
                     // A new (steady state) configuration is run; the only reward is selected with "--->", then OK.
                     string log = RunnerLog(new StochasticAnalysisMenuItem(descriptor).ExecuteWorkflow, f =>
                     {
-                        if (f is WorkflowConfiguratorForm) { Click(f, "addConfigButton_Click"); Click(f, "runButton_Click"); }
-                        if (f is RewardsToCalculateForm) { Click(f, "btnSelectReward_Click"); Click(f, "btnOk_Click"); }
+                        if (f is WorkflowConfiguratorForm) { TestHost.Click(f, "addConfigButton_Click"); TestHost.Click(f, "runButton_Click"); }
+                        if (f is RewardsToCalculateForm) { TestHost.Click(f, "btnSelectReward_Click"); TestHost.Click(f, "btnOk_Click"); }
                     });
                     // P(up) = mu / (lambda + mu) = 2 / 2.5
                     Assert.Contains("Reward inst(R): 0.8", log);
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = old;
-                }
+                });
             }
         }
 
@@ -124,7 +99,7 @@ namespace Tests
         [Fact]
         public void ComplexReward_RemovedRewardBecomesZero()
         {
-            PetriNet net = Repair();
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
             net.ComplexRewardConfigurationCollection.Add(new ComplexRewardConfiguration("C") { RewardExpression = "inst(R) * 2 + acc(E)" });
             var control = new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl;
             control.RemoveRewardConfigFromExpressions("R");
@@ -146,10 +121,10 @@ namespace Tests
 
                 var parameters = Find<SensitivityParametersControl>(new RewardAndSensitivitySettingsForm(net));
                 parameters.Controls.Find("tbParameterDefault", false)[0].Text = "2";
-                Click(parameters, "btnApply_Click");
+                TestHost.Click(parameters, "btnApply_Click");
 
                 // The MTFF menu item as the user runs it: Run in the configuration form, then Start.
-                string log = RunnerLog(new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow, f => { if (f is MtffConfigurationForm) Click(f, "runButton_Click"); });
+                string log = RunnerLog(new MtffAnalysisMenuItem(descriptor).ExecuteWorkflow, f => { if (f is MtffConfigurationForm) TestHost.Click(f, "runButton_Click"); });
                 // 1 / lambda with the applied lambda = 2
                 Assert.Contains("Mean time to first failure: 0.5", log);
             }
@@ -158,8 +133,8 @@ namespace Tests
         [Fact]
         public void ComplexReward_NewRewardParsesForAnalysis()
         {
-            PetriNet net = Repair();
-            Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
+            PetriNet net = TestHost.Net("nets", "repair.pnml");
+            TestHost.Click(new RewardAndSensitivitySettingsForm(net).ComplexRewardConfigurationControl, "btnAdd_Click");
             // The reward selection of Stochastic Analysis parses every complex reward.
             Assert.Null(Record.Exception(() => new RewardsToCalculateForm(net, true, true)));
         }
