@@ -31,12 +31,17 @@ namespace AdjacencyAnalysisModule
             }
 
             /// <summary>
-            /// Reference-based hash codes put equal sets into different buckets, so hashed
-            /// collections mostly fail to find matching sets.
+            /// Order-independent hash codes put equal sets into the same bucket, so hashed
+            /// collections find matching sets.
             /// </summary>
             public int GetHashCode(HashSet<int> obj)
             {
-                return obj.GetHashCode(); //Everytime return NOT EQUAL
+                int hash = 0;
+                foreach (int i in obj)
+                {
+                    hash ^= i.GetHashCode();
+                }
+                return hash;
             }
         }
 
