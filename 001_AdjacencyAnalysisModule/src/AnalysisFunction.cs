@@ -134,7 +134,9 @@ namespace AdjacencyAnalysisModule
         {
             TaskStopped();
             // A cancelled run removes its row and never shows its result window.
-            if (lastInfoForm != null && e.Cancelled == false)
+            if (e.Error != null)
+               MessageBox.Show(e.Error.Message, name);
+            else if (lastInfoForm != null && e.Cancelled == false)
                lastInfoForm.Show();
         }
 
