@@ -13,8 +13,7 @@ namespace FormalMethodsAnalysisComponent
         Dictionary<PetriNetBase.Transition, int> liveness = new Dictionary<PetriNetBase.Transition, int>();
         /// <summary>
         /// Returns 4 for a transition enabled in every node, 1 if enabled in some but not all
-        /// nodes, and 0 otherwise. A transition also gets 0 when the first node checked lacks it,
-        /// because the scan stops at the first miss.
+        /// nodes, and 0 otherwise. Every node is checked before a transition is rated.
         /// </summary>
         public Dictionary<PetriNetBase.Transition, int> CalculateLiveness(PetriNetBase.PetriNet pn, 
             List<ReachabilityGraphNode> nodesList)
@@ -29,16 +28,18 @@ namespace FormalMethodsAnalysisComponent
             {
                 bool flag = true;
                 bool flag1 = false;
-                // Stops at the first node where the transition is not enabled. flag1 only records
-                // whether some earlier node had it.
+                // Checks every node. flag records whether all nodes have the transition enabled and
+                // flag1 whether some node has it.
                 foreach (ReachabilityGraphNode node in nodesList)
                 {
                     if (!node.nextState.ContainsKey(transition))
                     {
                         flag = false;
-                        break;
                     }
-                    flag1 = true;
+                    else
+                    {
+                        flag1 = true;
+                    }
                 }
                 // With an empty node list, flag stays true and every transition is rated 4.
                 if (flag == true)
