@@ -21,7 +21,7 @@ namespace Tests
             Assert.Contains("PN_name = 'net';", def);
             Assert.Contains("set_of_places = {'p1','p2'};", def);
             Assert.Contains("set_of_trans = {'t1'};", def);
-            Assert.Contains("set_of_arcs = {'p1', 't1', '1','t1', 'p2', '1'};", def);
+            Assert.Contains("set_of_arcs = {'p1', 't1', 1,'t1', 'p2', 1};", def);
             Assert.Contains("dynamic_info.initial_markings = {'p1',1,'p2',0};", File.ReadAllText(Path.Combine(dir, "mainsim.m")));
             Assert.Contains("= t1_def(PN, ", File.ReadAllText(Path.Combine(dir, "t1_def.m")));
             Directory.Delete(dir, true);

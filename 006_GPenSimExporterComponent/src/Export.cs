@@ -199,7 +199,7 @@ namespace GPenSimExporterComponent
                 // Arcs with zero or negative weight are not exported.
                 if (e != null && e.Weight > 0)
                 {
-                    sb.AppendFormat("'{0}', '{1}', '{2}',", GetUniqueName(e.RealSource), GetUniqueName(e.RealTarget), e.Weight);
+                    sb.AppendFormat("'{0}', '{1}', {2},", GetUniqueName(e.RealSource), GetUniqueName(e.RealTarget), e.Weight);
                 }
             }
 
