@@ -145,6 +145,7 @@ namespace LargeScaleStatisticsComponent
             // Filled after the optional reset, so each average starts from the token counts the
             // run actually begins with.
             FillPlaceDict(pn);
+            List<Place> allPlaces = new List<Place>(avgTokenDict.Keys);
             this.Cursor = Cursors.WaitCursor;
             pgProgress.Minimum = 0;
             // Divided by 17 because the bar steps once every 17 iterations (see the i % 17 check
@@ -195,6 +196,7 @@ namespace LargeScaleStatisticsComponent
                             // so a reference place must be redirected to its parent or the lookup
                             // throws KeyNotFoundException.
                             plc = (plc as ReferencePlace).ReferenceParent as Place;
+                            processedPlaces.Add(plc);
                         }
                         // Running mean over steps: the stored value counts as i+1 samples and the
                         // new count is one more. For example, a place starting at 2 tokens that
@@ -220,7 +222,19 @@ namespace LargeScaleStatisticsComponent
                         if (plc is ReferencePlace)
                         {
                             plc = (plc as ReferencePlace).ReferenceParent as Place;
+                            processedPlaces.Add(plc);
                         }
+                        avgTokenDict[plc] = (avgTokenDict[plc] * (i + 1) + plc.TokenCount) / (i + 2);
+                        if ((pn.LogicTime - beginningLogicTime) > 0)
+                            avgTokenInTimeDict[plc] = (avgTokenInTimeDict[plc] * (prevLogicTime - beginningLogicTime) + plc.TokenCount * (pn.LogicTime - prevLogicTime)) / (pn.LogicTime - beginningLogicTime);
+                    }
+                }
+
+                // Places this firing did not touch keep their token count and are sampled too.
+                foreach (Place plc in allPlaces)
+                {
+                    if (!processedPlaces.Contains(plc))
+                    {
                         avgTokenDict[plc] = (avgTokenDict[plc] * (i + 1) + plc.TokenCount) / (i + 2);
                         if ((pn.LogicTime - beginningLogicTime) > 0)
                             avgTokenInTimeDict[plc] = (avgTokenInTimeDict[plc] * (prevLogicTime - beginningLogicTime) + plc.TokenCount * (pn.LogicTime - prevLogicTime)) / (pn.LogicTime - beginningLogicTime);
@@ -280,9 +294,9 @@ namespace LargeScaleStatisticsComponent
             }
             if (KeepState)
             {
-                // Places are matched to the snapshot by Id; only places listed in the root net's
-                // Elements are restored.
-                foreach (Element el in pn.Elements)
+                // Places are matched to the snapshot by Id; every non-reference place of the
+                // hierarchy is restored, and reference places share their parent's tokens.
+                foreach (Element el in allPlaces)
                 {
                     if (el is Place)
                     {
