@@ -888,8 +888,8 @@ namespace LtlChecker.Automata {
                                     newState.AcceptanceSets.Add(1);
                                 }
                             }
-                            // The product edge takes the label of this automaton's edge only.
-                            aut.Transitions.Add(new Transition(transition.EdgeExpressions, cur, newState));
+                            // The product edge takes the combined labels of both matching edges.
+                            aut.Transitions.Add(new Transition(transition.EdgeExpressions.Union(otherTransition.EdgeExpressions).Distinct().ToList(), cur, newState));
                         }
                     }
                 }
