@@ -192,18 +192,24 @@ namespace LtlChecker.Expressions
             }
 
             String name = Proposition.Substring(0, pos);
+            int matchedLength = -1;
             foreach (ColouredPlace place in colouredPlaces)
             {
-                // This is a prefix match in list order, so a place named "p" takes "p2.x" before a
-                // place "p2" is reached.
-                if (name.StartsWith(place.Name) || name.StartsWith(place.Id))
+                // This is a prefix match where the longest matching name or id wins, so a place
+                // "p2" takes "p2.x" even when a place named "p" comes first in the list.
+                int length = Math.Max(name.StartsWith(place.Name) ? place.Name.Length : -1,
+                                      name.StartsWith(place.Id) ? place.Id.Length : -1);
+                if (length > matchedLength)
                 {
-                    Console.WriteLine("Atomic proposition subject: " + place.Name + " (" + place.Id + ")");
                     colouredSubject = place;
-                    // Removes the matched name or id, leaving the token part, which may be empty.
-                    name = name.Substring(name.StartsWith(place.Name) ? place.Name.Length : place.Id.Length);
-                    break;
+                    matchedLength = length;
                 }
+            }
+            if (matchedLength >= 0)
+            {
+                Console.WriteLine("Atomic proposition subject: " + colouredSubject.Name + " (" + colouredSubject.Id + ")");
+                // Removes the matched name or id, leaving the token part, which may be empty.
+                name = name.Substring(matchedLength);
             }
 
             if (colouredSubject == null)
