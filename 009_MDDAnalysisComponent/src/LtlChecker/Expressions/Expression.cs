@@ -71,7 +71,8 @@ namespace LtlChecker.Expressions
                 // Skips operands and tighter-binding binary operators to find where the current
                 // root's right side ends.
                 int pos = start + 1;
-                while (pos < end && (nodes[pos].Precedence > root.Precedence || !(nodes[pos] is BinaryOperator))) pos++;
+                if (root is UnaryOperator || root is BinaryOperator)
+                    while (pos < end && (nodes[pos].Precedence > root.Precedence || !(nodes[pos] is BinaryOperator))) pos++;
 
                 // A prefix operator's argument is the whole span up to that boundary. Brackets are
                 // removed so the tree holds no Parentheses nodes.
@@ -147,11 +148,11 @@ namespace LtlChecker.Expressions
                 expression = pos == expression.Length ? null : expression.Substring(pos);
                 return ret;
             }
-            // Atoms already seen are matched first by text prefix, so a new token sharing such a
-            // prefix is split there.
+            // Atoms already seen are matched first by text prefix when the token ends right after
+            // them, so a longer token sharing such a prefix is not split there.
             foreach (AtomicProposition ap in _APs)
             {
-                if (expression.StartsWith(ap.Proposition))
+                if (expression.StartsWith(ap.Proposition) && AtomEndsAt(expression.Substring(ap.Proposition.Length)))
                 {
                     expression = expression.Substring(ap.Proposition.Length);
                     if (expression.Length == 0) expression = null;
@@ -248,6 +249,13 @@ namespace LtlChecker.Expressions
             // operator starts the remaining string.
             expression = i == expression.Length ? null : expression.Substring(i - 1);
             return ret;
+        }
+
+        private bool AtomEndsAt(String rest)
+        {
+            rest = rest.TrimStart();
+            Node op;
+            return rest.Length == 0 || StartsWithOperator(ref rest, out op);
         }
 
         /// <summary>
