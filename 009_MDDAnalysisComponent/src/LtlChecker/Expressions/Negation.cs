@@ -26,7 +26,7 @@ namespace LtlChecker.Expressions
             {
                 // In normal form, negation sits directly on atoms only; a negated temporal
                 // operator, double negation or negated constant still needs rewriting.
-                return !(this.Argument is Until) && !(this.Argument is Release) && !(this.Argument is Next) && !(this.Argument is Since) && !(this.Argument is Begins) && !(this.Argument is Previous) && !(this.Argument is Negation) && !(this.Argument is True) && !(this.Argument is False) && this.Argument.IsInNegationNormalForm;
+                return !(this.Argument is Until) && !(this.Argument is Release) && !(this.Argument is Next) && !(this.Argument is Since) && !(this.Argument is Begins) && !(this.Argument is Previous) && !(this.Argument is Negation) && !(this.Argument is True) && !(this.Argument is False) && !(this.Argument is And) && !(this.Argument is Or) && !(this.Argument is NextDual) && !(this.Argument is PreviousDual) && this.Argument.IsInNegationNormalForm;
             }
         }
 
