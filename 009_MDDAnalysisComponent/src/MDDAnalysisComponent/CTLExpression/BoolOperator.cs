@@ -104,8 +104,9 @@ namespace MDDAnalysisComponent.CTLExpression
 			{
 				// The nested list becomes ret itself rather than being copied.
 				var list = (op1 as BoolOperator).GetAffectedPlaces();
-				if (list != null)
-					ret = list;
+				if (list == null)
+					return null;
+				ret = list;
 			}
 			else if (op1 is AtomicExpression)
 			{
@@ -120,8 +121,9 @@ namespace MDDAnalysisComponent.CTLExpression
 			if (op2 is BoolOperator)
 			{
 				var list = (op2 as BoolOperator).GetAffectedPlaces();
-				if (list != null)
-					ret.AddRange(list);
+				if (list == null)
+					return null;
+				ret.AddRange(list);
 			}
 			else if (op2 is AtomicExpression)
 			{
