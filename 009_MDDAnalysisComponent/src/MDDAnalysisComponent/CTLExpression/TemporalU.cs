@@ -187,7 +187,7 @@ namespace MDDAnalysisComponent.CTLExpression
 
                 MDD mddq = this.stateExpr2.CalculateMDD();
 
-                MDD result = this.mChecking.EU(mddq, mddpq).MakeInverse(mChecking.Groups);
+                MDD result = this.mChecking.EU(mddq, mddpq);
                 result.Union(this.mChecking.EG(mddq));
                 return result;
             }
