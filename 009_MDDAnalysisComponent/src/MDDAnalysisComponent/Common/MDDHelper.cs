@@ -269,7 +269,7 @@ namespace MDDAnalysisComponent.Common
                         {
                             for (int j = 0; j < node.EdgeCount; ++j)
                             {
-                                if (writtenNodes.Contains(node[j].Id))
+                                if (node[j] != null && writtenNodes.Contains(node[j].Id))
                                 {
                                     mustWrite = true;
                                     break;
