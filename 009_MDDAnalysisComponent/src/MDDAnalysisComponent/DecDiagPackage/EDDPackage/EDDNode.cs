@@ -298,6 +298,7 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
             instance.edgesModifiedSinceHash = true;
             instance.references = 0;
             instance._solutionCount = -1;
+            instance._maxDistance = -1;
             if (instance.edges != null) instance.edges.Dispose();
             instance.edges = null;
             oldInsts.Push(instance);
@@ -382,7 +383,7 @@ namespace MDDAnalysisComponent.DecDiagPackage.EDDPackage
             if (equalsCache.TryGetValue(currentPair, out cachedResult)) 
                 return cachedResult;
 
-            for (int i = 0; i < EdgeCount; i++)
+            for (int i = 0; i < System.Math.Max(EdgeCount, otherNode.EdgeCount); i++)
                 if (this[i].Label != otherNode[i].Label || !this[i].Node.CachedEquals(otherNode[i].Node, equalsCache))
                 {
                     equalsCache.Add(currentPair, false);
