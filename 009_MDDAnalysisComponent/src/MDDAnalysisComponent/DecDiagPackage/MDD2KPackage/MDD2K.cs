@@ -97,7 +97,7 @@ namespace MDDAnalysisComponent.DecDiagPackage.MDD2KPackage
             // union walks and checks in nodes per container of this diagram.
             MDD2KNode newRoot = Q.CopyTo(this);
 
-            this.Root = this.Root.ContainerNative.UnionNodeLocal(this.Root, newRoot);
+            this.Root = this.UnionNodeLocal(this.Root, newRoot);
         }
 
         public virtual void Intersect(MDD2K Q)
