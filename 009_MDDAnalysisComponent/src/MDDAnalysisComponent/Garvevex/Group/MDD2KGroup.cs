@@ -106,7 +106,7 @@ namespace MDDAnalysisComponent.Garvevex.Group
             {
                 for (int i = 0; i < p.EdgeCount; i++)
                 {
-                    if (!p[i].IsZeroNode && lowerGroupNative.IsEnabled(p[i], N))
+                    if (!p[i].IsZeroNode && (lowerGroupNative == null || lowerGroupNative.IsEnabled(p[i], N)))
                     { isEnabled = true; break; }
                 }
             }
