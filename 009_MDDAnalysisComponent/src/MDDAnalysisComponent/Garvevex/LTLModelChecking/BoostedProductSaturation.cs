@@ -1589,6 +1589,8 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking{
                 transitions[i] = IntSet.GetInstance();
             foreach(Abstract2KEvent e in group.Events){
                 MDD2KNode current2Kmdd = e.Root;
+                if(current2Kmdd == null)
+                    continue;
                 // The local graph has an edge i to j whenever some event at this level can move
                 // the top group from i to j.
                 foreach (var cord in current2Kmdd.GetAllPossibleTransitions(currentLevel))
