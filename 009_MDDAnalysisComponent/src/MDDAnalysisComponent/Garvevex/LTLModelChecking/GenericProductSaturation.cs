@@ -170,6 +170,7 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
             #region LTL Calling
             stateSpace.ClearCaches();
             consfireCache.ClearCaches();
+            finishedWithCounterExample = false;
             this.stateSpace.Root = LTLConsSaturate(stateSpace.Root, this.PredicateConstraintRoot);
             generationFinished = true;
             if (profiler != null)
