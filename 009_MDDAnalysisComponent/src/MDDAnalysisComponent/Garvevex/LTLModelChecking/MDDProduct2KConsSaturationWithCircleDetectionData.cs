@@ -453,6 +453,13 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
                 if (profiler != null)
                     this.profiler.CacheHit(Caches.Saturate);
 
+                DecDiagPackage.MDDPackage.MDDNode hitCircle;
+                if (enableCircleDetection && this.DetectCircles(cachedResult, constraint, null, out hitCircle))
+                {
+                    this.ResultAcceptingStatesInCircle = hitCircle;
+                    this.finishedWithCounterExample = true;
+                }
+
                 return cachedResult;
             }
             else
