@@ -29,8 +29,8 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 		}
 
 		/// <summary>
-		/// Unlike PredicateMDD2K, propositions are kept in forward order. Level 1 has one edge per
-		/// automaton state.
+		/// As in PredicateMDD2K, each descriptor's propositions are stacked in reverse order, so
+		/// NextNode meets them top-down in list order. Level 1 has one edge per automaton state.
 		/// </summary>
 		public PredicateMDD(Automaton automaton, List<IPredicateStatesDescriptor> stateDescriptors)
 		{
@@ -39,8 +39,11 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 			// Note: possiblePropositions in the class ColouredPredicateStatesDescriptor contains pairs of APs, so in the case of a*b + ba*, it would contain
 			// a,b,a,b. Therefore, we can not create one state per Atomic proposition as check for the current proposition will fail.
 			foreach (IPredicateStatesDescriptor ipsd in stateDescriptors)
+			{
+				int start = this.propositionOrder.Count;
 				foreach (AtomicProposition ap in ipsd.PossiblePropositions)
-					this.propositionOrder.Add(ap);
+					this.propositionOrder.Insert(start, ap);
+			}
 
 			LevelsDescriptor<MDDNode, MDDFactory> ld = new LevelsDescriptor<MDDNode, MDDFactory>(this.propositionOrder.Count + 2);
 			ld.SetEdgeCount(1, automaton.States.Count);
