@@ -187,8 +187,11 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking.Saturation
 		/// <param name="j">The level numbe to be swapped (-1) with level number of the one above</param>
 		public override void SwapLevels(int j)
 		{
-			// j is passed through unshifted.
-			innerMdd2k.SwapLevels(j);
+			// j is shifted by 2 like the other level methods.
+			if (j == 0)
+				innerMdd2k.SwapLevels(0);
+			else
+				innerMdd2k.SwapLevels(j+2);
 		}
 
 		public override string ToString()
