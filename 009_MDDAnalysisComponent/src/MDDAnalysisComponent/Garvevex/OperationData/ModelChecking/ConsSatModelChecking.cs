@@ -359,6 +359,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData.ModelChecking
             // This changes the caller's P in place, and the returned MDD is that same object.
             P.Intersect(stateSpace);
             P.Root = NinverseLocal(P);
+            P.Intersect(stateSpace);
             return P;
         }
 
