@@ -110,9 +110,10 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
             // finds the maxmin
             int min, max;
-            // If any guard fails to bound the value, min and max come back as -1 and the midpoint
-            // below is then computed from those.
+            // If any guard fails to bound the value, min and max come back as -1 and the place
+            // is left unsplit.
             ExploreDomainOfPlace(place, dim,out min, out max); // min <= var <= max
+            if (min == -1 || max == -1) return;
 
             // split
             int mid = (max - min) / 2 + min;
@@ -339,7 +340,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                     min = RefreshMin(min, constraint.RightValue.IntValue, constraint.Operator);
                     max = RefreshMax(max, constraint.RightValue.IntValue, constraint.Operator);
                 }
-                else
+                else if (constraint.RightValue == value)
                 {
                     if (constraint.LeftValue is OperationResult) { success = false; return; }
                     if (constraint.LeftValue == null || !constraint.LeftValue.HasSet) return;
