@@ -50,18 +50,22 @@ namespace MDDAnalysisComponent.Garvevex.OperationData.ShortestPath.R3CopTestGene
                 if (isSatisfied[i] == true)
                     continue;
 
+                MDD currentReachableStates = requirements[i].GetNextReqStates();
+                if (currentReachableStates == null)
+                    continue;
+
                 if (nextReachableStates == null)
                 {
                     // The first set is cloned because Union below changes nextReachableStates in
                     // place and would otherwise alter the member's own MDD.
-                    nextReachableStates = requirements[i].GetNextReqStates().CloneMDD();
+                    nextReachableStates = currentReachableStates.CloneMDD();
                     continue;
                 }
 
-                MDD currentReachableStates = requirements[i].GetNextReqStates();
                 nextReachableStates.Union(currentReachableStates);
             }
-            nextReachableStates.MaintainNodes();
+            if (nextReachableStates != null)
+                nextReachableStates.MaintainNodes();
             return nextReachableStates;
         }
 
