@@ -42,14 +42,14 @@ namespace MDDAnalysisComponent.Garvevex.OperationData.ShortestPath
         }
 
         /// <summary>
-        /// This constructor requires exactly LevelNumber entries, whereas the other allocates
-        /// LevelNumber + 1. The array is stored, not copied.
+        /// This constructor requires exactly LevelNumber + 1 entries, matching what the other
+        /// allocates. The array is stored, not copied.
         /// </summary>
         public SymbolicState(EDDEdge stateSpaceRoot, int[] localStates)
         {
             this.stateSpaceRoot = stateSpaceRoot;
             this.localStates = localStates;
-            if (stateSpaceRoot.Node.LevelNumber != localStates.Length)
+            if (stateSpaceRoot.Node.LevelNumber + 1 != localStates.Length)
             {
                 throw new ArgumentException();
             }
