@@ -141,8 +141,8 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
         /// <summary>
         /// Finds a closest goal state, fixes it as a single symbolic state, then traces back from
-        /// it to the initial state. The EDD passed in is left holding only the intersection, so its
-        /// root and dangling weight change.
+        /// it to the initial state. The EDD passed in holds the intersection only while unused nodes
+        /// are collected; its root and dangling weight are then put back.
         /// </summary>
         protected Tuple<IColouredEvent, GlobalBinding>[] FindShortestColouredEFTrace(EDD edd, EDDEdge endState)
         {
@@ -166,6 +166,8 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             // raised before MaintainNodes can collect it and lowered again before returning.
             initialstateEDN.IncRef();
             edd.MaintainNodes();
+            edd.Root = initialstateEDN;
+            edd.DanglingEdgeWeight = initialStateDist;
 
             // An infinity label means no goal state is reachable.
             if (intersection.IsInfinityLabelled)
