@@ -27,7 +27,9 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
         Dictionary<long, MDDNode> rresetCache = new Dictionary<long, MDDNode>();
         Dictionary<long, MDDNode> resampleCache = new Dictionary<long, MDDNode>();
         Dictionary<long, MDDNode> isEnabledCache2 = new Dictionary<long, MDDNode>();
+        HashSet<int> isEnabledCache2Vars;
         Dictionary<long, MDDNode> isEnabledCache3 = new Dictionary<long, MDDNode>();
+        HashSet<int> isEnabledCache3Vars;
         Dictionary<Tuple<long, int>, MDDNode> enableTimeCache = new Dictionary<Tuple<long, int>, MDDNode>();
         Dictionary<Tuple<long, int>, MDDNode> disableTimeCache = new Dictionary<Tuple<long, int>, MDDNode>();
 
@@ -91,9 +93,18 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             }
 
 
-            // Parsed as short, so an entry outside the short range or a non-numeric entry throws
-            // here, outside the try block.
-            threshold = short.Parse(valueRead);
+            // Parsed as short, so an entry outside the short range or a non-numeric entry ends
+            // the run here, outside the try block.
+            short parsedThreshold;
+            if (!short.TryParse(valueRead, out parsedThreshold))
+            {
+                if (enabledUIInteractions)
+                {
+                    MessageBox.Show("Invalid threshold.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                return;
+            }
+            threshold = parsedThreshold;
 
             try
             {
@@ -410,7 +421,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 // still enabled.
                 if (e.Distribution.Type == PetriNetBase.Distribution.DistributionType.Exponential && !Ns[0].IsZeroNode)
                 {
-                    Nt[1] = mdd.UnionNodeLocal(Nt[1], Ns[0]);
+                    Nt[1] = mdd.UnionNodeLocal(Nt[1], IsEnabled2(mdd, Ns[0], Nr, mdd.StateLevelCount != mdd.BaseLevelCount ? ((Coloured2KTimedEvent)e).AffectedVariableLevels : null));
                 }
 
                 // A newly enabled event, whose clock is infinite, is given every value in the
@@ -521,8 +532,13 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
             // Packs both node ids into one 64-bit key: Ns.Id in the high 32 bits, Nr.Id in the low
             // 32 bits. For example, ids 5 and 7 give 0x0000000500000007. The cache is shared
-            // across calls and keyed only by this pair, so the same pair must always mean the same
-            // result.
+            // across calls with the same vars set and keyed by this pair, so the same pair must
+            // always mean the same result.
+            if (!ReferenceEquals(vars, isEnabledCache2Vars))
+            {
+                isEnabledCache2.Clear();
+                isEnabledCache2Vars = vars;
+            }
             long key = ((long)Ns.Id << 32 | Nr.Id);
             if (isEnabledCache2.ContainsKey(key))
             {
@@ -579,7 +595,12 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
             // Uses the same packing as the IsEnabled2 key, but it goes into a separate cache. A
             // result of one method is never returned for the other, even for an identical node
-            // pair.
+            // pair. Like that cache, it is kept only for one vars set.
+            if (!ReferenceEquals(vars, isEnabledCache3Vars))
+            {
+                isEnabledCache3.Clear();
+                isEnabledCache3Vars = vars;
+            }
             long key = ((long)Ns.Id << 32 | Nr.Id);
             if (isEnabledCache3.ContainsKey(key))
             {
