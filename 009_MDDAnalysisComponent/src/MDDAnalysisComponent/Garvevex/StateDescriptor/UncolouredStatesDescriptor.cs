@@ -105,11 +105,20 @@ namespace MDDAnalysisComponent.Garvevex.StateDescriptor
 
                 // The inhibitor test reads the source tokens before checking membership, so the
                 // source must be a Place.
-                if (edge.Inhibitor && 
-                    (edge.Source as Place).TokenCount >= edge.Weight && 
-                    this.Places.Contains(edge.Source as Place))
+                if (edge.Inhibitor)
                 {
-                    return false;
+                    var inhibitorPlace = edge.Source as Place;
+
+                    if (inhibitorPlace.HasParentReference())
+                    {
+                        inhibitorPlace = inhibitorPlace.ReferenceParent as Place;
+                    }
+
+                    if (inhibitorPlace.TokenCount >= edge.Weight &&
+                        this.Places.Contains(inhibitorPlace))
+                    {
+                        return false;
+                    }
                 }
             }
 
