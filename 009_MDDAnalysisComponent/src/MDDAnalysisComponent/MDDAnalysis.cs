@@ -1886,7 +1886,11 @@ namespace MDDAnalysisComponent
 							{
 								File.Delete(campaign.SkipListPath);
 							}
-							Directory.CreateDirectory(Path.GetDirectoryName(campaign.SkipListPath));
+							var skipListDirectory = Path.GetDirectoryName(campaign.SkipListPath);
+							if (!string.IsNullOrEmpty(skipListDirectory))
+							{
+								Directory.CreateDirectory(skipListDirectory);
+							}
 							File.WriteAllLines(campaign.SkipListPath, skipList);
 						}
 					}
@@ -1945,9 +1949,9 @@ namespace MDDAnalysisComponent
 							}
 							try
 							{
-								// The CSV attachment is looked for in the results directory even
-								// when the campaign sets its own SummaryPath.
-								message.Attachments.Add(new Attachment(System.IO.Path.Combine(dir.FullName, "Summary.csv")));
+								// The CSV attachment is taken from the same path the measurements
+								// wrote to.
+								message.Attachments.Add(new Attachment(campaign.SummaryPath == null ? System.IO.Path.Combine(dir.FullName, "Summary.csv") : campaign.SummaryPath));
 								smtp.Send(message);
 							}
 							catch (Exception)
