@@ -14,8 +14,8 @@ namespace MDDAnalysisComponent
 
         public bool StateSpaceNotNull
         {
-            // Only the root is tested, so sat.StateSpace itself must already be set.
-            get { if (sat.StateSpace.Root == null) return false; else return true; }
+            // Both the state space and its root are tested.
+            get { if (sat.StateSpace == null || sat.StateSpace.Root == null) return false; else return true; }
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace MDDAnalysisComponent
         {
             get
             {
-                if(sat.StateSpace != null)
+                if(sat.StateSpace != null && sat.StateSpace.Root != null)
                 {
                     // This reads the cached SolutionCount as is and needs a non-null Root, whereas
                     // GetStateCount resets the counts first.
@@ -132,7 +132,7 @@ namespace MDDAnalysisComponent
         {
             Dictionary<Place, int> dict = new Dictionary<Place, int>();
             // An absent levels descriptor yields an empty dictionary.
-            if (MDDLevelsDescriptor == null)
+            if (ResultMDD == null || MDDLevelsDescriptor == null)
                 return dict;
             for (int level = 1; level < MDDLevelsDescriptor.LevelCount; level++)
             {
