@@ -277,6 +277,10 @@ namespace PDN_CEGAR_plugin.New
                             break;
                         }
                     }
+                    if (badGuessPossible)
+                    {
+                        badGuessOccured = true;
+                    }
                     if (badGuessPossible && nTokensNeeded != 1)
                     {
                         ConsoleHandler.Instance.WriteLine("\t\t\tBad guess could occur! Finding conservative constraints:", 4);
