@@ -96,10 +96,10 @@ namespace PetriNetBase.CPN
                 // A null value is ignored and the previous text and tokens are kept.
                 if (value != null)
                 {
+                    // The string is stored only after it parses, so the stored text always matches
+                    // the initial tokens.
+                    this.initialTokens = Parser.ParseInitialTokens(this.TokenType, value);
                     initialTokensString = value;
-                    // The string is stored before parsing, so if parsing throws, the stored text
-                    // no longer matches the initial tokens.
-                    ParseInitialTokensString();
                 }
             }
         }
