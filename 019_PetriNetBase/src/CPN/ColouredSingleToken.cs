@@ -69,12 +69,12 @@ namespace PetriNetBase.CPN
         }
 
         /// <summary>
-        /// Random.Next excludes its upper bound, so MaxValue itself is never picked; with a range
-        /// of 0..3, the result is 0, 1 or 2.
+        /// Random.Next excludes its upper bound, so one above MaxValue is passed; with a range
+        /// of 0..3, the result is 0, 1, 2 or 3.
         /// </summary>
         private int RandomValue()
         {
-            return rand.Next(type.MinValue, type.MaxValue);
+            return rand.Next(type.MinValue, type.MaxValue + 1);
         }
         private ColouredSingleTokenType type;
         public ColouredSingleTokenType TokenType { get { return this.type; } }
