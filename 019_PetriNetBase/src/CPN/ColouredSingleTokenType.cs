@@ -109,7 +109,7 @@ namespace PetriNetBase.CPN
             if ((value - this.minValue) < 0)
             {
                 // o kolik chybime pri minValue
-                value += (1 + value / this.ValueIntervalLength) * this.ValueIntervalLength;
+                value += (1 + (this.minValue - value) / this.ValueIntervalLength) * this.ValueIntervalLength;
             }
             normalized = ((value - this.minValue) % this.ValueIntervalLength) + this.minValue;
 
@@ -301,10 +301,9 @@ namespace PetriNetBase.CPN
             int val;
             try
             {
-                // When no alias matches, FirstOrDefault returns a default pair whose key is 0, so
-                // 0 is returned with no error; the catch is reached only when no aliases have been
-                // defined at all.
-                val = this.valueAliases.Where(x => x.Value == valstr).FirstOrDefault().Key;
+                // When no alias matches, or no aliases have been defined at all, the catch is
+                // reached.
+                val = this.valueAliases.Where(x => x.Value == valstr).First().Key;
             }
             catch
             {
