@@ -228,12 +228,11 @@ namespace PetriNetBase
 		public override Element Clone(PetriNet containingNet)
 		{
             // Source and target are not copied, so the clone is detached until its ends are set.
-            // Points is assigned by reference, so the clone shares the same list of bend points
-            // with this edge.
+            // Points is copied into a new list, so the clone has its own bend points.
             return new Edge(containingNet)
             {
                 FillColor = this.FillColor,
-                Points = this.Points,
+                Points = new List<Point>(this.Points),
                 inhibitor = this.Inhibitor
             };
 		}
