@@ -24,7 +24,7 @@ namespace PetriNetBase
 
         private const Boolean debug = false;
 
-        private Guid guid = new Guid();
+        private Guid guid = Guid.NewGuid();
 
         // Private members
         private string id;
@@ -361,17 +361,15 @@ namespace PetriNetBase
                 // the same parent again keeps the existing reward and sensitivity data.
                 if (parent != value)
                 {
-                    // Switching between root and subnet resets the state reward and sensitivity
-                    // parameter collections. Becoming a root creates fresh empty ones owned by
-                    // this net, while gaining a parent writes null through the property, and that
-                    // null lands on the new root's collections. Set Parent only after the reward
-                    // and sensitivity data of the new root are in place, or they are wiped.
-                    StateRewardConfigurationCollection = value == null ? new StateRewardConfigurationCollection { Net = this } : null;
-                    SensitivityNetParameterCollection = value == null ? new SensitivityNetParameterCollection { PetriNet = this } : null;
+                    // Switching between root and subnet resets this net's own state reward and
+                    // sensitivity parameter fields. Becoming a root creates fresh empty ones owned
+                    // by this net, while gaining a parent clears them. The fields are written
+                    // directly, so the collections of any other root are left untouched.
+                    stateRewardConfigurationCollection = value == null ? new StateRewardConfigurationCollection { Net = this } : null;
+                    sensitivityNetParameterCollection = value == null ? new SensitivityNetParameterCollection { PetriNet = this } : null;
                 }
-                // The collections are written before the field changes. Their setters resolve
-                // GetRootNet() through the old parent value, so swapping these steps would send
-                // the null writes elsewhere.
+                // The fields are written directly, so the order relative to the parent change
+                // does not matter.
                 parent = value;
             }
         }
@@ -636,10 +634,11 @@ namespace PetriNetBase
             // then.
             if (enabledTransitions.Count > 0 && enabledTransitions[0].Priority < 0)
             {
-                // The foreach casts each entry to Transition. A ColouredTransition in a
-                // negative-priority list makes the cast throw InvalidCastException.
-                foreach (Transition t in enabledTransitions)
+                // Entries that are not plain transitions, such as coloured transitions, have no
+                // Tau and are skipped by the timing steps.
+                foreach (TransitionNode node in enabledTransitions)
                 {
+                    Transition t = node as Transition;
                     // A Tau is drawn only once per enabling. It is kept until the transition stops
                     // being enabled and DeleteTau clears it.
                     if (t != null && !t.IsTauSet)
@@ -652,8 +651,9 @@ namespace PetriNetBase
                     // The clock jumps to the earliest scheduled Tau among the enabled transitions.
                     // If Tau values are 3.0 and 5.0 and the time is 1.0, the time becomes just
                     // past 3.0.
-                    foreach (Transition t in enabledTransitions)
+                    foreach (TransitionNode node in enabledTransitions)
                     {
+                        Transition t = node as Transition;
                         if (t != null && t.Tau < tauMin)
                             tauMin = t.Tau;
                     }
@@ -662,13 +662,14 @@ namespace PetriNetBase
                 }
                 List<TransitionNode> newEnabledTransitions = new List<TransitionNode>();
 
-                foreach (Transition t in enabledTransitions)
+                foreach (TransitionNode node in enabledTransitions)
                 {
+                    Transition t = node as Transition;
                     // Only transitions whose time has come are kept. Without autoTimeStep, an
                     // empty result marks the net as waiting rather than deadlocked.
-                    if (t.Tau <= LogicTime)
+                    if (t == null || t.Tau <= LogicTime)
                     {
-                        newEnabledTransitions.Add(t);
+                        newEnabledTransitions.Add(node);
                     }
                 }
                 enabledTransitions = newEnabledTransitions;
@@ -1142,7 +1143,7 @@ namespace PetriNetBase
             net.Name = name;
             net.Id = id;
             // The parent is set after the constructor has created root-level collections, so this
-            // assignment hands those collections to the new root and then nulls them.
+            // assignment clears the new net's own state reward and sensitivity parameter fields.
             net.Parent = this;
             Subnets.Add(net);
             return net;
