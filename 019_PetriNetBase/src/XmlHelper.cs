@@ -59,10 +59,10 @@ namespace PetriNetBase
             Point pos;
             try
             {
-                // Coordinates must be integers. A fractional value such as "12.5", or a missing
-                // attribute, puts the node at (0,0) instead of failing the load.
-                int x = int.Parse(positionNode.Attributes["x"].InnerText);
-                int y = int.Parse(positionNode.Attributes["y"].InnerText);
+                // Fractional coordinates such as "12.5" are rounded to integers. A missing or unparsable
+                // attribute puts the node at (0,0) instead of failing the load.
+                int x = (int)Math.Round(double.Parse(positionNode.Attributes["x"].InnerText, ParseCulture));
+                int y = (int)Math.Round(double.Parse(positionNode.Attributes["y"].InnerText, ParseCulture));
                 pos = new Point(x, y);
             }
             catch
