@@ -356,8 +356,8 @@ namespace StochasticAnalysisComponent.Controls {
 
 		public void Start() {
 			CreateExistingConfigParts();
-			RebindList();
 			GenerateTables();
+			RebindList();
 		}
 
 		private void btnAddReward_Click(object sender, EventArgs e) {
@@ -379,8 +379,8 @@ namespace StochasticAnalysisComponent.Controls {
 			mainSettings.ComplexRewardConfigurationControl.RefreshRewardConfigs(
 				collection.Union<RewardBase>(net.EventRewardConfigurationCollection));
 
-			RebindList();
 			GenerateTables();
+			RebindList();
 		}
 
 		private void btnRemoveReward_Click(object sender, EventArgs e) {
@@ -408,8 +408,8 @@ namespace StochasticAnalysisComponent.Controls {
 			mainSettings.ComplexRewardConfigurationControl.RefreshRewardConfigs(
 				collection.Union<RewardBase>(net.EventRewardConfigurationCollection));
 			mainSettings.ComplexRewardConfigurationControl.RemoveRewardConfigFromExpressions(oldCurrent.ConfigurationName);
-			RebindList();
 			GenerateTables();
+			RebindList();
 		}
 
 		private void btnAddCtl_Click(object sender, EventArgs e) {
@@ -598,6 +598,8 @@ namespace StochasticAnalysisComponent.Controls {
 			current = index == -1 ? null : collection[index];
 			btnRemoveReward.Enabled = current != null;
 			GenerateTables();
+			btnAddPlace.Enabled = current != null && availablePlaces.Count > 0;
+			btnAddTransition.Enabled = current != null && availableTransitions.Count > 0;
 		}
 
 		private void btnSetName_Click(object sender, EventArgs e) {
