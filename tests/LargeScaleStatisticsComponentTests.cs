@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Tests
@@ -44,6 +46,17 @@ namespace Tests
             Assert.Equal(0, exitCode);
             Assert.Contains("Deadlock occured at iteration 2.", output);
             Assert.DoesNotContain("t1;", output);
+        }
+
+        [Fact]
+        public void Run_PlaceLeftAloneInAStep_AverageStillCountsIt()
+        {
+            // a holds 1, 0, 0 at the start and after t1 and t2; t2 leaves a alone, and the mean is 1/3
+            var form = new LargeScaleStatisticsComponent.FormRunLargeScale { PetriNetToRun = TestHost.Net("testdata", "tools", "chain.pnml") };
+            TestHost.Field<NumericUpDown>(form, "nudNumberOfFirings").Value = 2;
+            TestHost.Click(form, "btnRun_Click");
+            DataGridViewRow row = TestHost.Field<DataGridView>(form, "dgPlaceResult").Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "a");
+            Assert.Equal(1.0 / 3, (double)row.Cells[1].Value, 6);
         }
     }
 }
