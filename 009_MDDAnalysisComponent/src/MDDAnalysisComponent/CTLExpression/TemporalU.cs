@@ -221,8 +221,9 @@ namespace MDDAnalysisComponent.CTLExpression
             if (this.stateExpr1 is BoolOperator)
             {
                 List<Place> list1 = (this.stateExpr1 as BoolOperator).GetAffectedPlaces();
-                if (list1 != null)
-                    list.AddRange(list1);
+                if (list1 == null)
+                    return null;
+                list.AddRange(list1);
             }
             else if(this.stateExpr1 is AtomicExpression)
             {
@@ -238,8 +239,9 @@ namespace MDDAnalysisComponent.CTLExpression
             if (this.stateExpr2 is BoolOperator)
             {
                 List<Place> list2 = (this.stateExpr2 as BoolOperator).GetAffectedPlaces();
-                if (list2!=null)
-                    list.AddRange(list2);
+                if (list2 == null)
+                    return null;
+                list.AddRange(list2);
             }
             else if( this.stateExpr2 is AtomicExpression)
             {
