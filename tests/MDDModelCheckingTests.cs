@@ -31,6 +31,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ExistentialReleaseHoldsWhereQHoldsUpToAStateWithPAndQ()
+        {
+            // drain.pnml: (2,0,0) -> (1,1,0) -> (1,0,1) keeps p1 >= 1 up to p3 = 1; E[p R q] = E[q U (p & q)] | EG q.
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "drain.pnml")) { Decomposition = LevelDecompositionMode.Heuristic };
+            ssg.Run();
+            Assert.True(ssg.RunConstrainedModelChecking("ER(p3 = 1 r p1 >= 1)"));
+            Assert.False(ssg.RunConstrainedModelChecking("ER(p3 = 1 r p2 = 0)"));
+        }
+
+        [Fact]
         public void TestInputGenerationFindsAPathMeetingEveryOperandOfAnOr()
         {
             var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("nets", "coloured.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
