@@ -55,6 +55,15 @@ namespace Tests
         }
 
         [Fact]
+        public void NegatedConjunctionWithNextIsNormalisedIntoTheAutomaton()
+        {
+            // !(a & X b) = !a | X !b on infinite words.
+            Automaton ba = new Automaton(new Expression("!(a & X b)")).ToOrdinaryAutomaton();
+            Assert.True(Accepts(ba, "a", "-"));
+            Assert.False(Accepts(ba, "a b", "a,b"));
+        }
+
+        [Fact]
         public void StoredAutomatonParsesToTheLanguageOfItsFormula()
         {
             Automaton parsed = Automaton.Parse(TestHost.FilePath("testdata", "mdd", "response.spn"));
