@@ -114,6 +114,19 @@ namespace Tests
         }
 
         [Fact]
+        public void EddNodeTakenFromThePoolComputesItsOwnMaxDistance()
+        {
+            var ld = new LevelsDescriptor<EDDNode, EDDFactory>(2);
+            EDD edd = new EDD(ld);
+            EDDNode far = edd.NewNode(1);
+            far[0] = EDDEdge.GetInstance(ld.TerminalONE, 5);
+            Assert.Equal(5, far.MaxDistance);
+            far.Dispose();
+            // The next new node reuses the disposed instance.
+            Assert.Equal(2, Node(edd, 1, Tuple.Create(0, ld.TerminalONE, 2)).MaxDistance);
+        }
+
+        [Fact]
         public void Mdd2KRelationIsQueriedWithSkippedLevelsAsIdentity()
         {
             var stateLevels = new LevelsDescriptor<MDDNode, MDDFactory>(3);
