@@ -147,13 +147,15 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                                               );
 
             int d = tx.Label;
-            // The EDD root is replaced by the intersection; the old root gets an extra reference
-            // so that MaintainNodes does not reclaim it while it is still needed as the delta
-            // reference.
+            // The EDD root is replaced by the intersection while unused nodes are collected, then
+            // put back; the old root gets an extra reference so that MaintainNodes does not
+            // reclaim it while it is still needed as the delta reference.
             edd.DanglingEdgeWeight = tx.Label;
             edd.Root = tx.Node;
             theRootEDDNode.IncRef();
             edd.MaintainNodes();
+            edd.Root = theRootEDDNode;
+            edd.DanglingEdgeWeight = theRootDangEdgeWeight;
 
             if (tx.IsInfinityLabelled)
             { // check
