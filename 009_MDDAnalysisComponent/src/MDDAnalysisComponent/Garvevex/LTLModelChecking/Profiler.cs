@@ -666,7 +666,8 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
             else // file does not exist, write header and line
             {
                 // Creates missing parent folders so that CreateText can succeed.
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(path)))
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
 
                 using (StreamWriter writer = currentFile.CreateText())
                 {
