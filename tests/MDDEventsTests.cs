@@ -51,6 +51,16 @@ namespace Tests
             Assert.Equal(3, ssg.StateSpace.Root.SolutionCount);
         }
 
+        [Fact]
+        public void AnInhibitorArcFromAReferencePlaceBlocksItsTransition()
+        {
+            // refinhibit.pnml: t1 (p1 -> p2) sits in a subnet and is inhibited through a reference to the marked p3.
+            var ssg = new MDDSaturationWithMDD2KData(TestHost.Net("testdata", "mdd", "refinhibit.pnml")) { Decomposition = LevelDecompositionMode.Every1 };
+            ssg.DisableUIInteractions();
+            ssg.Run();
+            Assert.Equal(1, ssg.StateSpace.Root.SolutionCount);
+        }
+
         /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>
         private static MDD2KUnColouredGroups Prepare(PetriNet net, LevelDecompositionMode mode)
         {
