@@ -95,8 +95,8 @@ namespace PetriNetBase
                 graphicsNode = xmlnode["graphics"];
                 if (graphicsNode != null)
                 {
-                    coordX = int.Parse(graphicsNode["position"].Attributes["x"].InnerText);
-                    coordY = int.Parse(graphicsNode["position"].Attributes["y"].InnerText);
+                    coordX = (int)Math.Round(double.Parse(graphicsNode["position"].Attributes["x"].InnerText, XmlHelper.ParseCulture));
+                    coordY = (int)Math.Round(double.Parse(graphicsNode["position"].Attributes["y"].InnerText, XmlHelper.ParseCulture));
                     Coordinate = new Point(coordX, coordY);
                 }
                 else
