@@ -91,8 +91,8 @@ namespace PetriNetBase
             try
             {
                 XmlNode graphics = xmlnode["graphics"];
-                int x = Int32.Parse(graphics["position"].Attributes["x"].InnerText);
-                int y = Int32.Parse(graphics["position"].Attributes["y"].InnerText);
+                int x = (int)Math.Round(double.Parse(graphics["position"].Attributes["x"].InnerText, XmlHelper.ParseCulture));
+                int y = (int)Math.Round(double.Parse(graphics["position"].Attributes["y"].InnerText, XmlHelper.ParseCulture));
                 Coordinate = new Point(x, y);
             }
             catch
