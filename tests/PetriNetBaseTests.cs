@@ -115,6 +115,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TimedTransitionIsEnabledBesideAColouredTransition()
+        {
+            PetriNet net = ColouredNet(out ColouredNetData data);
+            Place p = net.AddPlace(new Point(0, 0));
+            p.InitialTokenCount = 1;
+            Transition timed = net.AddTransition(new Point(50, 0), TransitionOrientation.Vertical);
+            timed.Distrib = new Distribution(Distribution.DistributionType.Fix, 2);
+            net.AddEdge(p, timed, null);
+            ColouredPlace cp = net.AddColouredPlace(new Point(0, 50));
+            cp.TokenType = data.GetComplexTokenTypeByShortName("Int");
+            cp.InitialTokensString = "1`[1]";
+            ColouredTransition ct = net.AddColouredTransition(new Point(50, 50), TransitionOrientation.Vertical);
+            ((ColouredEdge)net.AddColouredEdge(cp, ct, null)).ArcExpression = "x";
+            net.ResetNet();
+
+            Assert.Equal(new TransitionNode[] { timed, ct }, net.GetEnabledTransitions());
+        }
+
+        [Fact]
         public void ClonedNetKeepsItsStructureApartFromTheOriginal()
         {
             PetriNet net = ColouredNet(out ColouredNetData data);
