@@ -26,27 +26,26 @@ namespace FormalMethodsAnalysisComponent
             }
             foreach (PetriNetBase.Transition transition in pn.GetTransitions())
             {
-                bool flag = true;
-                bool flag1 = false;
-                // Checks every node. flag records whether all nodes have the transition enabled and
-                // flag1 whether some node has it.
+                bool enabledInEveryNode = true;
+                bool enabledInSomeNode = false;
+                // Checks every node before the transition is rated.
                 foreach (ReachabilityGraphNode node in nodesList)
                 {
                     if (!node.nextState.ContainsKey(transition))
                     {
-                        flag = false;
+                        enabledInEveryNode = false;
                     }
                     else
                     {
-                        flag1 = true;
+                        enabledInSomeNode = true;
                     }
                 }
-                // With an empty node list, flag stays true and every transition is rated 4.
-                if (flag == true)
+                // With an empty node list, enabledInEveryNode stays true and every transition is rated 4.
+                if (enabledInEveryNode == true)
                 {
                     liveness[transition] = 4;
                 }
-                else if (flag1 == true)
+                else if (enabledInSomeNode == true)
                 {
                     liveness[transition] = 1;
                 }
