@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The saturation jobs of the "Analysis component" (004) on drain.pnml: two tokens flow
+    /// The saturation jobs of AnalysisComponent on drain.pnml: two tokens flow
     /// p1 -> t1 -> p2 -> t2 -> p3, 6 reachable states, deadlock when both are on p3.
     /// </summary>
     public class AnalysisComponentTests

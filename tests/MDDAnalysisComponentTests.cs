@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 009's LTL checker: parsing, negation normal form, Büchi automata (built and parsed).
+    /// MDDAnalysisComponent's LTL checker: parsing, negation normal form, Büchi automata (built and parsed).
     /// Words are lassos "prefix" then "loop" for ever; letters are separated by spaces, each
     /// letter lists the true propositions joined by ',' ("-" for none).
     /// </summary>

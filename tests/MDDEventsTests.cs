@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 009's events and group registries: a net cut into levels, the events' next-state relations
+    /// MDDAnalysisComponent's events and group registries: a net cut into levels, the events' next-state relations
     /// extended by Confirm, and the reachable states found through them.
     /// </summary>
     public class MDDEventsTests

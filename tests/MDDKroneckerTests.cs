@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 009's Kronecker-matrix saturation (MDDSaturationWithKMData) on small P/T nets.
+    /// MDDAnalysisComponent's Kronecker-matrix saturation (MDDSaturationWithKMData) on small P/T nets.
     /// </summary>
     public class MDDKroneckerTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 009's CTL model checking of coloured propositions, R3-COP test input generation with
+    /// MDDAnalysisComponent's CTL model checking of coloured propositions, R3-COP test input generation with
     /// unordered requirements, and the CTL dialog.
     /// </summary>
     public class MDDModelCheckingTests

@@ -1,5 +1,5 @@
 // Stand-in for CLRProfilerControl.dll, the control class through which a program talks to the CLR Profiler
-// (class CLRProfilerControl in the global namespace, static members). Only the members 009's
+// (class CLRProfilerControl in the global namespace, static members). Only the members MDDAnalysisComponent's
 // Common/CLRProfiling.cs calls. No profiler is attached under Mono: the logging switches are kept as state,
 // and comments and heap dumps go as lines to a log file in the folder named by OMV_PATH (the profiler's
 // output location, set through CLRProfiling.OutputPath), or the temp folder when it is not set.

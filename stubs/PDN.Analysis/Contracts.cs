@@ -88,7 +88,7 @@ namespace PDN.Analysis.Common.PetriNet
             return place;
         }
 
-        /// <summary>Every transition fires single-server at its rate (020 passes SingleServer and 1 server).</summary>
+        /// <summary>Every transition fires single-server at its rate (StochasticAnalysisComponent passes SingleServer and 1 server).</summary>
         public Transition CreateTransition(string id, string name, double rate, FiringSemantic semantic, int servers)
         {
             var transition = new Transition { Id = id, Name = name, Rate = rate };
@@ -246,7 +246,7 @@ namespace PDN.Analysis.SimpleWorkflowRunner
         BiCgStab, BiCgStabGpu, GaussSeidelGpu, DirectLuGpu
     }
 
-    /// <summary>A runnable analysis, as started by 020's RunnerForm.</summary>
+    /// <summary>A runnable analysis, as started by StochasticAnalysisComponent's RunnerForm.</summary>
     public interface IWorkflowFactory
     {
         string Name { get; }

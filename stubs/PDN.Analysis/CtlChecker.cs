@@ -1,4 +1,4 @@
-// Stand-in for the PDN.Analysis engine's explicit CTL model checker: reads the CTL syntax of 009's CTL editor
+// Stand-in for the PDN.Analysis engine's explicit CTL model checker: reads the CTL syntax of MDDAnalysisComponent's CTL editor
 // (& | -> ! ( ), true/false, "place relop int", AX EX AF EF AG EG, AU/EU/AW/EW/AR/ER(a u|w|r b)) and computes
 // the satisfying states of a state space by fixpoints; a dead state counts as its own successor.
 using System;
