@@ -47,15 +47,32 @@ namespace Tests
         {
             var profiler = new Profiler();
             profiler.Start();
+            string expression = new Expression(Mutual).ToString();
+            profiler.LtlExpression = expression;
             var productSat = new BoostedProductSaturation(TestHost.Net("testdata", "mdd", "mutex.pnml"), Negated(Mutual)) { profiler = profiler, LevelDecompositionMode = LevelDecompositionMode.Every1 };
             productSat.Run();
             Assert.True(productSat.VerificationPassed);
             Assert.True(profiler.GetTimesCalled(Methods.Saturate) > 0);
+            // The statistics show the specification whole, and its negation.
+            Assert.Contains("kifejezés:      " + expression + Environment.NewLine, profiler.ToString());
+            Assert.Contains("Negálva:                  !(" + expression + ")", profiler.ToString());
 
             // The edge labels hold quoted propositions; dot must read the text.
             string name = Path.Combine(Path.GetTempPath(), "ltl-automaton-" + Guid.NewGuid().ToString("N"));
             AutomatonSerializer.WriteAutomaton(Negated(Mutual), name);
             Assert.True(File.Exists(name + ".png"));
+        }
+
+        [Fact]
+        public void ProfilerBooksAnEndedOuterPhaseOnce()
+        {
+            var wall = System.Diagnostics.Stopwatch.StartNew();
+            var profiler = new Profiler();
+            profiler.Start();
+            System.Threading.Thread.Sleep(100);
+            profiler.PhaseEnded(Phases.Initializing);
+            profiler.Stop();
+            Assert.InRange(profiler.TotalRuntime, TimeSpan.FromMilliseconds(90), wall.Elapsed);
         }
 
         [Fact]

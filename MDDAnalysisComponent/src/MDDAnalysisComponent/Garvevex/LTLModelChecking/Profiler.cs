@@ -209,7 +209,6 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 
         public TimeSpan TotalRuntime
         {
-            // The summed values are Stopwatch ticks, but they are used directly as TimeSpan ticks.
             get { return new TimeSpan(phaseTime.Sum()); }
         }
 
@@ -285,7 +284,7 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
             sw.Stop();
             // Time up to this point is booked to the phase being interrupted. Restart then begins
             // timing the new phase from zero.
-            phaseTime[(int)currentPhase] += sw.ElapsedTicks;
+            phaseTime[(int)currentPhase] += sw.Elapsed.Ticks;
 
             // Push current phase on the stack, and set the new phase as the current phase
             phaseStack.Push(currentPhase);
@@ -313,13 +312,16 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 
             // Stop the stopwatch, calculate the time and save it
             sw.Stop();
-            // When the stack is empty, the stopwatch stays stopped and the phase stays current.
-            // Later time is recorded only after Start is called again.
-            phaseTime[(int)currentPhase] += sw.ElapsedTicks;
+            // When the stack is empty, the stopwatch stays stopped at zero and the phase stays
+            // current. Later time is recorded only after Start is called again.
+            phaseTime[(int)currentPhase] += sw.Elapsed.Ticks;
 
             // If the phase stack is empty, we do not restore any other phase
             if (phaseStack.Count == 0)
+            {
+                sw.Reset();
                 return;
+            }
 
             // Restore the previous phase, and start the stopwatch again
             currentPhase = phaseStack.Pop();
@@ -403,7 +405,7 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 
             // Books the still-running interval to the current phase before freezing the counters.
             sw.Stop();
-            phaseTime[(int)currentPhase] += sw.ElapsedTicks;
+            phaseTime[(int)currentPhase] += sw.Elapsed.Ticks;
             closed = true;
         }
 
@@ -492,11 +494,10 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
             s.WriteLine();
             s.WriteLine("Modell neve:                  " + ModelName);
             s.WriteLine();
-            // Treats the stored expression as negated and drops its first character to show the
-            // original specification. This assumes a non-empty string that starts with the
-            // negation mark.
-            s.WriteLine("Specifikációs kifejezés:      " + (LtlExpression == null ? "-" : LtlExpression.Substring(1)));
-            s.WriteLine("    Negálva:                  " + (LTLExpression ?? "-"));
+            // A stored expression that starts with '!' is taken as already negated, as in the CSV.
+            bool negated = LtlExpression != null && LtlExpression.StartsWith("!");
+            s.WriteLine("Specifikációs kifejezés:      " + (LtlExpression == null ? "-" : negated ? LtlExpression.Substring(1) : LtlExpression));
+            s.WriteLine("    Negálva:                  " + (LTLExpression == null ? "-" : negated ? LTLExpression : "!(" + LTLExpression + ")"));
             s.WriteLine("    Negált normál formában:   " + (LtlNegationNormalForm ?? "-"));
             s.WriteLine("    Optimalizált formában:    " + (LtlOptimizedForm ?? "-"));
             s.WriteLine();
