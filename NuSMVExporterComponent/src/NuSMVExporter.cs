@@ -70,7 +70,7 @@ namespace NuSMVExporterComponent
 
                 twriter.WriteLine("TRANS");
                 first = true;
-                // Each stuttering disjunct keeps one place unchanged; together with the transition
+                // The stuttering step keeps every place unchanged; together with the transition
                 // disjuncts below, TRANS allows one of these per step.
                 foreach (Place p in petriNet.GetPlaces())
                 {
@@ -78,7 +78,7 @@ namespace NuSMVExporterComponent
                     {
                         if (!first)
                         {
-                            twriter.WriteLine(" | ");
+                            twriter.WriteLine(" & ");
                         }
                         first = false;
                         twriter.Write("( next({0})={0} )", p.Name);
@@ -172,10 +172,18 @@ namespace NuSMVExporterComponent
                     {
                         enable += " & ";
                     }
-                    // The place must have room before firing: with capacity 5 and output weight 2
-                    // the guard is place <= 3. The bound uses this arc's weight alone, not the
-                    // summed change.
-                    enable += string.Format("({0} <= {1})", p.Name, p.Capacity.Value - e.Weight);
+                    // The place must have room before firing: with capacity 5 and a net gain of 2
+                    // (consumed tokens subtracted) the guard is place <= 3.
+                    enable += string.Format("({0} <= {1})", p.Name, p.Capacity.Value - places[p]);
+                }
+            }
+
+            // Places that the transition does not touch keep their count.
+            foreach (Place p in t.ContainingNet.GetRootNet().GetPlaces())
+            {
+                if (!(p is ReferencePlace) && !places.ContainsKey(p))
+                {
+                    places.Add(p, 0);
                 }
             }
 

@@ -151,8 +151,8 @@ namespace SALExporterComponent
                 }
 
 
-                // The post-firing count must stay within capacity, so with capacity 5 and weight 2
-                // the guard is "P <= 3".
+                // The post-firing count must stay within capacity, so with capacity 5 and a net
+                // gain of 2 (consumed tokens subtracted) the guard is "P <= 3".
                 if (!p.Capacity.IsUnlimited)
                 {
                     // The length is checked here rather than the flag because input edges may
@@ -161,7 +161,7 @@ namespace SALExporterComponent
                     {
                         condition += " AND ";
                     }
-                    condition += string.Format("{0} <= {1}", p.Name, p.Capacity.Value - edge.Weight);
+                    condition += string.Format("{0} <= {1}", p.Name, p.Capacity.Value - changes[p]);
                 }
                
             }
