@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -87,6 +88,21 @@ namespace Tests
                     Assert.Contains("Reward inst(R): 0.8", log);
                 });
             }
+        }
+
+        [Fact]
+        public void Configurator_NoToDiscardPromptKeepsEdits()
+        {
+            var form = new WorkflowConfiguratorForm(TestHost.Net("nets", "repair.pnml"), new List<PDN.Analysis.SimpleWorkflowRunner.AnalysisConfiguration>(), false);
+            TestHost.Click(form, "addConfigButton_Click");
+            TestHost.Click(form, "addConfigButton_Click");
+            var name = TestHost.Field<TextBox>(form, "configNameTextBox");
+            var list = TestHost.Field<ListBox>(form, "existingConfigsListBox");
+            name.Text = "Edited";
+            // Another entry is chosen and the discard prompt is answered with No.
+            TestHost.WithDialogsClosed(() => list.SelectedIndex = 1, f => f.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "No").PerformClick());
+            Assert.Equal(0, list.SelectedIndex);
+            Assert.Equal("Edited", name.Text);
         }
 
         [Fact]

@@ -962,8 +962,8 @@ namespace StochasticAnalysisComponent.Windows
                 return;
             }
             // The prompt appears only when leaving a different entry while the editor differs from
-            // the stored configuration. Answering No reselects the old index, which re-enters this
-            // handler. The indices then match, so the prompt is skipped.
+            // the stored configuration. Answering No reselects the old index under updating, so
+            // the editor keeps the unsaved changes.
             if (currentConfig != null && existingConfigsListBox.SelectedIndex != Configurations.IndexOf(currentConfig) && !currentConfig.Equals(AssembleConfiguration()))
             {
                 const string caption = "Unsaved configuration";
@@ -971,7 +971,9 @@ namespace StochasticAnalysisComponent.Windows
                 var result = MessageBox.Show(text, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (result == DialogResult.No)
                 {
+                    updating = true;
                     existingConfigsListBox.SelectedIndex = Configurations.IndexOf(currentConfig);
+                    updating = false;
                     return;
                 }
             }
