@@ -121,6 +121,15 @@ namespace Tests
         }
 
         [Fact]
+        public void CampaignEditorRemoveLastWithNoJobs()
+        {
+            var form = new MeasurementCampaignForm(TestHost.Net("testdata", "mdd", "mutex.pnml"));
+            var remove = TestHost.Field<System.Windows.Forms.ToolStripMenuItem>(form, "removeMenuItem");
+            TestHost.Call(form, "contextMenuStrip1_ItemClicked", null, new System.Windows.Forms.ToolStripItemClickedEventArgs(remove));
+            Assert.Empty(form.Campaign.Jobs);
+        }
+
+        [Fact]
         public void R3CopGeneratesOnePathThroughOrderedRequirements()
         {
             PetriNet net = TestHost.Net("testdata", "mdd", "r3cop.pnml");

@@ -245,9 +245,10 @@ namespace MDDAnalysisComponent
             else if (e.ClickedItem == removeMenuItem)
             {
                 scriptTB.Text = "";
-                // With no jobs, Count - 1 is -1 and RemoveAt throws. The script box is read-only,
-                // so it is rebuilt from the remaining jobs.
-                campaign.Jobs.RemoveAt(campaign.Jobs.Count - 1);
+                // The last job, if any, is removed. The script box is read-only, so it is rebuilt
+                // from the remaining jobs.
+                if (campaign.Jobs.Count > 0)
+                    campaign.Jobs.RemoveAt(campaign.Jobs.Count - 1);
 
                 foreach (Job job in campaign.Jobs)
                 {
