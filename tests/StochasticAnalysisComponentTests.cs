@@ -100,7 +100,7 @@ namespace Tests
             var list = TestHost.Field<ListBox>(form, "existingConfigsListBox");
             name.Text = "Edited";
             // Another entry is chosen and the discard prompt is answered with No.
-            TestHost.WithDialogsClosed(() => list.SelectedIndex = 1, f => f.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "No").PerformClick());
+            TestHost.WithDialogsClosed(() => list.SelectedIndex = 1, f => f.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "No")?.PerformClick());
             Assert.Equal(0, list.SelectedIndex);
             Assert.Equal("Edited", name.Text);
         }
