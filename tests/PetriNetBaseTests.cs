@@ -48,6 +48,9 @@ namespace Tests
             Assert.Equal(9, all.UniqueElementCount);
             Assert.Equal("[1,1]", all.First().Key.ValueString);
             Assert.Throws<PetriNetBase.PNException.PNSyntaxErrorException>(() => Parser.ParseDescartesToken("[1]", pair));
+            // A token that is not there cannot be taken away.
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => tokens.AddMultipleElement(all.First().Key, -1));
+            Assert.Equal(4, tokens.ElementCount);
         }
 
         [Fact]

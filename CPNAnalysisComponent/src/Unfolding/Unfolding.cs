@@ -90,8 +90,8 @@ namespace CPNAnalysisComponent.Unfolding
                                     foreach (var tok in red.ArcExpressionValues)
                                     {
                                         // Lookup throws if the arc value is outside the place's
-                                        // full domain. One arc is added per distinct value, so
-                                        // multiplicities are not carried as weights.
+                                        // full domain. One unit arc is added per value, so a
+                                        // repeated colour gives parallel arcs whose weights add up.
                                         var place = placespawns[new UnfoldingHelper.CPlaceTokenPair(rip, tok.Token)];
                                         urn.AddEdge(place, newTransition, null);
                                     }

@@ -61,10 +61,10 @@ namespace PetriNetBase.CPN
                 if (multi == 0) set.Remove(element); // if the number of elements is zero, remove it.
                 return multi;
             }
-            else if (multiplicity != 0) set.Add(element, multiplicity);
+            else if (multiplicity > 0) set.Add(element, multiplicity);
             else if (multiplicity < 0) throw new ArgumentOutOfRangeException();
             // For a new element the given multiplicity is returned unchanged; zero adds nothing
-            // and returns 0.
+            // and returns 0, a negative one throws.
             return multiplicity;
         }
 
