@@ -77,7 +77,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 earliestReachEDD.RootEdge = EarliestReach(mdd, earliestReachEDD);
                 ssgGenTime = MDDHelper.EndRuntimeTimerTS(ssgTime);
             }
-            catch (StackOverflowException)
+            catch (InsufficientExecutionStackException)
             {
                 if (enabledUIInteractions)
                 {

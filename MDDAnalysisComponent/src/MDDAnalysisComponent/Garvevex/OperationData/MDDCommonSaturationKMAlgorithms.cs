@@ -117,6 +117,8 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
         internal MDDNode SatRecFire(MDD mdd, ref KMEvent α, int l, MDDNode Nq, Transposed transposedKroenecker, HashSet<KMEvent> saturateEvents)
             // subdomain of C[l] and identity on all others
         {
+            // Throws a catchable exception before the stack runs out; an overflow itself ends the process.
+            System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             // Below the event's bottom level α acts as identity.
             if (l < α.Bot) return Nq;
             MDDNode node;

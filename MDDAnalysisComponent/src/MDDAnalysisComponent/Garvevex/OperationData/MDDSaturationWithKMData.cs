@@ -84,7 +84,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
                 ssgGenTime = MDDHelper.EndRuntimeTimerTS(sStartTime);
             }
-            catch (StackOverflowException)
+            catch (InsufficientExecutionStackException)
             {
                 if (enabledUIInteractions)
                 {
@@ -125,7 +125,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
         /// <summary>
         /// This is the thread entry point, so the partitions arrive as object and must be a
-        /// string[][]. Unlike Run it shows no dialog, and it rethrows the stack overflow to the
+        /// string[][]. Unlike Run it shows no dialog, and it rethrows the stack shortage to the
         /// caller thread body.
         /// </summary>
         private void RunWithPartitions(object partitions)
@@ -149,7 +149,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 
                 ssgGenTime = MDDHelper.EndRuntimeTimerTS(sStartTime);
             }
-            catch (StackOverflowException)
+            catch (InsufficientExecutionStackException)
             {
                 stateSpaceMDD.Root = null;
                 throw;

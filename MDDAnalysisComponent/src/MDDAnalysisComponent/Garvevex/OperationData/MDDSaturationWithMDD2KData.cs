@@ -180,6 +180,8 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 		/// </summary>
 		MDDNode SatRecFire(MDD mdd, int k, MDDNode Np, MDD2KNode N, Transposed transposedKroenecker)
 		{
+			// Throws a catchable exception before the stack runs out; an overflow itself ends the process.
+			System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
 			if (k != Np.LevelNumber) throw new Exception("Wrong levelNumber @ SatRecFire");
 			// A nonzero terminal relation or level 0 leaves Np unchanged, so it is returned
 			// without firing.
@@ -392,7 +394,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
 				StateSpace.Root = GenerateStateSpace(StateSpace);
 				ssgGenTime = MDDHelper.EndRuntimeTimerTS(dt);
 			}
-			catch (StackOverflowException)
+			catch (InsufficientExecutionStackException)
 			{
 				if (enabledUIInteractions)
 				{

@@ -112,7 +112,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 mdd.Root = TimedReach(mdd, threshold);
                 ssgGenTime = MDDHelper.EndRuntimeTimerTS(ssgGenTime2);
             }
-            catch (StackOverflowException)
+            catch (InsufficientExecutionStackException)
             {
                 if (enabledUIInteractions)
                 {
