@@ -64,15 +64,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ProfilerBooksAnEndedOuterPhaseOnce()
+        public void ProfilerTotalsOfAShortRun()
         {
             var wall = System.Diagnostics.Stopwatch.StartNew();
             var profiler = new Profiler();
             profiler.Start();
+            profiler.MethodCall(Methods.DoStep);
             System.Threading.Thread.Sleep(100);
             profiler.PhaseEnded(Phases.Initializing);
             profiler.Stop();
+            // The ended outer phase is booked once; a step with no loop search averages 0 passes.
             Assert.InRange(profiler.TotalRuntime, TimeSpan.FromMilliseconds(90), wall.Elapsed);
+            Assert.Equal(0d, profiler.CircleDetectInitiatedAvgPasses);
         }
 
         [Fact]

@@ -199,12 +199,11 @@ namespace MDDAnalysisComponent.Garvevex.LTLModelChecking
 
         /// <summary>
         /// Averages only over runs that made at least one pass. For example, 30 passes over 5
-        /// started runs gives 6.0. The guard tests the DoStep count rather than circleSymbolicRuns,
-        /// so it does not cover circleSymbolicRuns being zero.
+        /// started runs gives 6.0; with no started run it is 0.
         /// </summary>
         public double CircleDetectInitiatedAvgPasses
         {
-            get { return timesCalled[(int)Methods.DoStep] == 0 ? 0d : (double)circleTotalPasses / circleSymbolicRuns; }
+            get { return circleSymbolicRuns == 0 ? 0d : (double)circleTotalPasses / circleSymbolicRuns; }
         }
 
         public TimeSpan TotalRuntime
