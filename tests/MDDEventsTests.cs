@@ -1,8 +1,10 @@
 using System.Linq;
 using MDDAnalysisComponent;
+using MDDAnalysisComponent.Common;
 using MDDAnalysisComponent.DecDiagPackage.Generic;
 using MDDAnalysisComponent.DecDiagPackage.MDD2KPackage;
 using MDDAnalysisComponent.DecDiagPackage.MDDPackage;
+using MDDAnalysisComponent.DecDiagPackage.TMDDPackage;
 using MDDAnalysisComponent.Garvevex.Events;
 using MDDAnalysisComponent.Garvevex.Groups;
 using MDDAnalysisComponent.Garvevex.OperationData;
@@ -59,6 +61,47 @@ namespace Tests
             ssg.DisableUIInteractions();
             ssg.Run();
             Assert.Equal(1, ssg.StateSpace.Root.SolutionCount);
+        }
+
+        [Fact]
+        public void TimedSaturationFiresTheTimedEventsOfAStateSaturatedUntimedBefore()
+        {
+            // delay.pnml: t (fixed delay) moves the token of p1 to p2; only timed saturation fires it.
+            var reach = new TimedSaturation(TestHost.Net("testdata", "mdd", "delay.pnml"));
+            try
+            {
+                MDDNode start = reach.Start();
+                Assert.Equal(1, reach.Saturate(start, false).SolutionCount);
+                Assert.Equal(2, reach.Saturate(start, true).SolutionCount);
+            }
+            finally
+            {
+                MDDNode.SZINTUGRAS_ENABLED = false;
+            }
+        }
+
+        /// <summary>The timed reachability run up to its first saturation, without the threshold dialog.</summary>
+        private class TimedSaturation : TimedReachabilityData
+        {
+            private TMDD mdd;
+
+            public TimedSaturation(PetriNet net) : base(net) { }
+
+            public MDDNode Start()
+            {
+                var timedGroups = new MDD2KUnColouredTimedGroups();
+                groups = timedGroups;
+                groups.CreateGroups(petriNet, LevelDecompositionMode.Every1);
+                var levels = new LevelsDescriptor<MDDNode, MDDFactory>(groups.GroupCount);
+                groups.LevelDescriptor = levels;
+                tmdd = mdd = new TMDD(levels, timedGroups.MaxStateLevel, timedGroups.MaxStateLevel);
+                return Initialize(mdd);
+            }
+
+            public MDDNode Saturate(MDDNode node, bool timed)
+            {
+                return RecSaturate(mdd, node.LevelNumber, node, Transposed.No, timed);
+            }
         }
 
         /// <summary>The steps saturation takes before it fires: groups, levels, relations, events.</summary>

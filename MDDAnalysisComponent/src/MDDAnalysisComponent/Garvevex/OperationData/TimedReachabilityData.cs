@@ -33,7 +33,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
         Dictionary<Tuple<long, int>, MDDNode> enableTimeCache = new Dictionary<Tuple<long, int>, MDDNode>();
         Dictionary<Tuple<long, int>, MDDNode> disableTimeCache = new Dictionary<Tuple<long, int>, MDDNode>();
 
-        Dictionary<int, MDDNode> SatCache = new Dictionary<int, MDDNode>();
+        Dictionary<Tuple<int, bool>, MDDNode> SatCache = new Dictionary<Tuple<int, bool>, MDDNode>();
         #endregion
 
         #region Constructors
@@ -655,11 +655,12 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
         /// </summary>
         protected MDDNode RecSaturate(MDD mdd, int k, MDDNode Ns, Transposed transposedKroenecker, bool timed, int inti)
         {
-            // The cache key is only the node id, while k, timed and the transposition are ignored.
-            // The cache also persists across the whole run.
-            if (SatCache.ContainsKey(Ns.Id))
+            // The cache is keyed by the node id and the mode, since the two modes fire different
+            // events; k is the node's level, and every caller passes Transposed.No. The cache
+            // persists across the whole run.
+            if (SatCache.ContainsKey(Tuple.Create(Ns.Id, timed)))
             {
-                return SatCache[Ns.Id];
+                return SatCache[Tuple.Create(Ns.Id, timed)];
             }
 
             var Nr = mdd.NewNode(k);
@@ -702,7 +703,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             this.Saturate(mdd, k, Nr, transposedKroenecker, timed);
 
             Nr = mdd.CheckInKill(Nr.LevelNumber, Nr);
-            SatCache.Add(Ns.Id, Nr);
+            SatCache.Add(Tuple.Create(Ns.Id, timed), Nr);
             return Nr;
         }
 
