@@ -281,6 +281,9 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
                 CopyInitialState(initialState);
             }
             stateSpaceEDD.ClearCaches();
+            // Images cached by an earlier run were truncated under its bound.
+            foreach (var cache in fireCache)
+                cache.Clear();
             ClearTruncateCache();
             Dictionary<int, EDDNode> replacements = new Dictionary<int, EDDNode>();
             // Levels are processed bottom-up, so every child has already been saturated and
