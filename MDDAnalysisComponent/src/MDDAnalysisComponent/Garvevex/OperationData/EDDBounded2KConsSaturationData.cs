@@ -363,7 +363,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             // edge case in recursive calls ?
             if (nextStateNode.LevelNumber == 0 && nextStateNode.IsZeroNode)
             {
-                return EDDEdge.GetInstance(edgeToSat.Node.ContainerNative.LowerContainer.ZeroNode);
+                return EDDEdge.GetInstance(edgeToSat.Node.ContainerNative.ZeroNode);
             }
 
             if (node.LevelNumber == 0)

@@ -435,14 +435,14 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             int selectedLevel = edge.Node.LevelNumber;
             EDDNode node = edge.Node;
             // A terminal transition node ends the recursion: the zero terminal yields an empty set
-            // one level down, the one terminal leaves the edge unchanged.
+            // on the edge's level, the one terminal leaves the edge unchanged.
             if (f.LevelNumber == 0)
             {
                 if (f.IsZeroNode)
                 {
-                    // LowerContainer is used because the result must belong to the level below the
-                    // node this edge points to.
-                    return EDDEdge.GetInstance(edge.Node.ContainerNative.LowerContainer.ZeroNode);
+                    // The result replaces the edge, so it must belong to the level of the node
+                    // this edge points to.
+                    return EDDEdge.GetInstance(edge.Node.ContainerNative.ZeroNode);
                 }
                 else if (groups.Mdd2K.LevelsDescriptorNative.TerminalONE != f)
                 {

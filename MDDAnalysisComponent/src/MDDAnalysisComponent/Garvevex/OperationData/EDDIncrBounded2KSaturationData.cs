@@ -324,7 +324,7 @@ namespace MDDAnalysisComponent.Garvevex.OperationData
             if (f.LevelNumber == 0)
             {
                 if (f.IsZeroNode)
-                    return EDDEdge.GetInstance(edge.Node.ContainerNative.LowerContainer.ZeroNode);
+                    return EDDEdge.GetInstance(edge.Node.ContainerNative.ZeroNode);
                 // The ONE terminal of the relation stands for identity on the remaining levels, so
                 // the edge passes through unchanged.
                 if (ReferenceEquals(groups.Mdd2K.LevelsDescriptorNative.TerminalONE, f))
