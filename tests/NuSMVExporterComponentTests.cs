@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using NuSMVExporterComponent;
-using PetriNetBase;
 using Xunit;
 
 namespace Tests
@@ -28,11 +27,7 @@ namespace Tests
         public void SaveToNuSMV_CapacityGuardCountsConsumedTokens()
         {
             // p1 (capacity 1) -> t1 -> p1, p2: firing keeps p1's count, so p1 = 1 may fire.
-            PetriNet net = TestHost.Net("nets", "sample.pnml");
-            Place p1 = net.GetPlaces()[0];
-            p1.Capacity = new CapacityInt { Value = 1 };
-            net.AddEdge(net.GetTransitions()[0], p1, null);
-            Assert.Contains("((p1>=1) & (p1 <= 1))", TestHost.Written(new NuSMVExporter(), "SaveToNuSMV", net));
+            Assert.Contains("((p1>=1) & (p1 <= 1))", TestHost.Written(new NuSMVExporter(), "SaveToNuSMV", TestHost.BoundedSelfLoop()));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.IO;
-using PetriNetBase;
 using SALExporterComponent;
 using Xunit;
 
@@ -28,11 +27,7 @@ namespace Tests
         public void SaveToSAL_CapacityGuardCountsConsumedTokens()
         {
             // p1 (capacity 1) -> t1 -> p1, p2: firing keeps p1's count, so p1 = 1 may fire.
-            PetriNet net = TestHost.Net("nets", "sample.pnml");
-            Place p1 = net.GetPlaces()[0];
-            p1.Capacity = new CapacityInt { Value = 1 };
-            net.AddEdge(net.GetTransitions()[0], p1, null);
-            Assert.Contains("p1>=1 AND p1 <= 1 -->", TestHost.Written(new SALExporter(), "SaveToSAL", net));
+            Assert.Contains("p1>=1 AND p1 <= 1 -->", TestHost.Written(new SALExporter(), "SaveToSAL", TestHost.BoundedSelfLoop()));
         }
     }
 }

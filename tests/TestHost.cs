@@ -24,6 +24,16 @@ namespace Tests
             return PnmlReader.Read(FilePath(parts));
         }
 
+        /// <summary>sample.pnml with p1 bounded to 1 and an arc t1 -> p1: firing keeps p1's count.</summary>
+        public static PetriNet BoundedSelfLoop()
+        {
+            PetriNet net = Net("nets", "sample.pnml");
+            Place p1 = net.GetPlaces()[0];
+            p1.Capacity = new CapacityInt { Value = 1 };
+            net.AddEdge(net.GetTransitions()[0], p1, null);
+            return net;
+        }
+
         /// <summary>
         /// The descriptor the host hands to plug-ins, with the net opened in the main window first (none when null),
         /// and the command line's arguments and p: parameters (none when null).
